@@ -1,0 +1,44 @@
+using GameNetcodeStuff;
+using UnityEngine;
+
+namespace pelnoren
+{
+    public class cruiser_magnet_lever_component : MonoBehaviour
+    {
+        public string guid = ca.harmony.Id;
+        public void Awake()
+        {
+            // The "(Clone)" suffix is what Unity adds to an object made by Instantiate, so only
+            // spawned copies hook the trigger.
+            if (name == "cruiser_magnet_lever(Clone)")
+            {
+                GetComponentInChildren<InteractTrigger>().onInteract.AddListener(placeholderfunction);
+            }
+         }
+
+        public void placeholderfunction(PlayerControllerB player)
+        {
+            // Invokes the ship lever's own interact event, so the magnet behaves as if the player
+            // pulled that lever directly.
+            StartOfRound.Instance.magnetLever.GetComponent<InteractTrigger>().onInteract.Invoke(player);
+        }
+    }
+
+    public class cruiser_light_switch_component : MonoBehaviour
+    {
+        public string guid = ca.harmony.Id;
+        public void Awake()
+        {
+            if (name == "cruiser_light_switch(Clone)")
+            {
+                GetComponentInChildren<InteractTrigger>().onInteract.AddListener(placeholderfunction);
+            }
+        }
+
+        public void placeholderfunction(PlayerControllerB player)
+        {
+            // The toggle logic lives in cruiser_additions.
+            cruiser_additions.switch_light_event(player);
+        }
+    }
+}
