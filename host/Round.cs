@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BepInEx.Logging;
+using GameNetcodeStuff;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>The game's part of the start: a host with its players plays one round on a moon.</summary>
+    public class Round
+    {
+        private static readonly ManualLogSource log = BepInEx.Logging.Logger.CreateLogSource("Game");
+
+        public NetworkManager Network { get; private set; }
+        public GameNetworkManager Session { get; private set; }
+        public TimeOfDay Clock { get; private set; }
+        public Terminal Terminal { get; private set; }
+        public HUDManager Hud { get; private set; }
+        public List<GameObject> Spawned { get; } = new List<GameObject>();
+        public StartOfRound Ship { get; private set; }
+        public RoundManager Rounds { get; private set; }
+        public List<PlayerControllerB> Players { get; } = new List<PlayerControllerB>();
+        public int PlayerCount { get; set; } = 4;
+        public int Seed { get; set; } = 1234;
+
+        /// <summary>Starts the game as network host: players, the ship and the managers, then the first frames.</summary>
+        public void StartGame()
+        {
+            Network = new GameObject("NetworkManager").AddComponent<NetworkManager>();
+            Session = Network.gameObject.AddComponent<GameNetworkManager>();
+            Session.Start();
+            Session.isHostingGame = true;
+            Network.StartHost();
+            var systems = new GameObject("Systems");
+            systems.SetActive(false);
+            Ship = systems.AddComponent<StartOfRound>();
+            Rounds = systems.AddComponent<RoundManager>();
+            Clock = systems.AddComponent<TimeOfDay>();
+            for (int i = 0; i < PlayerCount; i++)
+            {
+                var go = new GameObject($"Player{(i == 0 ? "" : $" ({i})")}", typeof(NetworkObject));
+                go.transform.position = new Vector3(i * 2f, 0f, 0f);
+                var player = go.AddComponent<PlayerControllerB>();
+                player.playerClientId = (ulong)i;
+                player.actualClientId = (ulong)i;
+                player.playerUsername = $"Player #{i}";
+                player.isPlayerControlled = i == 0;
+                Players.Add(player);
+                go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
+            }
+            Ship.allPlayerScripts = Players.ToArray();
+            Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
+            Ship.localPlayerController = Players[0];
+            Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
+            systems.AddComponent<NetworkObject>();
+            systems.SetActive(true);
+            systems.GetComponent<NetworkObject>().Spawn();
+            Terminal = new GameObject("Terminal").AddComponent<Terminal>();
+            Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+            Session.connectedPlayers = PlayerCount;
+            FrameClock.Run(0.1f);
+            log.LogInfo($"Game started as host with {PlayerCount} players");
+        }
+
+        private static SelectableLevel Level(string name, string risk, int id)
+        {
+            var level = ScriptableObject.CreateInstance<SelectableLevel>();
+            level.name = level.PlanetName = name;
+            level.sceneName = name;
+            level.riskLevel = risk;
+            level.levelID = id;
+            return level;
+        }
+
+        /// <summary>Lands on a moon, lets the day pass, and leaves.</summary>
+        public void Play()
+        {
+            var moon = Ship.levels[1];
+            Land(moon);
+            SpawnLevelContent();
+            for (int hour = 0; hour < 6; hour++)
+            {
+                FrameClock.Run(1f);
+                Clock.OnHourChanged();
+            }
+            Leave();
+            log.LogInfo("Round over");
+        }
+
+        public void Land(SelectableLevel moon)
+        {
+            log.LogInfo($"Landing on {moon.PlanetName} (seed {Seed})");
+            Ship.currentLevelID = moon.levelID;
+            Rounds.LoadNewLevel(Seed, moon);
+            Ship.inShipPhase = false;
+            Ship.shipHasLanded = true;
+        }
+
+        /// <summary>Spawns one of each enemy, map object and scrap item on the current level's lists, near the first player.</summary>
+        public void SpawnLevelContent()
+        {
+            var level = Rounds.currentLevel;
+            var near = Players[0].transform.position + new Vector3(0f, 0f, 10f);
+            foreach (var e in level.Enemies.Concat(level.OutsideEnemies).Concat(level.DaytimeEnemies).Where(e => e.enemyType?.enemyPrefab != null))
+            {
+                log.LogInfo($"Spawning enemy {e.enemyType.enemyName}");
+                var reference = Rounds.SpawnEnemyGameObject(near, 0f, -1, e.enemyType);
+                if (reference.TryGet(out var spawned)) Spawned.Add(spawned.gameObject);
+            }
+            foreach (var m in level.spawnableMapObjects.Where(m => m.prefabToSpawn != null))
+            {
+                log.LogInfo($"Spawning map object {m.prefabToSpawn.name}");
+                var go = UnityEngine.Object.Instantiate(m.prefabToSpawn, near + new Vector3(3f, 0f, 0f), Quaternion.identity);
+                go.GetComponentInChildren<NetworkObject>()?.Spawn(true);
+                Spawned.Add(go);
+            }
+            foreach (var s in level.spawnableScrap.Where(s => s.spawnableItem?.spawnPrefab != null))
+            {
+                log.LogInfo($"Spawning scrap {s.spawnableItem.itemName}");
+                var go = UnityEngine.Object.Instantiate(s.spawnableItem.spawnPrefab, near + new Vector3(-3f, 0f, 0f), Quaternion.identity);
+                go.GetComponent<NetworkObject>()?.Spawn();
+                var grabbable = go.GetComponent<GrabbableObject>();
+                if (grabbable != null)
+                {
+                    grabbable.itemProperties ??= s.spawnableItem;
+                    grabbable.SetScrapValue(UnityEngine.Random.Range(s.spawnableItem.minValue, Math.Max(s.spawnableItem.minValue, s.spawnableItem.maxValue)));
+                }
+                Spawned.Add(go);
+            }
+        }
+
+        public void Leave()
+        {
+            log.LogInfo("The ship leaves");
+            Ship.ShipLeave();
+            FrameClock.Run(0.5f);
+        }
+    }
+}

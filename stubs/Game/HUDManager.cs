@@ -1,0 +1,24 @@
+// Stand-in for the game's HUD: remembers the tips and messages it was told to show.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class HUDManager : MonoBehaviour
+{
+    public static HUDManager Instance { get; private set; }
+
+    /// <summary>Every tip shown, as "header: body".</summary>
+    public readonly List<string> tips = new List<string>();
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void DisplayTip(string headerText, string bodyText, bool isWarning = false, bool useSave = false, string prefsKey = "LC_Tip1")
+    {
+        tips.Add(headerText + ": " + bodyText);
+    }
+}
