@@ -47,12 +47,18 @@ namespace Host
                 player.actualClientId = (ulong)i;
                 player.playerUsername = $"Player #{i}";
                 player.isPlayerControlled = i == 0;
+                go.layer = 3;
+                go.AddComponent<CharacterController>();
+                player.gameplayCamera = new GameObject("PlayerCamera").transform;
+                player.gameplayCamera.SetParent(go.transform, false);
+                player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
                 Players.Add(player);
                 go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
             }
             Ship.allPlayerScripts = Players.ToArray();
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
+            Session.localPlayerController = Players[0];
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
@@ -94,6 +100,7 @@ namespace Host
             log.LogInfo($"Landing on {moon.PlanetName} (seed {Seed})");
             Ship.currentLevelID = moon.levelID;
             Rounds.LoadNewLevel(Seed, moon);
+            for (int i = 0; i < 8; i++) new GameObject($"AINode{i}") { tag = "AINode" }.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 40f);
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
         }

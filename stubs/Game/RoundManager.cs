@@ -41,10 +41,7 @@ public class RoundManager : NetworkBehaviour
         enemyType.numberSpawned++;
         return netObject;
     }
-}
 
-public class EnemyAI : NetworkBehaviour
-{
-    public EnemyType enemyType;
-    public bool isEnemyDead;
+    /// <summary>The stand-in level's main entrance stands at the origin.</summary>
+    public static Vector3 FindMainEntrancePosition(bool getTeleportPosition = false, bool getOutsideEntrance = false) => Vector3.zero;
 }

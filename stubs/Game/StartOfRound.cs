@@ -23,6 +23,7 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

@@ -309,7 +309,7 @@ namespace Menstalker_rentaTia
                     if (Vector3.Distance(transform.position, mainEntrancePos) >= 42)
                     {
                         this.agent.speed = 0f;
-                        this.agent.velocity.Set(0, 0, 0);
+                        this.agent.velocity = new Vector3(0, 0, 0);
                     }
 
                     this.SetDestinationToPosition(ChooseFarthestNodeFromPosition(mainEntrancePos).transform.position);
@@ -384,7 +384,7 @@ namespace Menstalker_rentaTia
 
                             if (targetPlayer == null && this.targetPlayer == null && agent.velocity == new Vector3(0, 0, 0))
                             {
-                                this.roamMap = null;
+                                this.roamMap = new AISearchRoutine();
                                 StartSearch(spawnPosition, roamMap);
                             }
 

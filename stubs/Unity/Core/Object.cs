@@ -15,7 +15,13 @@ namespace UnityEngine
         private readonly int instanceId = nextId++;
         internal bool destroyed;
 
-        public string name { get; set; } = "";
+        private string objectName = "";
+        /// <summary>A component's name is its GameObject's name, as in the engine.</summary>
+        public string name
+        {
+            get => this is Component c && c.gameObject != null ? c.gameObject.name : objectName;
+            set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else objectName = value; }
+        }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;

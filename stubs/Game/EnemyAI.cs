@@ -1,0 +1,170 @@
+// Stand-in for the game's base enemy AI: behaviour states, the AI interval, movement through its agent, player queries, touches and hits.
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GameNetcodeStuff;
+using Unity.Netcode;
+using UnityEngine;
+using UnityEngine.AI;
+
+public class EnemyAI : NetworkBehaviour
+{
+    public EnemyType enemyType;
+    public bool isEnemyDead;
+    public int enemyHP = 3;
+    public float AIIntervalTime = 0.2f;
+    public float updateDestinationInterval;
+    public NavMeshAgent agent;
+    public Animator creatureAnimator;
+    public AudioSource creatureVoice;
+    public AudioSource creatureSFX;
+    public AudioClip dieSFX;
+    public Transform eye;
+    public EnemyBehaviourState[] enemyBehaviourStates = new EnemyBehaviourState[0];
+    public EnemyBehaviourState currentBehaviourState;
+    public int currentBehaviourStateIndex;
+    public int previousBehaviourStateIndex;
+    public PlayerControllerB targetPlayer;
+    public bool movingTowardsTargetPlayer;
+    public bool moveTowardsDestination = true;
+    public Vector3 destination;
+    public float stunNormalizedTimer;
+    public float openDoorSpeedMultiplier = 1f;
+    public GameObject[] allAINodes = new GameObject[0];
+    public Transform targetNode;
+    public float mostOptimalDistance;
+    public AISearchRoutine currentSearch;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void Start()
+    {
+        agent ??= GetComponentInChildren<NavMeshAgent>();
+        destination = transform.position;
+        allAINodes = GameObject.FindGameObjectsWithTag("AINode");
+        if (currentBehaviourStateIndex < enemyBehaviourStates.Length) currentBehaviourState = enemyBehaviourStates[currentBehaviourStateIndex];
+    }
+
+    /// <summary>Each frame: stun and target-following; on the owner, DoAIInterval every AIIntervalTime; then touches with players.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void Update()
+    {
+        if (isEnemyDead) return;
+        if (stunNormalizedTimer > 0f) stunNormalizedTimer -= Time.deltaTime / (enemyType != null ? enemyType.stunTimeMultiplier : 1f);
+        if (movingTowardsTargetPlayer && targetPlayer != null) destination = targetPlayer.transform.position;
+        if (IsOwner && (updateDestinationInterval -= Time.deltaTime) <= 0f)
+        {
+            updateDestinationInterval = AIIntervalTime;
+            DoAIInterval();
+        }
+        var own = GetComponentsInChildren<Collider>().Where(c => c.enabled).ToArray();
+        foreach (var player in StartOfRound.Instance.allPlayerScripts)
+        {
+            var other = player != null ? player.GetComponent<Collider>() : null;
+            if (other != null && other.enabled && own.Any(c => c.bounds.Intersects(other.bounds))) OnCollideWithPlayer(other);
+        }
+    }
+
+    /// <summary>The AI's tick: walks the search routine, then heads for the destination.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void DoAIInterval()
+    {
+        if (currentSearch != null && currentSearch.inProgress && (currentSearch.currentTargetNode == null || Vector3.Distance(transform.position, currentSearch.currentTargetNode.transform.position) < 1f))
+        {
+            if (currentSearch.unsearchedNodes.Count == 0) currentSearch.unsearchedNodes = allAINodes.ToList();
+            currentSearch.currentTargetNode = currentSearch.unsearchedNodes.FirstOrDefault();
+            if (currentSearch.currentTargetNode != null)
+            {
+                currentSearch.unsearchedNodes.RemoveAt(0);
+                SetDestinationToPosition(currentSearch.currentTargetNode.transform.position);
+            }
+        }
+        if (moveTowardsDestination && agent != null) agent.SetDestination(destination);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void OnCollideWithPlayer(Collider other)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void HitEnemy(int force = 1, PlayerControllerB playerWhoHit = null, bool playHitSFX = false, int hitID = -1)
+    {
+    }
+
+    /// <summary>A player counts if it is controlled and alive.</summary>
+    public PlayerControllerB GetClosestPlayer(bool requireLineOfSight = false, bool cannotBeInShip = false, bool cannotBeNearShip = false)
+    {
+        var from = eye != null ? eye.position : transform.position;
+        return StartOfRound.Instance.allPlayerScripts
+            .Where(p => p != null && p.isPlayerControlled && !p.isPlayerDead && (!cannotBeInShip || !p.isInHangarShipRoom))
+            .Where(p => !requireLineOfSight || !Physics.Linecast(from, p.gameplayCamera != null ? p.gameplayCamera.position : p.transform.position, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))
+            .OrderBy(p => Vector3.Distance(transform.position, p.transform.position))
+            .FirstOrDefault();
+    }
+
+    public bool SetDestinationToPosition(Vector3 position, bool checkForPath = false)
+    {
+        moveTowardsDestination = true;
+        movingTowardsTargetPlayer = false;
+        destination = position;
+        return true;
+    }
+
+    public void SetMovingTowardsTargetPlayer(PlayerControllerB playerScript)
+    {
+        targetPlayer = playerScript;
+        movingTowardsTargetPlayer = true;
+        moveTowardsDestination = true;
+    }
+
+    /// <summary>The AI node farthest from <paramref name="pos"/> (the offset-th), hidden from it if asked; mostOptimalDistance is its distance.</summary>
+    public Transform ChooseFarthestNodeFromPosition(Vector3 pos, bool avoidLineOfSight = false, int offset = 0, bool doAsync = false, int maxAsyncIterations = 50, bool capDistance = false)
+    {
+        var node = allAINodes.Where(n => n != null)
+            .Where(n => !avoidLineOfSight || Physics.Linecast(n.transform.position + Vector3.up, pos + Vector3.up, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))
+            .OrderByDescending(n => Vector3.Distance(pos, n.transform.position))
+            .Skip(offset).FirstOrDefault();
+        mostOptimalDistance = node != null ? Vector3.Distance(pos, node.transform.position) : 0f;
+        return node?.transform;
+    }
+
+    public void StartSearch(Vector3 startOfSearch, AISearchRoutine newSearch = null)
+    {
+        StopSearch(currentSearch);
+        currentSearch = newSearch ?? new AISearchRoutine();
+        currentSearch.unsearchedNodes = allAINodes.OrderBy(n => Vector3.Distance(startOfSearch, n.transform.position)).ToList();
+        currentSearch.inProgress = true;
+    }
+
+    public void StopSearch(AISearchRoutine search, bool clear = true)
+    {
+        if (search == null) return;
+        search.inProgress = false;
+        search.currentTargetNode = null;
+        if (clear) search.unsearchedNodes.Clear();
+    }
+
+    /// <summary>The touching player, if alive and controlled and this enemy can touch.</summary>
+    public PlayerControllerB MeetsStandardPlayerCollisionConditions(Collider other, bool inKillAnimation = false, bool overrideIsInsideFactoryCheck = false)
+    {
+        if (isEnemyDead || inKillAnimation || stunNormalizedTimer > 0f) return null;
+        var player = other.gameObject.GetComponent<PlayerControllerB>();
+        return player != null && player.isPlayerControlled && !player.isPlayerDead ? player : null;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void KillEnemyOnOwnerClient(bool overrideDestroy = false)
+    {
+        if (isEnemyDead || (enemyType != null && !enemyType.canDie)) return;
+        isEnemyDead = true;
+        if (overrideDestroy || (enemyType != null && enemyType.destroyOnDeath)) NetworkObject.Despawn();
+    }
+
+    [ClientRpc]
+    public void SwitchToBehaviourClientRpc(int stateIndex)
+    {
+        if (stateIndex == currentBehaviourStateIndex) return;
+        previousBehaviourStateIndex = currentBehaviourStateIndex;
+        currentBehaviourStateIndex = stateIndex;
+        currentBehaviourState = stateIndex < enemyBehaviourStates.Length ? enemyBehaviourStates[stateIndex] : null;
+    }
+}
