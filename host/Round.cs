@@ -53,6 +53,7 @@ namespace Host
             Ship.allPlayerScripts = Players.ToArray();
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
+            Session.localPlayerController = Players[0];
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
@@ -94,6 +95,7 @@ namespace Host
             log.LogInfo($"Landing on {moon.PlanetName} (seed {Seed})");
             Ship.currentLevelID = moon.levelID;
             Rounds.LoadNewLevel(Seed, moon);
+            Rounds.SetPowerOffAtStart();
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
         }

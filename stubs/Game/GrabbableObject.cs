@@ -25,6 +25,29 @@ public class GrabbableObject : NetworkBehaviour
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void LateUpdate()
+    {
+    }
+
+    /// <summary>The holder picked this item up into their hands.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void EquipItem()
+    {
+    }
+
+    /// <summary>The holder used the item (left click).</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void ItemActivate(bool used, bool buttonDown = true)
+    {
+    }
+
+    /// <summary>The holder pressed Q (left) or E (right).</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void ItemInteractLeftRight(bool right)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public void SetScrapValue(int setValueTo)
     {
         scrapValue = setValueTo;

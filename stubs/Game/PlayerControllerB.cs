@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace GameNetcodeStuff
 {
-    public class PlayerControllerB : NetworkBehaviour
+    public class PlayerControllerB : NetworkBehaviour, IHittable
     {
         public string playerUsername = "Player";
         public ulong playerClientId;
@@ -17,5 +17,64 @@ namespace GameNetcodeStuff
         public bool isInHangarShipRoom;
         public bool isInElevator;
         public Transform gameplayCamera;
+        public bool criticallyInjured;
+        public CauseOfDeath causeOfDeath;
+        public Animator playerBodyAnimator;
+        public bool activatingItem;
+        public bool twoHanded;
+        public bool equippedUsableItemQE;
+        public bool isClimbingLadder;
+        public int statusEffectAudioIndex;
+        public int sourcesCausingSinking;
+        public bool isSinking;
+        public float sinkingValue;
+        public float sinkingSpeedMultiplier;
+        public int isMovementHindered;
+        public float hinderedMultiplier = 1f;
+
+        /// <summary>While something makes the player sink, the sinking value rises to 1; otherwise it falls back.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void Update()
+        {
+            isSinking = sourcesCausingSinking > 0 && !isPlayerDead;
+            sinkingValue = Mathf.Clamp01(sinkingValue + (isSinking ? sinkingSpeedMultiplier : -1f) * Time.deltaTime);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool CheckConditionsForSinkingInQuicksand() => !isPlayerDead && !isClimbingLadder;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void TeleportPlayer(Vector3 pos, bool withRotation = false, float rot = 0f, bool allowInteractTrigger = false, bool enableController = true)
+        {
+            transform.position = pos;
+        }
+
+        /// <summary>Lowers health; at 0 the player dies, under 10 they are critically injured.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DamagePlayer(int damageNumber, bool hasDamageSFX = true, bool callRPC = true, CauseOfDeath causeOfDeath = CauseOfDeath.Unknown, int deathAnimation = 0, bool fallDamage = false, Vector3 force = default)
+        {
+            if (isPlayerDead) return;
+            health = Mathf.Clamp(health - damageNumber, 0, 100);
+            if (health <= 0) KillPlayer(force, true, causeOfDeath, deathAnimation);
+            else if (health < 10) criticallyInjured = true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void KillPlayer(Vector3 bodyVelocity, bool spawnBody = true, CauseOfDeath causeOfDeath = CauseOfDeath.Unknown, int deathAnimation = 0, Vector3 positionOffset = default)
+        {
+            if (isPlayerDead) return;
+            isPlayerDead = true;
+            health = 0;
+            isSinking = false;
+            this.causeOfDeath = causeOfDeath;
+        }
+
+        /// <summary>A weapon hit hurts the player by its force.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Hit(int force, Vector3 hitDirection, PlayerControllerB playerWhoHit = null, bool playHitSFX = false, int hitID = -1)
+        {
+            DamagePlayer(force, true, true, CauseOfDeath.Bludgeoning);
+            return true;
+        }
     }
 }

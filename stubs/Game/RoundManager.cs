@@ -10,6 +10,10 @@ public class RoundManager : NetworkBehaviour
 
     public SelectableLevel currentLevel;
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
+    public GameObject[] insideAINodes = new GameObject[0];
+    public GameObject mapPropsContainer;
+    /// <summary>Every noise made, as (position, range, loudness).</summary>
+    public readonly List<(Vector3 position, float range, float loudness)> noises = new List<(Vector3, float, float)>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -26,6 +30,29 @@ public class RoundManager : NetworkBehaviour
             StartOfRound.Instance.currentLevel = newLevel;
             StartOfRound.Instance.randomMapSeed = randomSeed;
         }
+    }
+
+    /// <summary>The level's power starts off or on; called once the level is generated.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetPowerOffAtStart()
+    {
+    }
+
+    /// <summary>A noise heard by enemies within range.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void PlayAudibleNoise(Vector3 noisePosition, float noiseRange = 10f, float noiseLoudness = 0.5f, int timesPlayedInSameSpot = 0, bool isInElevator = false, int noiseID = 0)
+    {
+        noises.Add((noisePosition, noiseRange, noiseLoudness));
+    }
+
+    /// <summary>Plays one of the clips on the source (a random one if asked).</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public static int PlayRandomClip(AudioSource audioSource, AudioClip[] clipsArray, bool randomize = true, float oneShotVolume = 1f, int audibleNoiseID = 0, int maxIndex = 1000)
+    {
+        if (clipsArray == null || clipsArray.Length == 0) return -1;
+        int index = randomize ? Random.Range(0, Mathf.Min(clipsArray.Length, maxIndex)) : 0;
+        audioSource.PlayOneShot(clipsArray[index], oneShotVolume);
+        return index;
     }
 
     /// <summary>Spawns an enemy of the given type on the server; its AI starts with the next frames.</summary>

@@ -23,6 +23,8 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    public FootstepSurface[] footstepSurfaces = new FootstepSurface[0];
+    public int collidersAndRoomMaskAndDefault = 2305;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

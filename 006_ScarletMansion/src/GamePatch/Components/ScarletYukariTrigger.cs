@@ -1,6 +1,7 @@
 using System.Linq;
 using GameNetcodeStuff;
 using ScarletMansion.ModPatch;
+using ScarletMansion.ModPatch.Patches;
 using UnityEngine;
 namespace ScarletMansion.GamePatch.Components;
 
@@ -40,8 +41,8 @@ public class ScarletYukariTrigger : MonoBehaviour
         {
             targetPlayer.statusEffectAudioIndex = 0;
         }
-        
-        targetPlayer.statusEffectAudioIndex = audioClipIndex;
+        else
+            targetPlayer.statusEffectAudioIndex = audioClipIndex;
         if (targetPlayer.isSinking)
         {
             // Nearly fully sunk.
@@ -148,6 +149,6 @@ public class ScarletYukariTrigger : MonoBehaviour
         // them.
         player.sourcesCausingSinking = Mathf.Clamp(player.sourcesCausingSinking - 1, 0, 100);
         player.isMovementHindered = Mathf.Clamp(player.isMovementHindered - 1, 0, 100);
-        player.hinderedMultiplier = Mathf.Clamp(player.hinderedMultiplier / movementHinderence - 1f, 1f, 100f);
+        player.hinderedMultiplier = Mathf.Clamp(player.hinderedMultiplier / movementHinderence, 1f, 100f);
     }
 }

@@ -1,0 +1,10 @@
+namespace ScarletMansion.ModPatch.Patches
+{
+    public enum CoronerDeathEnum
+    {
+        Void,
+        Knife,
+        KnifeFriendlyFire,
+        KnifeFeed
+    }
+}
