@@ -18,6 +18,9 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; }
 
+        /// <summary>Stays the first component of its destroyed object, so the object's own teardown can still reach it.</summary>
+        internal override void OnDestroyObject() { }
+
         internal void CopyLocalFrom(Transform other)
         {
             localPos = other.localPos;
