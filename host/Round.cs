@@ -101,6 +101,7 @@ namespace Host
             Ship.currentLevelID = moon.levelID;
             Rounds.LoadNewLevel(Seed, moon);
             for (int i = 0; i < 8; i++) new GameObject($"AINode{i}") { tag = "AINode" }.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 40f);
+            Rounds.SetPowerOffAtStart();
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
         }
