@@ -1,7 +1,3 @@
-// Stand-in for the game's causes of a player's death.
-public enum CauseOfDeath
-{
-    Unknown
 // Stand-in for the game's CauseOfDeath: why a player died.
 public enum CauseOfDeath
 {

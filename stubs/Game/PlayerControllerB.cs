@@ -22,7 +22,6 @@ namespace GameNetcodeStuff
         public int playerLevelNumber;
         public float fearLevel;
 
-        /// <summary>Lowers health; at 0 the player dies.</summary>
         public bool criticallyInjured;
         public CauseOfDeath causeOfDeath;
         public Animator playerBodyAnimator;
@@ -60,8 +59,6 @@ namespace GameNetcodeStuff
         public void DamagePlayer(int damageNumber, bool hasDamageSFX = true, bool callRPC = true, CauseOfDeath causeOfDeath = CauseOfDeath.Unknown, int deathAnimation = 0, bool fallDamage = false, Vector3 force = default)
         {
             if (isPlayerDead) return;
-            health = Mathf.Max(health - damageNumber, 0);
-            if (health == 0) KillPlayer(force, true, causeOfDeath, deathAnimation);
             health = Mathf.Clamp(health - damageNumber, 0, 100);
             if (health <= 0) KillPlayer(force, true, causeOfDeath, deathAnimation);
             else if (health < 10) criticallyInjured = true;
@@ -70,19 +67,17 @@ namespace GameNetcodeStuff
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void KillPlayer(Vector3 bodyVelocity, bool spawnBody = true, CauseOfDeath causeOfDeath = CauseOfDeath.Unknown, int deathAnimation = 0, Vector3 positionOffset = default)
         {
-            health = 0;
+            if (isPlayerDead) return;
             isPlayerDead = true;
             isPlayerControlled = false;
+            health = 0;
+            isSinking = false;
+            this.causeOfDeath = causeOfDeath;
         }
 
         public void JumpToFearLevel(float targetFearLevel, bool onlyGoUp = true)
         {
             if (!onlyGoUp || targetFearLevel > fearLevel) fearLevel = targetFearLevel;
-            if (isPlayerDead) return;
-            isPlayerDead = true;
-            health = 0;
-            isSinking = false;
-            this.causeOfDeath = causeOfDeath;
         }
 
         /// <summary>A weapon hit hurts the player by its force.</summary>

@@ -25,7 +25,6 @@ public class StartOfRound : NetworkBehaviour
     public UnlockablesList unlockablesList;
     public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
     public FootstepSurface[] footstepSurfaces = new FootstepSurface[0];
-    public int collidersAndRoomMaskAndDefault = 2305;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
