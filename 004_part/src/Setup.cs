@@ -670,8 +670,9 @@ public class Setup : MonoBehaviour
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (6)").transform.SetParent(navmesh.transform);
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (7)").transform.SetParent(navmesh.transform);
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (8)").transform.SetParent(navmesh.transform);
-				foreach (Transform child in a)
+				for (int i = a.childCount - 1; i >= 0; i--)
 				{
+					Transform child = a.GetChild(i);
 					if ((bool)child.gameObject.GetComponent<NavMeshModifier>())
 						child.gameObject.SetActive(false);
 					else

@@ -23,6 +23,7 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    public BoxCollider shipBounds;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

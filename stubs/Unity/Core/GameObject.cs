@@ -226,6 +226,8 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject?.transform;
+        /// <summary>Like the engine, a component's name is its GameObject's name.</summary>
+        public new string name { get => gameObject != null ? gameObject.name : base.name; set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         internal virtual Component CloneFor(GameObject owner)
