@@ -59,6 +59,7 @@ namespace Host
             systems.GetComponent<NetworkObject>().Spawn();
             Terminal = new GameObject("Terminal").AddComponent<Terminal>();
             Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+            new GameObject("SoundManager").AddComponent<SoundManager>();
             Session.connectedPlayers = PlayerCount;
             FrameClock.Run(0.1f);
             log.LogInfo($"Game started as host with {PlayerCount} players");
@@ -94,6 +95,7 @@ namespace Host
             log.LogInfo($"Landing on {moon.PlanetName} (seed {Seed})");
             Ship.currentLevelID = moon.levelID;
             Rounds.LoadNewLevel(Seed, moon);
+            Rounds.FinishGeneratingLevel();
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
         }
@@ -136,6 +138,7 @@ namespace Host
             log.LogInfo("The ship leaves");
             Ship.ShipLeave();
             FrameClock.Run(0.5f);
+            Ship.ShipHasLeft();
         }
     }
 }

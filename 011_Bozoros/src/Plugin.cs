@@ -90,6 +90,11 @@ namespace Bozoros
             // also stay null.
             BozorosIcon = BozorosStuff?.LoadAsset<Texture2D>("Assets/LethalCompany/Mods/Bozoros/Scenes/BozorosScene/BozorosIcon.png");
             
+            // The candy cane is also what kitchen knives on this moon become, so it is loaded
+            // whether or not the skin registry is present.
+            SantaButler.CandyCaneMesh = BozorosStuff?.LoadAsset<Mesh>("Assets/LethalCompany/Mods/Bozoros/Mesh/Xmas_CandyCane_Knife.fbx");
+            SantaButler.CandyCaneMaterial = BozorosStuff?.LoadAsset<Material>("Assets/LethalCompany/Mods/Bozoros/Materials/Motif3Mat.mat");
+
             var balloonPrefab = BozorosStuff?.LoadAsset<GameObject>("Assets/LethalCompany/Mods/Bozoros/Prefabs/Xmas_GrabbableBalloon.prefab");
             
             if (balloonPrefab != null)

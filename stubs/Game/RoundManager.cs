@@ -10,6 +10,8 @@ public class RoundManager : NetworkBehaviour
 
     public SelectableLevel currentLevel;
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
+    public GameObject mapPropsContainer;
+    public float scrapValueMultiplier = 1f;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -41,10 +43,25 @@ public class RoundManager : NetworkBehaviour
         enemyType.numberSpawned++;
         return netObject;
     }
+
+    /// <summary>The level (its dungeon and props) has finished generating.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FinishGeneratingLevel()
+    {
+        if (mapPropsContainer == null) mapPropsContainer = new GameObject("MapPropsContainer");
+    }
 }
 
 public class EnemyAI : NetworkBehaviour
 {
     public EnemyType enemyType;
     public bool isEnemyDead;
+    public UnityEngine.AI.NavMeshAgent agent;
+    public Vector3 serverPosition;
+
+    /// <summary>Tells the clients where this enemy is now.</summary>
+    public void SyncPositionToClients()
+    {
+        serverPosition = transform.position;
+    }
 }

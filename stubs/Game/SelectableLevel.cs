@@ -9,6 +9,7 @@ public class SelectableLevel : ScriptableObject
     public string sceneName = "";
     public int levelID;
     public string riskLevel = "";
+    public LevelWeatherType currentWeather = LevelWeatherType.None;
     public List<SpawnableEnemyWithRarity> Enemies = new List<SpawnableEnemyWithRarity>();
     public List<SpawnableEnemyWithRarity> OutsideEnemies = new List<SpawnableEnemyWithRarity>();
     public List<SpawnableEnemyWithRarity> DaytimeEnemies = new List<SpawnableEnemyWithRarity>();

@@ -46,4 +46,11 @@ public class StartOfRound : NetworkBehaviour
         shipHasLanded = false;
         inShipPhase = true;
     }
+
+    /// <summary>The ship has left the moon and is back in orbit.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ShipHasLeft()
+    {
+        shipIsLeaving = false;
+    }
 }

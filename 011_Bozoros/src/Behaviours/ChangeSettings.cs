@@ -80,26 +80,26 @@ public class ChangeSettings : MonoBehaviour
             if (!firework) continue;
 
             // Fireworks spawn their sparks through child systems, so caps and bursts there must be
-            // scaled too. GetComponentsInChildren includes the parent itself, so its rate is
-            // multiplied a second time.
+            // scaled too. GetComponentsInChildren includes the parent itself, whose rate was
+            // already multiplied above.
             foreach (ParticleSystem childParticle in particle.transform.GetComponentsInChildren<ParticleSystem>()) {
                 ParticleSystem.MainModule main = childParticle.main;
                 main.maxParticles = (int)(main.maxParticles * multiplier);
 
                 ParticleSystem.EmissionModule childEmission = childParticle.emission;
-                childEmission.rateOverTimeMultiplier *= multiplier;
+                if (childParticle != particle) childEmission.rateOverTimeMultiplier *= multiplier;
 
                 // Get the number of bursts
                 int burstCount = childEmission.burstCount;
 
                 for (int i = 0; i < burstCount; i++) {
-                    // Bursts are value copies; the changed counts are not written back with
-                    // SetBurst, so they do not reach the system.
+                    // Bursts are value copies, so the changed counts are written back with SetBurst.
                     ParticleSystem.Burst burst = childEmission.GetBurst(i);
                     // Counts are cast to short, so a multiplier of 0.5 on a burst of 30 gives 15
                     // and fractions are dropped.
                     burst.minCount = (short)(burst.minCount * multiplier);
                     burst.maxCount = (short)(burst.maxCount * multiplier);
+                    childEmission.SetBurst(i, burst);
                 }
 
                 childParticle.Emit(0);

@@ -51,7 +51,17 @@ public class GiftSpawner : NetworkBehaviour
 
         // Seeded from the map seed plus 28 so the gift picks repeat for the same seed.
         Random = new System.Random(StartOfRound.Instance.randomMapSeed + 28);
+        // The bee swarms on this moon nest at the gift spots, one swarm per spot.
+        Patches.PopcornNestPatch.AvailableLocations = new List<Transform>(spawnLocations);
+        Patches.PopcornNestPatch.Random = new System.Random(StartOfRound.Instance.randomMapSeed + 29);
         this.enabled = false;
+        Patches.LoadPatch.OnFinishGeneratingLevelPost += EnableOnLevelGenerated;
+    }
+
+    // The gifts are spawned once the level has generated; the static event is left at once.
+    private void EnableOnLevelGenerated() {
+        Patches.LoadPatch.OnFinishGeneratingLevelPost -= EnableOnLevelGenerated;
+        if (this) this.enabled = true;
     }
 
     // For host

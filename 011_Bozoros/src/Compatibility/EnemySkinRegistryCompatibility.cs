@@ -36,8 +36,6 @@ internal class EnemySkinRegistryCompatibility
         ClownGiant.ClownGiantMaterial = Plugin.BozorosStuff.LoadAsset<Material>("Assets/LethalCompany/Mods/Bozoros/Materials/ClownGiantMat.mat");
         ClownGiant.ClownHair = Plugin.BozorosStuff.LoadAsset<GameObject>("Assets/LethalCompany/Mods/Bozoros/Prefabs/Skins/ClownHair.prefab");
         ClownGiant.ClownNose = Plugin.BozorosStuff.LoadAsset<GameObject>("Assets/LethalCompany/Mods/Bozoros/Prefabs/Skins/ClownNose.prefab");
-        SantaButler.CandyCaneMesh = Plugin.BozorosStuff.LoadAsset<Mesh>("Assets/LethalCompany/Mods/Bozoros/Mesh/Xmas_CandyCane_Knife.fbx");
-        SantaButler.CandyCaneMaterial = Plugin.BozorosStuff.LoadAsset<Material>("Assets/LethalCompany/Mods/Bozoros/Materials/Motif3Mat.mat");
         SantaButler.SantaMaterial = Plugin.BozorosStuff.LoadAsset<Material>("Assets/LethalCompany/Mods/Bozoros/Materials/Xmas_SantaMat.mat");
         SantaButler.SantaHat = Plugin.BozorosStuff.LoadAsset<GameObject>("Assets/LethalCompany/Mods/Bozoros/Prefabs/Skins/Xmas_SantaHat.prefab");
 

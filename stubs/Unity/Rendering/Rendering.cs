@@ -31,6 +31,7 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public static Texture2D blackTexture { get; } = new Texture2D(4, 4) { name = "BlackTexture" };
         public void SetPixel(int x, int y, Color c) { }
         public void Apply() { }
     }
@@ -43,6 +44,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
+        internal Material() { }
         public Material(Material source) { name = source.name; shader = source.shader; foreach (var p in source.props) props[p.Key] = p.Value; }
         public Shader shader { get; set; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }

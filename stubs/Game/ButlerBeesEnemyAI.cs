@@ -1,0 +1,10 @@
+// Stand-in for the game's ButlerBeesEnemyAI: the hornet swarm let out by a butler.
+using System.Runtime.CompilerServices;
+
+public class ButlerBeesEnemyAI : EnemyAI
+{
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void Start()
+    {
+    }
+}
