@@ -64,7 +64,7 @@ namespace UnityEngine
             foreach (var c in components.ToArray())
                 if (c is Behaviour b && b.enabled)
                 {
-                    if (nowActive) { LifeCycle.EnsureAwake(b); LifeCycle.Call(b, "OnEnable"); }
+                    if (nowActive) { LifeCycle.EnsureAwake(b); if (b.enabled) LifeCycle.Call(b, "OnEnable"); }
                     else { LifeCycle.Call(b, "OnDisable"); }
                 }
             foreach (Transform child in transform.children.ToArray())
