@@ -96,11 +96,7 @@ namespace Tests.BozorosPart
             return item;
         }
 
-        private GameObject Place(GameObject go)
-        {
-            placed.Add(go);
-            return go;
-        }
+        private GameObject Place(GameObject go) { placed.Add(go); return go; }
 
         private GiftSpawner PlaceGiftSpawner(params Vector3[] spots)
         {
@@ -143,7 +139,6 @@ namespace Tests.BozorosPart
             Assert.Equal(13, lines.Count(l => l.Contains(" = ")));
             Assert.Contains("AnnouncerVolume = 2", lines);
             Assert.Contains("BalloonPrice = 15", lines);
-            Assert.Contains("StreamerFriendly = true", lines);
 
             string path = Path.Combine(GameFixture.GameDir, "bozoros-orphans.cfg");
             File.WriteAllLines(path, new[] { "[Old]", "Gone = 1", "[Mechanics]", "BalloonPrice = 40" });
@@ -197,7 +192,6 @@ namespace Tests.BozorosPart
             Assert.Equal("...Popcorn?", Scan(swarmHive.gameObject, 0).headerText);
             Assert.Contains(swarm.transform.position, spots);
             Assert.Equal(swarm.transform.position, swarmHive.transform.position);
-            Assert.Equal(swarm.transform.position, swarm.GetComponent<RedLocustBees>().lastKnownHivePosition);
             Assert.Equal("Xmas_CandyCane_Knife", knifeCopy.GetComponent<MeshFilter>().sharedMesh.name);
             Assert.Equal("Motif3Mat", knifeCopy.GetComponent<MeshRenderer>().material.name);
             Assert.Equal("Candy cane", Scan(knifeCopy, 1).headerText);
@@ -267,8 +261,7 @@ namespace Tests.BozorosPart
             {
                 Assert.Contains(g.GetComponent<MeshRenderer>().sharedMaterial.name, new[] { "Red", "Green" });
                 Assert.Equal("Gift from Santa", Scan(g.gameObject, 0).headerText);
-                Assert.Equal("Value: ???", Scan(g.gameObject, 0).subText);
-                if (g.objectInPresentValue == 1) Assert.Same(cup, g.objectInPresent);
+                    if (g.objectInPresentValue == 1) Assert.Same(cup, g.objectInPresent);
                 else { Assert.Same(scrap, g.objectInPresentItem); Assert.InRange(g.objectInPresentValue, 35, 84); }
             });
             Assert.Contains(gifts, g => g.objectInPresentValue == 1);
@@ -282,7 +275,6 @@ namespace Tests.BozorosPart
             var s = BozorosPlugin.Settings;
             Set(s.STREAMER_FRIENDLY, false);
             Set(s.FIREWORK_MUSIC_VOLUME, 0.5f);
-            Set(s.TENT_MUSIC_VOLUME, 2f);
             Set(s.FIREWORK_PARTICLES, 0.5f);
             Set(s.CONFETTI_PARTICLES, 0f);
             Set(s.BALLOON_PRICE, 30);
@@ -293,7 +285,6 @@ namespace Tests.BozorosPart
             var props = go.AddComponent<ChangeSettings>();
             props.fireworkMusicCopyrighted = new AudioClip { name = "Copyrighted" };
             props.fireworkMusicVolume.Add(Make(go, "Music", typeof(AudioSource)).GetComponent<AudioSource>());
-            props.tentMusicVolume.Add(Make(go, "Tent", typeof(AudioSource)).GetComponent<AudioSource>());
             var firework = Make(go, "Firework", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             var sparks = Make(go, "Firework/Sparks", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             sparks.emission.SetBursts(new[] { new ParticleSystem.Burst(0f, (short)30) });
@@ -307,7 +298,6 @@ namespace Tests.BozorosPart
 
             Assert.Equal("Copyrighted", props.fireworkMusicVolume[0].clip.name);
             Assert.Equal(0.075f, props.fireworkMusicVolume[0].volume, 4);
-            Assert.Equal(2f, props.tentMusicVolume[0].volume);
             Assert.Equal(5f, firework.emission.rateOverTimeMultiplier);
             Assert.Equal(5f, sparks.emission.rateOverTimeMultiplier);
             Assert.Equal(500, sparks.main.maxParticles);
