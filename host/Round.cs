@@ -65,6 +65,7 @@ namespace Host
             systems.GetComponent<NetworkObject>().Spawn();
             Terminal = new GameObject("Terminal").AddComponent<Terminal>();
             Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+            new GameObject("SoundManager").AddComponent<SoundManager>();
             Session.connectedPlayers = PlayerCount;
             FrameClock.Run(0.1f);
             log.LogInfo($"Game started as host with {PlayerCount} players");
@@ -102,6 +103,7 @@ namespace Host
             Rounds.LoadNewLevel(Seed, moon);
             for (int i = 0; i < 8; i++) new GameObject($"AINode{i}") { tag = "AINode" }.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 40f);
             Rounds.SetPowerOffAtStart();
+            Rounds.FinishGeneratingLevel();
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
         }
@@ -144,6 +146,7 @@ namespace Host
             log.LogInfo("The ship leaves");
             Ship.ShipLeave();
             FrameClock.Run(0.5f);
+            Ship.ShipHasLeft();
         }
     }
 }

@@ -33,6 +33,7 @@ public class EnemyAI : NetworkBehaviour
     public Transform targetNode;
     public float mostOptimalDistance;
     public AISearchRoutine currentSearch;
+    public Vector3 serverPosition;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()
@@ -166,5 +167,11 @@ public class EnemyAI : NetworkBehaviour
         previousBehaviourStateIndex = currentBehaviourStateIndex;
         currentBehaviourStateIndex = stateIndex;
         currentBehaviourState = stateIndex < enemyBehaviourStates.Length ? enemyBehaviourStates[stateIndex] : null;
+    }
+
+    /// <summary>Tells the clients where this enemy is now.</summary>
+    public void SyncPositionToClients()
+    {
+        serverPosition = transform.position;
     }
 }

@@ -12,6 +12,7 @@ public class RoundManager : NetworkBehaviour
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
     public GameObject[] insideAINodes = new GameObject[0];
     public GameObject mapPropsContainer;
+    public float scrapValueMultiplier = 1f;
     /// <summary>Every noise made, as (position, range, loudness).</summary>
     public readonly List<(Vector3 position, float range, float loudness)> noises = new List<(Vector3, float, float)>();
 
@@ -71,4 +72,11 @@ public class RoundManager : NetworkBehaviour
 
     /// <summary>The stand-in level's main entrance stands at the origin.</summary>
     public static Vector3 FindMainEntrancePosition(bool getTeleportPosition = false, bool getOutsideEntrance = false) => Vector3.zero;
+
+    /// <summary>The level (its dungeon and props) has finished generating.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FinishGeneratingLevel()
+    {
+        if (mapPropsContainer == null) mapPropsContainer = new GameObject("MapPropsContainer");
+    }
 }

@@ -25,6 +25,7 @@ public class StartOfRound : NetworkBehaviour
     public UnlockablesList unlockablesList;
     public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
     public FootstepSurface[] footstepSurfaces = new FootstepSurface[0];
+    public BoxCollider shipBounds;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -46,5 +47,12 @@ public class StartOfRound : NetworkBehaviour
         shipIsLeaving = true;
         shipHasLanded = false;
         inShipPhase = true;
+    }
+
+    /// <summary>The ship has left the moon and is back in orbit.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ShipHasLeft()
+    {
+        shipIsLeaving = false;
     }
 }

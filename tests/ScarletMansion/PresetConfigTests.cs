@@ -7,7 +7,7 @@ namespace Tests.ScarletMansionPart
 {
     public class PresetConfigTests
     {
-        private static string ConfigText => File.ReadAllText(GameFixture.ConfigPath(Plugin.modGUID));
+        private static string ConfigText => File.ReadAllText(GameFixture.ConfigPath(ScarletMansion.Plugin.modGUID));
 
         private static void ResetPresets()
         {
@@ -21,7 +21,7 @@ namespace Tests.ScarletMansionPart
         public void SelectedPresetRewritesItsEntriesAndSavesTheFile()
         {
             GameFixture.Load();
-            Assert.Equal("1.3.27", Chainloader.PluginInfos[Plugin.modGUID].Metadata.Version.ToString(3));
+            Assert.Equal("1.3.27", Chainloader.PluginInfos[ScarletMansion.Plugin.modGUID].Metadata.Version.ToString(3));
             Assert.Contains("Width Base = 250", ConfigText);
             try
             {
