@@ -20,6 +20,7 @@ namespace Host
         public HUDManager Hud { get; private set; }
         public List<GameObject> Spawned { get; } = new List<GameObject>();
         public StartOfRound Ship { get; private set; }
+        public VehicleController Cruiser { get; private set; }
         public RoundManager Rounds { get; private set; }
         public List<PlayerControllerB> Players { get; } = new List<PlayerControllerB>();
         public int PlayerCount { get; set; } = 4;
@@ -54,6 +55,8 @@ namespace Host
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
+            Ship.magnetLever = new GameObject("MagnetLever", typeof(InteractTrigger));
+            Ship.magnetLever.GetComponent<InteractTrigger>().onInteract.AddListener(p => Ship.magnetOn = !Ship.magnetOn);
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
@@ -80,6 +83,7 @@ namespace Host
             var moon = Ship.levels[1];
             Land(moon);
             SpawnLevelContent();
+            DeliverCruiser();
             for (int hour = 0; hour < 6; hour++)
             {
                 FrameClock.Run(1f);
@@ -129,6 +133,22 @@ namespace Host
                 }
                 Spawned.Add(go);
             }
+        }
+
+        /// <summary>The cruiser bought from the store is delivered beside the ship, headlights off.</summary>
+        public VehicleController DeliverCruiser()
+        {
+            log.LogInfo("The cruiser is delivered");
+            var go = new GameObject("CompanyCruiser", typeof(NetworkObject));
+            go.transform.position = Players[0].transform.position + new Vector3(0f, 0f, -6f);
+            var lights = new GameObject("HeadLights");
+            lights.transform.SetParent(go.transform, false);
+            lights.SetActive(false);
+            Cruiser = go.AddComponent<VehicleController>();
+            Cruiser.headlightsContainer = lights;
+            go.GetComponent<NetworkObject>().Spawn();
+            FrameClock.Run(0.1f);
+            return Cruiser;
         }
 
         public void Leave()

@@ -1,3 +1,4 @@
+using System.Linq;
 using GameNetcodeStuff;
 using UnityEngine;
 
@@ -39,6 +40,25 @@ namespace pelnoren
         {
             // The toggle logic lives in cruiser_additions.
             cruiser_additions.switch_light_event(player);
+        }
+    }
+}
+
+namespace pelnoren
+{
+    public static class cruiser_additions
+    {
+        /// <summary>
+        /// Toggles the headlights of the cruiser nearest to the player who flipped the switch.
+        /// </summary>
+        public static void switch_light_event(PlayerControllerB player)
+        {
+            VehicleController cruiser = Object.FindObjectsOfType<VehicleController>()
+                .OrderBy(v => Vector3.Distance(v.transform.position, player.transform.position)).FirstOrDefault();
+            if (cruiser != null)
+            {
+                cruiser.ToggleHeadlightsLocalClient();
+            }
         }
     }
 }

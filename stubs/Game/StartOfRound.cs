@@ -23,6 +23,9 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    /// <summary>The ship's magnet lever: its InteractTrigger turns the magnet on or off.</summary>
+    public GameObject magnetLever;
+    public bool magnetOn;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

@@ -244,7 +244,7 @@ namespace UnityEngine
             if (destroyed) return;
             if (this is MonoBehaviour mb && mb.awoken) LifeCycle.Call(this, "OnDestroy");
             destroyed = true;
-            gameObject?.components.Remove(this);
+            if (!(this is Transform)) gameObject?.components.RemoveAll(c => ReferenceEquals(c, this));
         }
 
         public bool CompareTag(string t) => gameObject.CompareTag(t);

@@ -143,6 +143,9 @@ namespace UnityEngine
                         foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
                         field.SetValue(target, copy);
                     }
+                    // An event's listeners added at run time are not serialized: the copy starts with none of its own.
+                    else if (value != null && (value.GetType().Namespace == "UnityEngine.Events" || value.GetType().BaseType?.Namespace == "UnityEngine.Events"))
+                        field.SetValue(target, Activator.CreateInstance(value.GetType()));
                 }
             }
         }

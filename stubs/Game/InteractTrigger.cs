@@ -1,0 +1,7 @@
+// Stand-in for the game's InteractTrigger: what a player interacts with; its event runs with the player.
+using UnityEngine;
+
+public class InteractTrigger : MonoBehaviour
+{
+    public InteractEvent onInteract = new InteractEvent();
+}
