@@ -15,7 +15,9 @@ namespace UnityEngine
         private readonly int instanceId = nextId++;
         internal bool destroyed;
 
-        public string name { get; set; } = "";
+        private string objectName = "";
+        /// <summary>A component shares its GameObject's name, as in the engine.</summary>
+        public string name { get => this is Component c && c.gameObject != null ? c.gameObject.name : objectName; set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else objectName = value; } }
         public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => instanceId;
@@ -121,6 +123,16 @@ namespace UnityEngine
 
         internal void ResetIdentity() => typeof(Object).GetField(nameof(instanceId), BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, nextId++);
 
+        private static bool IsSerializedClass(Type t) => t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false);
+
+        private static object CopySerialized(object value, Dictionary<Object, Object> map)
+        {
+            if (value == null) return null;
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+            RemapReferences(copy, map);
+            return copy;
+        }
+
         private static void RemapReferences(object target, Dictionary<Object, Object> map)
         {
             for (var t = target.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
@@ -146,6 +158,14 @@ namespace UnityEngine
                     // An event's listeners added at run time are not serialized: the copy starts with none of its own.
                     else if (value != null && (value.GetType().Namespace == "UnityEngine.Events" || value.GetType().BaseType?.Namespace == "UnityEngine.Events"))
                         field.SetValue(target, Activator.CreateInstance(value.GetType()));
+                    // Serialized plain classes (alone or in a list) are copied with the object, their references remapped like its own.
+                    else if (value is IList items && field.FieldType.IsGenericType && IsSerializedClass(field.FieldType.GetGenericArguments()[0]))
+                    {
+                        var copy = (IList)Activator.CreateInstance(field.FieldType);
+                        foreach (var e in items) copy.Add(CopySerialized(e, map));
+                        field.SetValue(target, copy);
+                    }
+                    else if (value != null && !(value is IEnumerable) && IsSerializedClass(value.GetType())) field.SetValue(target, CopySerialized(value, map));
                 }
             }
         }
