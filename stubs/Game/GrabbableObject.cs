@@ -13,6 +13,7 @@ public class GrabbableObject : NetworkBehaviour
     public bool isInFactory = true;
     public bool grabbable = true;
     public GameNetcodeStuff.PlayerControllerB playerHeldBy;
+    public bool isBeingUsed;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()
@@ -28,5 +29,64 @@ public class GrabbableObject : NetworkBehaviour
     public void SetScrapValue(int setValueTo)
     {
         scrapValue = setValueTo;
+    }
+
+    /// <summary>A player picked the item up: playerHeldBy and isHeld are set before.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void GrabItem()
+    {
+    }
+
+    /// <summary>The item is taken in hand: out of the pocket, its control tips on the holder's HUD.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void EquipItem()
+    {
+        isPocketed = false;
+        if (playerHeldBy != null && playerHeldBy == StartOfRound.Instance?.localPlayerController) SetControlTipsForItem();
+    }
+
+    /// <summary>The holder switched to another slot: the item goes into the pocket.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void PocketItem()
+    {
+        isPocketed = true;
+    }
+
+    /// <summary>The holder dropped the item.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void DiscardItem()
+    {
+        isHeld = false;
+        isPocketed = false;
+        playerHeldBy = null;
+    }
+
+    /// <summary>The holder used the item (LMB).</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void ItemActivate(bool used, bool buttonDown = true)
+    {
+    }
+
+    /// <summary>The holder pressed Q (left) or E (right), reaching an item that takes them.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void ItemInteractLeftRight(bool right)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void SetControlTipsForItem()
+    {
+    }
+
+    /// <summary>The number kept for this item in the game's save.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual int GetItemDataToSave()
+    {
+        return 0;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void LoadItemSaveData(int saveData)
+    {
     }
 }

@@ -21,4 +21,13 @@ public class HUDManager : MonoBehaviour
     {
         tips.Add(headerText + ": " + bodyText);
     }
+
+    /// <summary>The control tip lines shown for the held item.</summary>
+    public string[] controlTipLines = new string[0];
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ChangeControlTipMultiple(string[] allLines, bool holdingItem = false, Item itemProperties = null)
+    {
+        controlTipLines = allLines;
+    }
 }

@@ -209,12 +209,13 @@ namespace UnityEngine
         {
             if (destroyed) return;
             foreach (Transform child in transform.children.ToArray()) child.gameObject.OnDestroyObject();
-            foreach (var c in components.ToArray())
+            foreach (var c in components.Skip(1).ToArray())
             {
                 if (c is Behaviour b && b.enabled && activeInHierarchy) LifeCycle.Call(b, "OnDisable");
                 c.OnDestroyObject();
             }
             transform.SetParent(null, false);
+            transform.OnDestroyObject();
             destroyed = true;
             All.Remove(this);
         }
