@@ -1,7 +1,8 @@
-// Stand-in for the game's InteractTrigger: a spot the player can interact with.
+// Stand-in for the game's InteractTrigger: what a player interacts with; its event runs with the player.
 using UnityEngine;
 
 public class InteractTrigger : MonoBehaviour
 {
     public bool interactable = true;
+    public InteractEvent onInteract = new InteractEvent();
 }

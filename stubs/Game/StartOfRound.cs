@@ -26,6 +26,9 @@ public class StartOfRound : NetworkBehaviour
     public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
     public FootstepSurface[] footstepSurfaces = new FootstepSurface[0];
     public BoxCollider shipBounds;
+    /// <summary>The ship's magnet lever: its InteractTrigger turns the magnet on or off.</summary>
+    public GameObject magnetLever;
+    public bool magnetOn;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

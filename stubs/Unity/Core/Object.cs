@@ -127,6 +127,16 @@ namespace UnityEngine
 
         internal void ResetIdentity() => typeof(Object).GetField(nameof(instanceId), BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, nextId++);
 
+        private static bool IsSerializedClass(Type t) => t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false);
+
+        private static object CopySerialized(object value, Dictionary<Object, Object> map)
+        {
+            if (value == null) return null;
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+            RemapReferences(copy, map);
+            return copy;
+        }
+
         private static void RemapReferences(object target, Dictionary<Object, Object> map)
         {
             for (var t = target.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
@@ -149,6 +159,17 @@ namespace UnityEngine
                         foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
                         field.SetValue(target, copy);
                     }
+                    // An event's listeners added at run time are not serialized: the copy starts with none of its own.
+                    else if (value != null && (value.GetType().Namespace == "UnityEngine.Events" || value.GetType().BaseType?.Namespace == "UnityEngine.Events"))
+                        field.SetValue(target, Activator.CreateInstance(value.GetType()));
+                    // Serialized plain classes (alone or in a list) are copied with the object, their references remapped like its own.
+                    else if (value is IList items && field.FieldType.IsGenericType && IsSerializedClass(field.FieldType.GetGenericArguments()[0]))
+                    {
+                        var copy = (IList)Activator.CreateInstance(field.FieldType);
+                        foreach (var e in items) copy.Add(CopySerialized(e, map));
+                        field.SetValue(target, copy);
+                    }
+                    else if (value != null && !(value is IEnumerable) && IsSerializedClass(value.GetType())) field.SetValue(target, CopySerialized(value, map));
                 }
             }
         }
