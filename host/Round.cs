@@ -135,6 +135,7 @@ namespace Host
         {
             log.LogInfo("The ship leaves");
             Ship.ShipLeave();
+            Hud.SetPlayerLevel(Players[0].isPlayerDead, false, Players.All(p => p.isPlayerDead));
             FrameClock.Run(0.5f);
         }
     }

@@ -21,4 +21,25 @@ public class HUDManager : MonoBehaviour
     {
         tips.Add(headerText + ": " + bodyText);
     }
+
+    public int localPlayerXP;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private System.Collections.IEnumerator SetPlayerLevelSmoothly(int XPGain)
+    {
+        float timeAtStart = Time.time;
+        while (Time.time - timeAtStart < 3f)
+        {
+            Debug.Log(string.Format("Level up timer: {0}", Time.time - timeAtStart));
+            yield return null;
+        }
+        localPlayerXP += XPGain;
+    }
+
+    /// <summary>The end-of-round experience: the level bar moves to the new value over a few seconds.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetPlayerLevel(bool isDead, bool mostProfitable, bool allPlayersDead)
+    {
+        StartCoroutine(SetPlayerLevelSmoothly(allPlayersDead ? -50 : isDead ? -3 : mostProfitable ? 15 : 10));
+    }
 }

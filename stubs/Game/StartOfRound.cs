@@ -45,4 +45,6 @@ public class StartOfRound : NetworkBehaviour
         shipHasLanded = false;
         inShipPhase = true;
     }
+
+    public int collidersAndRoomMask = 2816;
 }
