@@ -974,7 +974,7 @@ namespace bunny {
                             cursor.EmitDelegate<Action<List<WalkieTalkie>, int>>((List<WalkieTalkie> list, int index) => {
                                 if (Time.frameCount - _13[4] < cd_13) return;
                                 _13[4] = Time.frameCount;
-                                Debug.Log("Walkie talkie #" + index + " " + list[index].gameObject.name + " C" + " [NCS:" + cd_13 + "-" + _13[4] + "]");
+                                Debug.Log("Walkie talkie #" + index + "  " + list[index].gameObject.name + " C" + " [NCS:" + cd_13 + "-" + _13[4] + "]");
                             });
                         }
                     }
@@ -1234,7 +1234,7 @@ namespace bunny {
                             cursor.EmitDelegate<Action<HoarderBugAI>>((HoarderBugAI self) => {
                                 if (Time.frameCount - _17[0] < cd_17) return;
                                 _17[0] = Time.frameCount;
-                                Debug.Log(self.gameObject.name + " : Setting target object and going towards it." + " [NCS:" + cd_17 + "-" + _17[0] + "]");
+                                Debug.Log(self.gameObject.name + ": Setting target object and going towards it." + " [NCS:" + cd_17 + "-" + _17[0] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == ": i found an object but cannot reach it (or it has been taken by another bug): ") {
@@ -1250,7 +1250,7 @@ namespace bunny {
                             cursor.EmitDelegate<Action<HoarderBugAI, GameObject>>((HoarderBugAI self, GameObject item) => {
                                 if (Time.frameCount - _17[1] < cd_17) return;
                                 _17[1] = Time.frameCount;
-                                Debug.Log(self.gameObject.name + " : i found an object but cannot reach it (or it has been taken by another bug): " + item.name + " [NCS:" + cd_17 + "-" + _17[1] + "]");
+                                Debug.Log(self.gameObject.name + ": i found an object but cannot reach it (or it has been taken by another bug): " + item.name + " [NCS:" + cd_17 + "-" + _17[1] + "]");
                             });
                         }
                     }
