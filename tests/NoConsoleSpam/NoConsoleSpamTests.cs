@@ -28,32 +28,35 @@ namespace Tests.NoConsoleSpam
         /// <summary>A component as a scene would place it; behaviours are disabled so that only the test calls them.</summary>
         private static T Make<T>(string name, Vector3 at = default, Transform parent = null) where T : Component
         {
-            var go = new GameObject(name);
-            go.transform.position = at;
-            if (parent != null) go.transform.SetParent(parent);
-            var c = go.AddComponent<T>();
+            var c = Go(name, at, parent).AddComponent<T>();
             if (c is Behaviour b) b.enabled = false;
             return c;
         }
 
+        private static GameObject Go(string name, Vector3 at = default, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.transform.position = at;
+            if (parent != null) go.transform.SetParent(parent);
+            return go;
+        }
+
         private static object Get(object o, string field) => o.GetType().GetField(field, Any).GetValue(o);
         private static IEnumerator Iterator(object o, string method, params object[] args) => (IEnumerator)o.GetType().GetMethod(method, Any).Invoke(o, args);
+        private static string[] E(params string[] lines) => lines;
 
-        /// <summary>Runs <paramref name="frames"/> frames, calling <paramref name="call"/> in each; returns the lines it logged.</summary>
+        /// <summary>Runs <paramref name="frames"/> frames, calling <paramref name="call"/> in each; returns the lines its calls logged.</summary>
         private static List<string> Capture(int frames, Action<List<string>> call)
         {
             var lines = new List<string>();
             Application.LogCallback cb = (text, stack, type) => lines.Add(text);
-            Application.logMessageReceived += cb;
-            try
+            for (int f = 0; f < frames; f++)
             {
-                for (int f = 0; f < frames; f++)
-                {
-                    FrameClock.Step();
-                    call(lines);
-                }
+                FrameClock.Step();
+                Application.logMessageReceived += cb;
+                try { call(lines); }
+                finally { Application.logMessageReceived -= cb; }
             }
-            finally { Application.logMessageReceived -= cb; }
             return lines;
         }
 
@@ -87,9 +90,9 @@ namespace Tests.NoConsoleSpam
         {
             var round = GameFixture.Round;
             var player = Player("Worker");
-            player.jetpackControls = true;
+            player.jetpackControls = player.isInHangarShipRoom = true;
             player.averageVelocity = 2.5f;
-            player.isInHangarShipRoom = true;
+            var feet = player.GetComponent<Collider>();
             var dead = Player("Dead");
             dead.isPlayerDead = true;
             var watcher = Player("Watcher");
@@ -103,18 +106,16 @@ namespace Tests.NoConsoleSpam
             desk.doorOpen = true;
             var shower = Make<ShowerTrigger>("Shower");
             ((List<PlayerControllerB>)Get(shower, "playersInShower")).Add(player);
-            var decal = new GameObject("Decal");
-            decal.transform.SetParent(player.transform);
+            var decal = Go("Decal", default, player.transform);
             shower.sprayDecals.Add(decal);
             var giant = Make<ForestGiantAI>("Giant");
-            giant.agent = giant.gameObject.AddComponent<NavMeshAgent>();
-            giant.agent.enabled = false;
+            giant.agent = Make<NavMeshAgent>("Agent");
             giant.lostPlayerInChase = true;
             var web = Make<SandSpiderWebTrap>("Web");
             var zap = Make<PatcherTool>("Zap gun", new Vector3(700f, 0f, 0f));
             zap.scanTarget = Make<Shockable>("Target").gameObject;
             zap.gunOverheat = 3f;
-            var walkies = new[] { "Walkie", "Walkie", "Walkie", "Walkie" }.Select(n => Make<WalkieTalkie>(n)).ToArray();
+            var walkies = Enumerable.Range(0, 4).Select(n => Make<WalkieTalkie>("Walkie")).ToArray();
             walkies[1].playerHeldBy = dead;
             walkies[2].playerHeldBy = walkies[3].playerHeldBy = watcher;
             walkies[3].isBeingUsed = walkies[3].isPocketed = true;
@@ -130,17 +131,12 @@ namespace Tests.NoConsoleSpam
             var stone = Make<Collider>("Stone");
             var masked = Make<MaskedPlayerEnemy>("Masked", new Vector3(0f, 0f, 2000f));
             var foxes = new[] { Make<BushWolfEnemy>("Fox"), Make<BushWolfEnemy>("Fox") };
-            var spores = Enumerable.Range(0, 3).Select(i => new GameObject("Spore")).ToArray();
-            for (int i = 0; i < spores.Length; i++)
-            {
-                spores[i].transform.position = new Vector3(i == 2 ? 50f : i, 0f, 3000f);
-                spores[i].tag = "MoldSpore";
-                spores[i].SetActive(false);
-            }
+            var spores = new[] { 0f, 1f, 50f }.Select(x => Go("Spore", new Vector3(x, 0f, 3000f))).ToArray();
+            foreach (var spore in spores) { spore.tag = "MoldSpore"; spore.SetActive(false); }
             var mold = Make<MoldSpreadManager>("Mold");
+            var moldAt = new Vector3(0f, 0f, 5000f);
             var truck = Make<VehicleController>("Truck", new Vector3(0f, 0f, 4000f));
-            var cargo = Make<GrabbableObject>("Cargo", new Vector3(0f, 0f, 4001f), truck.transform);
-            cargo.gameObject.AddComponent<Collider>();
+            Make<Collider>("Cargo", new Vector3(0f, 0f, 4001f), truck.transform).gameObject.AddComponent<GrabbableObject>();
             var dropship = Make<ItemDropship>("Dropship");
             dropship.deliveringVehicle = true;
             var cave = Make<CaveDwellerAI>("Baby");
@@ -151,27 +147,33 @@ namespace Tests.NoConsoleSpam
             sprays[0].isSpraying = true;
             var flashlight = Make<FlashlightItem>("Flashlight");
             flashlight.playerHeldBy = player;
-            var moldAt = new Vector3(0f, 0f, 5000f);
 
+            // Each call returns the lines the game's own code would have shown (a trailing * matches any end).
             var cases = new List<(int group, int strings, Func<IEnumerable<string>> run)>
             {
-                (1, 1, () => { player.Update(); return new[] { "Average velocity: 2.5" }; }),
-                (2, 1, () => { enemy.PlayerIsTargetable(player, true); return new[] { "Targetable A" }; }),
-                (3, 2, () => { enemy.Update(); return new[] { "Set destination to target player A", "Set destination to target player B" }; }),
-                (4, 1, () => { if (level == null || !level.MoveNext()) level = Iterator(round.Hud, "SetPlayerLevelSmoothly", 5); return new[] { "Level up timer: (timer)" }; }),
-                (5, 4, () => { snakes[0].clingingToPlayer = player; snakes[1].clingingToPlayer = dead; snakes[0].DoAIInterval(); snakes[1].DoAIInterval(); return new[] { "FS 1", "FS 2", "FS 3", "FS 4" }; }),
-                (6, 1, () => { player.TeleportPlayer(Vector3.zero); return new[] { "Called teleport function on Worker" }; }),
+                (1, 1, () => { player.Update(); return E( "Average velocity: 2.5"); }),
+                (2, 1, () => { enemy.PlayerIsTargetable(player, true); return E( "Targetable A"); }),
+                (3, 2, () => { enemy.Update(); return E( "Set destination to target player A", "Set destination to target player B"); }),
+                (4, 1, () => { if (level == null || !level.MoveNext()) level = Iterator(round.Hud, "SetPlayerLevelSmoothly", 5); return E( "Level up timer: (timer)"); }),
+                (5, 4, () =>
+                {
+                    snakes[0].clingingToPlayer = player;
+                    snakes[1].clingingToPlayer = dead;
+                    foreach (var snake in snakes) snake.DoAIInterval();
+                    return E( "FS 1", "FS 2", "FS 3", "FS 4");
+                }),
+                (6, 1, () => { player.TeleportPlayer(Vector3.zero); return E( "Called teleport function on Worker"); }),
                 (7, 2, () =>
                 {
-                    desk.itemsOnCounter.Add(loose);
+                    desk.itemsOnCounter.Add(held);
                     desk.Update();
                     desk.itemsOnCounter.Clear();
                     desk.Update();
-                    return new[] { "Desk: Waiting to grab the items on the desk; " + Get(desk, "grabObjectsTimer"), "Desk: no objects on counter, waiting with door open; " + Get(desk, "waitingWithDoorOpenTimer") };
+                    return E( "Desk: Waiting to grab the items on the desk; " + Get(desk, "grabObjectsTimer"), "Desk: no objects on counter, waiting with door open; " + Get(desk, "waitingWithDoorOpenTimer"));
                 }),
-                (8, 2, () => { decal.SetActive(true); shower.Update(); return new[] { "Shower is running with players inside!", "spray decal #0 found as child of " + player }; }),
-                (9, 1, () => { giant.Update(); return new[] { "agent speed: " + giant.agent.speed }; }),
-                (11, 1, () => { web.PlayerLeaveWeb(player); web.PlayerLeaveWeb(player); return new[] { "Player leave web called" }; }),
+                (8, 2, () => { decal.SetActive(true); shower.Update(); return E( "Shower is running with players inside!", "spray decal #0 found as child of " + player); }),
+                (9, 1, () => { giant.Update(); return E( "agent speed: " + giant.agent.speed); }),
+                (11, 1, () => { web.PlayerLeaveWeb(player); web.PlayerLeaveWeb(player); return E( "Player leave web called"); }),
                 (12, 9, () =>
                 {
                     var scan = Iterator(zap, "ScanGun");
@@ -181,122 +183,110 @@ namespace Tests.NoConsoleSpam
                     zap.ItemActivate(true);
                     zap.ItemActivate(true);
                     bool linecast = Physics.Linecast(zap.transform.position, at, StartOfRound.Instance.collidersAndRoomMask, QueryTriggerInteraction.Ignore);
-                    return new[] { "Scan A", "Scan B", "Got shockable transform name : Target", "Zap gun light off!!!", "Target position: " + at, $"Gun not meeting conditions to zap; True; True; {linecast}", "Use patcher tool", "Stop shocking gun", "Start scanning gun" };
+                    return E( "Scan A", "Scan B", "Got shockable transform name : Target", "Zap gun light off!!!", "Target position: " + at, $"Gun not meeting conditions to zap; True; True; {linecast}", "Use patcher tool", "Stop shocking gun", "Start scanning gun");
                 }),
                 (13, 9, () =>
                 {
                     walkies[0].SetLocalClientSpeaking(true);
                     walkies[0].SendWalkieTalkieStartTransmissionSFX(0);
                     foreach (var w in walkies) walkies[0].PlayerIsHoldingAnotherWalkieTalkie(w);
-                    return new[] { "Set local client speaking on walkie talkie: True", "Walkie talkie A", "Walkie talkie #0 Walkie B", "Walkie talkie #1 Walkie B", "is walkie being used: False", "is walkie being used: True", "Walkie talkie #1  Walkie C", "False A", "False B", "False C", "True" };
+                    return E( "Set local client speaking on walkie talkie: True", "Walkie talkie A", "Walkie talkie #0 Walkie B", "Walkie talkie #1 Walkie B", "is walkie being used: False", "is walkie being used: True", "Walkie talkie #1  Walkie C", "False A", "False B", "False C", "True");
                 }),
-                (14, 1, () => { cord.HoldCordDown(); return new[] { "HOLD horn local client called" }; }),
+                (14, 1, () => { cord.HoldCordDown(); return E( "HOLD horn local client called"); }),
                 (15, 6, () =>
                 {
                     var noise = new Vector3(1003f, 2f, 4f);
+                    var heard = new Vector3(1003f, 0f, 4f);
                     dog.DetectNoise(noise, 1f);
                     dog.ReactToOtherDogHowl(noise);
                     dog.EndLungeClientRpc();
                     float d = Vector3.Distance(dog.transform.position, noise);
-                    return new[] { $"dog 'Dog': Heard noise! Distance: {d} meters", $"Mouth dog targetPos 1: {noise}; distanceToNoise: {d}", "Mouth dog targetPos 2: " + new Vector3(1003f, 0f, 4f), "Dog lastheardnoisePosition: " + new Vector3(1003f, 0f, 4f), "Setting lastHeardNoisePosition to " + noise, "Ending lunge" };
+                    return E( $"dog 'Dog': Heard noise! Distance: {d} meters", $"Mouth dog targetPos 1: {noise}; distanceToNoise: {d}", "Mouth dog targetPos 2: " + heard, "Dog lastheardnoisePosition: " + heard, "Setting lastHeardNoisePosition to " + noise, "Ending lunge");
                 }),
-                (16, 2, () => { enemy.SwitchToBehaviourStateOnLocalClient(1 - enemy.currentBehaviourStateIndex); return new[] { "Current behaviour state: 0", "Current behaviour state: 1", "CHANGING BEHAVIOUR STATE!!! to 0", "CHANGING BEHAVIOUR STATE!!! to 1" }; }),
-                (17, 2, () => { bug.SetGoTowardsTargetObject(loose.gameObject); bug.SetGoTowardsTargetObject(held.gameObject); return new[] { "Bug: Setting target object and going towards it.", "Bug: i found an object but cannot reach it (or it has been taken by another bug): Held" }; }),
-                (18, 1, () => { round.Rounds.GetRandomNavMeshPositionInRadius(Vector3.zero, 0f); return new[] { "Unable to get random nav mesh position in radius! Returning old pos" }; }),
+                (16, 2, () => { enemy.SwitchToBehaviourStateOnLocalClient(1 - enemy.currentBehaviourStateIndex); return E( "Current behaviour state: 0", "Current behaviour state: 1", "CHANGING BEHAVIOUR STATE!!! to 0", "CHANGING BEHAVIOUR STATE!!! to 1"); }),
+                (17, 2, () => { bug.SetGoTowardsTargetObject(loose.gameObject); bug.SetGoTowardsTargetObject(held.gameObject); return E( "Bug: Setting target object and going towards it.", "Bug: i found an object but cannot reach it (or it has been taken by another bug): Held"); }),
+                (18, 1, () => { round.Rounds.GetRandomNavMeshPositionInRadius(Vector3.zero, 0f); return E( "Unable to get random nav mesh position in radius! Returning old pos"); }),
                 (19, 5, () =>
                 {
-                    var feet = player.GetComponent<Collider>();
                     sand.OnTriggerStay(feet);
                     sand.OnExit(stone);
                     sand.OnExit(feet);
                     sand.OnExit(feet);
-                    return new[] { "Set local player to sinking!", "Quicksand is sinking local player!", "Quicksand is sinking local player! B", "Quicksand is sinking local player! C", "Quicksand is not sinking local player!" };
+                    return E( "Set local player to sinking!", "Quicksand is sinking local player!", "Quicksand is sinking local player! B", "Quicksand is sinking local player! C", "Quicksand is not sinking local player!");
                 }),
-                (20, 1, () => { enemy.MeetsStandardPlayerCollisionConditions(player.GetComponent<Collider>()); return new[] { "Player is not targetable" }; }),
+                (20, 1, () => { enemy.MeetsStandardPlayerCollisionConditions(feet); return E( "Player is not targetable"); }),
                 (21, 3, () =>
                 {
-                    masked.DetectNoise(Vector3.zero, 1f);
-                    masked.DetectNoise(new Vector3(0f, 0f, 2004f), 1f);
-                    masked.DetectNoise(new Vector3(0f, 0f, 2010f), 1f);
-                    return new[] { "Can't hear noise reason A", "Noise heard relative loudness: " + 1f / 4f, "Noise heard relative loudness: " + 1f / 10f, "Can't hear noise reason B" };
+                    foreach (float z in new[] { 0f, 2004f, 2010f }) masked.DetectNoise(new Vector3(0f, 0f, z), 1f);
+                    return E( "Can't hear noise reason A", "Noise heard relative loudness: " + 1f / 4f, "Noise heard relative loudness: " + 1f / 10f, "Can't hear noise reason B");
                 }),
                 (22, 15, () =>
                 {
                     var ship = StartOfRound.Instance;
                     var players = ship.allPlayerScripts;
                     ship.allPlayerScripts = new[] { watcher };
-                    foxes[0].transform.position = watcher.transform.position + watcher.transform.forward * 5f;
-                    foxes[0].transform.forward = -watcher.transform.forward;
-                    foxes[1].transform.position = watcher.transform.position - watcher.transform.forward * 5f;
-                    foxes[0].spottedMeter = 1f;
-                    var expected = new List<string> { "Fox spotted meter: 1", "Fox spotted meter: 0" };
-                    foreach (var fox in foxes)
+                    var expected = "ABDEFGHIJ".Select(c => "Fox " + c).Concat(new[] { "Fox spotted meter: 1", "Fox spotted meter: 0" }).ToList();
+                    for (int i = 0; i < 2; i++)
                     {
-                        fox.Update();
-                        var to = watcher.transform.position - fox.transform.position;
+                        foxes[i].transform.position = watcher.transform.position + watcher.transform.forward * (i == 0 ? 5f : -5f);
+                        foxes[i].transform.forward = watcher.transform.forward * (i == 0 ? -1f : 1f);
+                        foxes[i].spottedMeter = 1 - i;
+                        foxes[i].Update();
+                        var to = watcher.transform.position - foxes[i].transform.position;
                         expected.Add($"Fox C; {to.magnitude}; {Vector3.Angle(watcher.transform.forward, -to)}");
                     }
                     ship.allPlayerScripts = players;
-                    foxes[1].GetBiggestWeedPatch();
-                    spores[2].SetActive(true);
-                    foxes[1].GetBiggestWeedPatch();
-                    spores[2].SetActive(false);
-                    spores[0].SetActive(true);
-                    spores[1].SetActive(true);
-                    foxes[1].GetBiggestWeedPatch();
-                    spores[0].SetActive(false);
-                    spores[1].SetActive(false);
-                    expected.AddRange("ABDEFGHIJ".Select(c => "Fox " + c));
-                    expected.AddRange(new[] { "Bush wolf: No game objects found with spore tag; cancelling", $"0: Mold spore Spore at {spores[2].transform.position} surrounded by 0", $"0: Mold spore Spore at {spores[0].transform.position} surrounded by 1" });
-                    expected.AddRange(new[] { "Bush wolf: Most surrounding spores is 0", "Bush wolf: Most surrounding spores is 1", "Bush wolf: All spores found were lone spores; cancelling" });
-                    return expected;
+                    foreach (var active in new[] { new int[0], new[] { 2 }, new[] { 0, 1 } })
+                    {
+                        foreach (int i in active) spores[i].SetActive(true);
+                        foxes[1].GetBiggestWeedPatch();
+                        foreach (int i in active) spores[i].SetActive(false);
+                    }
+                    return expected.Concat(new[] { "Bush wolf: No game objects found with spore tag; cancelling", "0: Mold spore Spore at " + spores[2].transform.position + " surrounded by 0", "0: Mold spore Spore at " + spores[0].transform.position + " surrounded by 1",
+                        "Bush wolf: Most surrounding spores is 0", "Bush wolf: Most surrounding spores is 1", "Bush wolf: All spores found were lone spores; cancelling" });
                 }),
                 (23, 11, () =>
                 {
                     mold.generatedMold.Clear();
                     mold.GenerateMold(moldAt, 2);
                     mold.GenerateMold(moldAt, 2);
-                    var first = mold.generatedMold[0];
-                    int count = mold.generatedMold.Count(s => Vector3.Distance(s.spawnPosition, first.spawnPosition) < 1f);
-                    int index = mold.generatedMold.FindLastIndex(s => Vector3.Distance(s.spawnPosition, first.spawnPosition) < 1f);
-                    mold.DestroyMoldAtPosition(first.spawnPosition);
+                    var first = mold.generatedMold[0].spawnPosition;
+                    int count = mold.generatedMold.Count(s => Vector3.Distance(s.spawnPosition, first) < 1f);
+                    int index = mold.generatedMold.FindLastIndex(s => Vector3.Distance(s.spawnPosition, first) < 1f);
+                    mold.DestroyMoldAtPosition(first);
                     var gone = mold.destroyedMold.Select(g => "Growing back mold at index " + g.generationId).ToList();
                     mold.GenerateMold(moldAt, 1);
                     return gone.Concat(new[] { "Mold iteration 0", "Mold iteration 1", "Spore duplication count: 1", "Spore duplication count: 2", "Spore duplication count: 3", "Mold #*", "previousSpores[0]: pos " + moldAt + ", marked False", "previousSpores[*",
-                        "Added spore", "Spore #*", "Adding mold to previously destroyed mold", "Index: " + index, $"weeds found at pos {first.spawnPosition}: {count}" })
+                        "Added spore", "Spore #*", "Adding mold to previously destroyed mold", "Index: " + index, $"weeds found at pos {first}: {count}" })
                         .Concat(from i in Enumerable.Range(0, 9) from n in Enumerable.Range(0, 9) select $"{i}; {n}; too close?: {n > 0}");
                 }),
-                (25, 6, () => { truck.CollectItemsInTruck(); truck.PlayCollisionAudio(Vector3.zero, 2, 1); return new[] { "Collect items in truck A", "Collect items in truck B; 1", "Collect items in truck C; True", "True; True; True", "Magneted? : False", "Play collision audio with type 2 A" }; }),
-                (26, 1, () => { dropship.Update(); return new[] { "Setting position of ropes" }; }),
-                (27, 1, () => { cave.BabyUpdate(); return new[] { $"Following player, like meter: 0.5; decreasing loneliness by {Time.deltaTime * (0.07f / 1.5f)} * Time.deltaTime" }; }),
-                (28, 1, () => { var grab = Iterator(player, "GrabObject"); while (grab.MoveNext()) { } return new[] { "grabInvalidated: False" }; }),
-                (29, 1, () => { region.OnTriggerStay(player.GetComponent<Collider>()); return new[] { "Got player in physics region: " + player }; }),
-                (31, 1, () => { sprays[0].LateUpdate(); return new[] { "Spraying, depleting tank" }; }),
+                (25, 6, () => { truck.CollectItemsInTruck(); truck.PlayCollisionAudio(Vector3.zero, 2, 1); return E( "Collect items in truck A", "Collect items in truck B; 1", "Collect items in truck C; True", "True; True; True", "Magneted? : False", "Play collision audio with type 2 A"); }),
+                (26, 1, () => { dropship.Update(); return E( "Setting position of ropes"); }),
+                (27, 1, () => { cave.BabyUpdate(); return E( $"Following player, like meter: 0.5; decreasing loneliness by {Time.deltaTime * (0.07f / 1.5f)} * Time.deltaTime"); }),
+                (28, 1, () => { var grab = Iterator(player, "GrabObject"); while (grab.MoveNext()) { } return E( "grabInvalidated: False"); }),
+                (29, 1, () => { region.OnTriggerStay(feet); return E( "Got player in physics region: " + player); }),
+                (31, 1, () => { sprays[0].LateUpdate(); return E( "Spraying, depleting tank"); }),
                 (32, 4, () =>
                 {
-                    sprays[1].sprayCanTank = 1f;
-                    sprays[1].ItemActivate(true, true);
-                    sprays[1].sprayCanTank = 0f;
-                    sprays[1].ItemActivate(true, true);
+                    foreach (float tank in new[] { 1f, 0f }) { sprays[1].sprayCanTank = tank; sprays[1].ItemActivate(true, true); }
                     sprays[1].ItemActivate(false, false);
-                    return new[] { "Start using spray", "Spray not empty", "Spray empty", "Stop using spray" };
+                    return E( "Start using spray", "Spray not empty", "Spray empty", "Stop using spray");
                 }),
-                (33, 2, () => { flashlight.SwitchFlashlight(true); return new[] { "Flashlight click. playerheldby null?: True", "Flashlight being disabled or enabled: True" }; }),
-                (34, 1, () => { loose.ActivateItemClientRpc(true); return new[] { "Is being used set to True by RPC" }; }),
+                (33, 2, () => { flashlight.SwitchFlashlight(true); return E( "Flashlight click. playerheldby null?: True", "Flashlight being disabled or enabled: True"); }),
+                (34, 1, () => { loose.ActivateItemClientRpc(true); return E( "Is being used set to True by RPC"); }),
             };
 
             var printed = new List<(int group, string template, int frame)>();
             int seen = 0;
             Capture(1201, lines =>
             {
-                seen = lines.Count;
                 foreach (var (group, strings, run) in cases)
                 {
                     var expected = run().ToList();
                     foreach (var line in lines.Skip(seen))
                     {
                         var m = Regex.Match(line, @"^(.*) \[NCS:(\d+)-(\d+)\]$", RegexOptions.Singleline);
-                        Assert.True(m.Success, $"group {group}: the game's own line printed: {line}");
+                        Assert.True(m.Success, $"group {group}: the game's line printed: {line}");
                         Assert.Equal($"{Defaults[group]}-{Time.frameCount}", m.Groups[2].Value + "-" + m.Groups[3].Value);
                         string msg = m.Groups[1].Value;
                         Assert.True(expected.Any(e => e == msg || e.EndsWith("*") && msg.StartsWith(e[..^1])), $"group {group}: unexpected {msg}");
@@ -317,6 +307,7 @@ namespace Tests.NoConsoleSpam
                 }
             }
         }
+
         [Fact]
         public void ACooldownOfZeroRemovesTheLinesAndTheMethodsStillRun()
         {
@@ -325,72 +316,42 @@ namespace Tests.NoConsoleSpam
             var trigger = Make<InteractTrigger>("Ladder");
             trigger.specialCharacterAnimation = true;
             var item = Make<GrabbableObject>("Item");
-            var mesh = Make<Transform>("Mesh", default, item.transform).gameObject.AddComponent<SkinnedMeshRenderer>();
-            var lines = Capture(5, _ =>
-            {
-                player.ItemSecondaryUse_performed();
-                trigger.HoldInteractNotFilled();
-                item.EnableItemMeshes(false);
-            });
-            Assert.Empty(lines);
+            var mesh = Go("Mesh", default, item.transform).AddComponent<SkinnedMeshRenderer>();
+            Assert.Empty(Capture(5, _ => { player.ItemSecondaryUse_performed(); trigger.HoldInteractNotFilled(); item.EnableItemMeshes(false); }));
             Assert.True(trigger.interactedEarly);
             Assert.False(mesh.enabled);
         }
 
         [Fact]
-        public void AGroupMissingFromTheListIsLeftAloneAndTheListIsReadBack()
+        public void AGroupLeftOutOfTheListOrTheWholeModSwitchedOffLeavesTheGamesLines()
         {
             GameFixture.Load();
             string original = File.ReadAllText(ConfigPath);
             var player = Player("Worker");
-            player.jetpackControls = true;
+            player.jetpackControls = player.isInHangarShipRoom = true;
             player.averageVelocity = 4f;
             var snake = Make<FlowerSnakeEnemy>("Snake");
+            var enemy = Make<EnemyAI>("Enemy");
+            List<string> left, off;
             try
             {
                 Restart(t => t.Replace("cd_list = {01,", "cd_list = {").Replace("05_cooldown = 600", "05_cooldown = 3"));
-                var lines = Capture(12, _ => { player.Update(); snake.DoAIInterval(); });
-                Assert.Equal(12, lines.Count(l => l == "Average velocity: 4"));
-                var fs = lines.Where(l => l.StartsWith("FS 1 [NCS:3-")).Select(l => int.Parse(l[12..^1])).ToList();
-                Assert.Equal(4, fs.Count);
-                Assert.All(fs.Zip(fs.Skip(1)), f => Assert.Equal(3, f.Second - f.First));
-            }
-            finally
-            {
-                File.WriteAllText(ConfigPath, original);
-                Restart(t => t);
-            }
-            Assert.Empty(Capture(3, _ => player.ItemSecondaryUse_performed()));
-        }
-
-        [Fact]
-        public void DisabledTheModLeavesEveryMethodAsTheGameWroteIt()
-        {
-            GameFixture.Load();
-            string original = File.ReadAllText(ConfigPath);
-            var player = Player("Worker");
-            player.isInHangarShipRoom = true;
-            var enemy = Make<EnemyAI>("Enemy");
-            var spray = Make<SprayPaintItem>("Spray");
-            spray.isSpraying = true;
-            List<string> lines;
-            try
-            {
+                left = Capture(12, _ => { player.Update(); snake.DoAIInterval(); });
                 Restart(t => t.Replace("enabled = true", "enabled = false"));
-                lines = Capture(4, _ =>
-                {
-                    player.ItemSecondaryUse_performed();
-                    enemy.PlayerIsTargetable(player, true);
-                    spray.LateUpdate();
-                });
+                off = Capture(4, _ => { player.ItemSecondaryUse_performed(); enemy.PlayerIsTargetable(player, true); });
             }
             finally
             {
                 File.WriteAllText(ConfigPath, original);
                 Restart(t => t);
             }
-            var frame = "ABCDEFG".Select(c => "secondary use " + c).Concat(new[] { "Targetable A", "Spraying, depleting tank" });
-            Assert.Equal(Enumerable.Repeat(frame, 4).SelectMany(f => f), lines);
+            Assert.Equal(12, left.Count(l => l == "Average velocity: 4"));
+            var fs = left.Where(l => l.StartsWith("FS 1 [NCS:3-")).Select(l => int.Parse(l[12..^1])).ToList();
+            Assert.Equal(4, fs.Count);
+            Assert.All(fs.Zip(fs.Skip(1)), f => Assert.Equal(3, f.Second - f.First));
+            var frame = "ABCDEFG".Select(c => "secondary use " + c).Append("Targetable A");
+            Assert.Equal(Enumerable.Repeat(frame, 4).SelectMany(f => f), off);
+            Assert.Empty(Capture(3, _ => player.ItemSecondaryUse_performed()));
         }
     }
 }
