@@ -50,7 +50,12 @@ public class EnemyAI : NetworkBehaviour
     {
         if (isEnemyDead) return;
         if (stunNormalizedTimer > 0f) stunNormalizedTimer -= Time.deltaTime / (enemyType != null ? enemyType.stunTimeMultiplier : 1f);
-        if (movingTowardsTargetPlayer && targetPlayer != null) destination = targetPlayer.transform.position;
+        if (movingTowardsTargetPlayer && targetPlayer != null)
+        {
+            Debug.Log("Set destination to target player A");
+            destination = targetPlayer.transform.position;
+            Debug.Log("Set destination to target player B");
+        }
         if (IsOwner && (updateDestinationInterval -= Time.deltaTime) <= 0f)
         {
             updateDestinationInterval = AIIntervalTime;
@@ -144,12 +149,43 @@ public class EnemyAI : NetworkBehaviour
         if (clear) search.unsearchedNodes.Clear();
     }
 
-    /// <summary>The touching player, if alive and controlled and this enemy can touch.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool PlayerIsTargetable(PlayerControllerB playerScript, bool cannotBeInShip = false, bool overrideInsideFactoryCheck = false)
+    {
+        if (cannotBeInShip && playerScript.isInHangarShipRoom)
+        {
+            Debug.Log("Targetable A");
+            return false;
+        }
+        return playerScript.isPlayerControlled && !playerScript.isPlayerDead;
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SwitchToBehaviourStateOnLocalClient(int stateIndex)
+    {
+        Debug.Log(string.Format("Current behaviour state: {0}", currentBehaviourStateIndex));
+        if (currentBehaviourStateIndex != stateIndex)
+        {
+            Debug.Log(string.Format("CHANGING BEHAVIOUR STATE!!! to {0}", stateIndex));
+            previousBehaviourStateIndex = currentBehaviourStateIndex;
+            currentBehaviourStateIndex = stateIndex;
+            currentBehaviourState = stateIndex < enemyBehaviourStates.Length ? enemyBehaviourStates[stateIndex] : null;
+        }
+    }
+
+    /// <summary>The touching player, if targetable and this enemy can touch.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public PlayerControllerB MeetsStandardPlayerCollisionConditions(Collider other, bool inKillAnimation = false, bool overrideIsInsideFactoryCheck = false)
     {
         if (isEnemyDead || inKillAnimation || stunNormalizedTimer > 0f) return null;
-        var player = other.gameObject.GetComponent<PlayerControllerB>();
-        return player != null && player.isPlayerControlled && !player.isPlayerDead ? player : null;
+        PlayerControllerB component = other.gameObject.GetComponent<PlayerControllerB>();
+        if (component == null) return null;
+        if (!PlayerIsTargetable(component, false, overrideIsInsideFactoryCheck))
+        {
+            Debug.Log("Player is not targetable");
+            return null;
+        }
+        return component;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -163,10 +199,7 @@ public class EnemyAI : NetworkBehaviour
     [ClientRpc]
     public void SwitchToBehaviourClientRpc(int stateIndex)
     {
-        if (stateIndex == currentBehaviourStateIndex) return;
-        previousBehaviourStateIndex = currentBehaviourStateIndex;
-        currentBehaviourStateIndex = stateIndex;
-        currentBehaviourState = stateIndex < enemyBehaviourStates.Length ? enemyBehaviourStates[stateIndex] : null;
+        if (stateIndex != currentBehaviourStateIndex) SwitchToBehaviourStateOnLocalClient(stateIndex);
     }
 
     /// <summary>Tells the clients where this enemy is now.</summary>

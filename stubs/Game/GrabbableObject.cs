@@ -36,6 +36,8 @@ public class GrabbableObject : NetworkBehaviour
         scrapValue = setValueTo;
     }
 
+    public bool isHeldByEnemy;
+
     /// <summary>A player picked the item up: playerHeldBy and isHeld are set before.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void GrabItem()
@@ -93,5 +95,32 @@ public class GrabbableObject : NetworkBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void LoadItemSaveData(int saveData)
     {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void EnableItemMeshes(bool enable)
+    {
+        MeshRenderer[] meshes = base.gameObject.GetComponentsInChildren<MeshRenderer>();
+        SkinnedMeshRenderer[] skinnedMeshes = base.gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
+        int i;
+        int j;
+        for (i = 0; i < meshes.Length; i++)
+        {
+            meshes[i].enabled = enable;
+        }
+        for (j = 0; j < skinnedMeshes.Length; j++)
+        {
+            skinnedMeshes[j].enabled = enable;
+            Debug.Log("DISABLING/ENABLING SKINNEDMESH: " + skinnedMeshes[j].gameObject.name);
+        }
+    }
+
+    [ClientRpc]
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void ActivateItemClientRpc(bool onOff, bool buttonDown = true)
+    {
+        Debug.Log(string.Format("Is being used set to {0} by RPC", onOff));
+        isBeingUsed = onOff;
+        ItemActivate(onOff, buttonDown);
     }
 }

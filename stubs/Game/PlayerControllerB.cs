@@ -37,10 +37,18 @@ namespace GameNetcodeStuff
         public int isMovementHindered;
         public float hinderedMultiplier = 1f;
 
+        public float averageVelocity;
+        public bool jetpackControls;
+        private bool grabInvalidated;
+
         /// <summary>While something makes the player sink, the sinking value rises to 1; otherwise it falls back.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Update()
+        public void Update()
         {
+            if (jetpackControls)
+            {
+                Debug.Log(string.Format("Average velocity: {0}", averageVelocity));
+            }
             isSinking = sourcesCausingSinking > 0 && !isPlayerDead;
             sinkingValue = Mathf.Clamp01(sinkingValue + (isSinking ? sinkingSpeedMultiplier : -1f) * Time.deltaTime);
         }
@@ -51,7 +59,8 @@ namespace GameNetcodeStuff
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void TeleportPlayer(Vector3 pos, bool withRotation = false, float rot = 0f, bool allowInteractTrigger = false, bool enableController = true)
         {
-            transform.position = pos;
+            Debug.Log("Called teleport function on " + base.gameObject.name);
+            base.transform.position = pos;
         }
 
         /// <summary>Lowers health; at 0 the player dies, under 10 they are critically injured.</summary>
@@ -91,7 +100,7 @@ namespace GameNetcodeStuff
         public GrabbableObject currentlyHeldObjectServer;
 
         /// <summary>Picks the item up and takes it in hand.</summary>
-        public void GrabObject(GrabbableObject item)
+        public void BeginGrabObject(GrabbableObject item)
         {
             currentlyHeldObjectServer = item;
             item.playerHeldBy = this;
@@ -118,6 +127,26 @@ namespace GameNetcodeStuff
             var item = currentlyHeldObjectServer;
             currentlyHeldObjectServer = null;
             if (item != null) item.DiscardItem();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ItemSecondaryUse_performed()
+        {
+            Debug.Log("secondary use A");
+            Debug.Log("secondary use B");
+            Debug.Log("secondary use C");
+            Debug.Log("secondary use D");
+            Debug.Log("secondary use E");
+            Debug.Log("secondary use F");
+            Debug.Log("secondary use G");
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private System.Collections.IEnumerator GrabObject()
+        {
+            grabInvalidated = false;
+            yield return null;
+            Debug.Log(string.Format("grabInvalidated: {0}", grabInvalidated));
         }
     }
 }

@@ -79,4 +79,16 @@ public class RoundManager : NetworkBehaviour
     {
         if (mapPropsContainer == null) mapPropsContainer = new GameObject("MapPropsContainer");
     }
+
+    /// <summary>A random point within the radius on the navigation mesh; the point itself when none is found (a radius of 0 finds none).</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public Vector3 GetRandomNavMeshPositionInRadius(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default(UnityEngine.AI.NavMeshHit))
+    {
+        float y = pos.y;
+        pos = Random.insideUnitSphere * radius + pos;
+        pos.y = y;
+        if (radius > 0f && UnityEngine.AI.NavMesh.SamplePosition(pos, out navHit, radius, -1)) return navHit.position;
+        Debug.Log("Unable to get random nav mesh position in radius! Returning old pos");
+        return pos;
+    }
 }

@@ -58,4 +58,5 @@ public class StartOfRound : NetworkBehaviour
     {
         shipIsLeaving = false;
     }
+    public int collidersAndRoomMask = 2816;
 }

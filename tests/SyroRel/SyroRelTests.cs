@@ -37,7 +37,7 @@ namespace Tests.SyroRel
         {
             var player = GameFixture.Round.Players[0];
             var prop = Spawn<RadioNoisemakerProp>("Radio Noisemaker");
-            player.GrabObject(prop);
+            player.BeginGrabObject(prop);
 
             player.InteractLeftRight(true);
             Assert.False(prop.IsRadioMode);
@@ -60,7 +60,7 @@ namespace Tests.SyroRel
             var player = GameFixture.Round.Players[0];
             var prop = Spawn<RadioNoisemakerProp>("Radio Noisemaker");
             var audio = prop.GetComponent<AudioSource>();
-            player.GrabObject(prop);
+            player.BeginGrabObject(prop);
 
             player.ActivateItem();
             Assert.Contains(audio.played.Last(), prop.NoiseSFX);
@@ -83,7 +83,7 @@ namespace Tests.SyroRel
             var round = GameFixture.Round;
             var hud = round.Hud;
             var prop = Spawn<RadioNoisemakerProp>("Radio Noisemaker");
-            round.Players[0].GrabObject(prop);
+            round.Players[0].BeginGrabObject(prop);
             Assert.Equal(new[] { "Squeeze : [LMB]", "Switch Mode : [Q]", "" }, hud.controlTipLines);
             round.Players[0].InteractLeftRight(false);
             Assert.Equal(new[] { "Squeeze #1 : [LMB]", "Switch Mode : [Q]", "Next Clip : [E]" }, hud.controlTipLines);
@@ -92,7 +92,7 @@ namespace Tests.SyroRel
             round.Players[0].DiscardHeldObject();
 
             // Another player's item does not redraw the local HUD.
-            round.Players[1].GrabObject(prop);
+            round.Players[1].BeginGrabObject(prop);
             round.Players[1].InteractLeftRight(false);
             Assert.Equal("Squeeze #2 : [LMB]", hud.controlTipLines[0]);
             round.Players[1].DiscardHeldObject();
@@ -104,7 +104,7 @@ namespace Tests.SyroRel
         {
             var player = GameFixture.Round.Players[0];
             var prop = Spawn<RadioNoisemakerProp>("Radio Noisemaker");
-            player.GrabObject(prop);
+            player.BeginGrabObject(prop);
             Assert.True(player.equippedUsableItemQE);
 
             player.DiscardHeldObject();
@@ -122,7 +122,7 @@ namespace Tests.SyroRel
         {
             var round = GameFixture.Round;
             var oblebex = Spawn<Oblebex>("Oblebex");
-            round.Players[0].GrabObject(oblebex);
+            round.Players[0].BeginGrabObject(oblebex);
             round.Players[0].InteractLeftRight(false);
             round.Players[0].InteractLeftRight(true);
             string prefix = $"[Oblebex : {oblebex.UniqueId}] Received data.";
@@ -146,7 +146,7 @@ namespace Tests.SyroRel
         {
             var round = GameFixture.Round;
             var saved = Spawn<Oblebex>("Oblebex");
-            round.Players[0].GrabObject(saved);
+            round.Players[0].BeginGrabObject(saved);
             round.Players[0].InteractLeftRight(false);
             round.Players[0].InteractLeftRight(true);
             round.Players[0].DiscardHeldObject();
@@ -194,7 +194,7 @@ namespace Tests.SyroRel
             Assert.Equal(only, Shown());
             Assert.All(oblebex.Variants, v => Assert.True(v.ModelObject.transform.IsChildOf(oblebex.transform)));
 
-            player.GrabObject(oblebex);
+            player.BeginGrabObject(oblebex);
             oblebex.PocketItem();
             Assert.All(oblebex.GetComponentsInChildren<Renderer>(true), r => Assert.False(r.enabled));
             oblebex.EquipItem();
