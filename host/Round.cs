@@ -100,6 +100,8 @@ namespace Host
             log.LogInfo($"Landing on {moon.PlanetName} (seed {Seed})");
             Ship.currentLevelID = moon.levelID;
             Rounds.LoadNewLevel(Seed, moon);
+            Ship.fullyLoadedPlayers.Clear();
+            Ship.fullyLoadedPlayers.AddRange(Players.Select(p => p.playerClientId));
             for (int i = 0; i < 8; i++) new GameObject($"AINode{i}") { tag = "AINode" }.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 40f);
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;

@@ -24,6 +24,7 @@ public class StartOfRound : NetworkBehaviour
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
     public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
+    public System.Collections.Generic.List<ulong> fullyLoadedPlayers = new System.Collections.Generic.List<ulong>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

@@ -516,4 +516,109 @@ public List<GameObject> snowyObjects = new List<GameObject>();
         if (!(cutsceneIndex > 0 && cutsceneIndex != 2) || cutsceneIndex == 5)
             bunkerDoor.OpenDoor();
     }
+
+    [RuntimeInitializeOnLoadMethod]
+    internal static void InitializeRPCS_VacuityCutsceneManager()
+    {
+        NetworkManager.__rpc_func_table.Add(1964511085u, __rpc_handler_1964511085);
+        NetworkManager.__rpc_func_table.Add(2959014072u, __rpc_handler_2959014072);
+        NetworkManager.__rpc_func_table.Add(408892450u, __rpc_handler_408892450);
+        NetworkManager.__rpc_func_table.Add(2589715123u, __rpc_handler_2589715123);
+        NetworkManager.__rpc_func_table.Add(100129372u, __rpc_handler_100129372);
+        NetworkManager.__rpc_func_table.Add(712420259u, __rpc_handler_712420259);
+        NetworkManager.__rpc_func_table.Add(3053071387u, __rpc_handler_3053071387);
+        NetworkManager.__rpc_func_table.Add(299160354u, __rpc_handler_299160354);
+    }
+
+    private static void __rpc_handler_1964511085(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int winter);
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((VacuityCutsceneManager)target).SetupSeason_ServerRpc(winter);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_2959014072(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int winter);
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((VacuityCutsceneManager)target).SetupSeason_ClientRpc(winter);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_408892450(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((VacuityCutsceneManager)target).TriggerYellowGuyCorpse_ServerRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_2589715123(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((VacuityCutsceneManager)target).TriggerYellowGuyCorpse_ClientRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_100129372(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int index);
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((VacuityCutsceneManager)target).ActivateCutsceneObjectServerRpc(index, rpcParams.Server);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_712420259(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int index);
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((VacuityCutsceneManager)target).ActivateCutsceneObjectClientRpc(index);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_3053071387(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((VacuityCutsceneManager)target).OpenDoorWorker_ServerRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_299160354(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((VacuityCutsceneManager)target).OpenDoorWorker_ClientRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
 }

@@ -107,4 +107,32 @@ public class VacuityElevator : NetworkBehaviour
         elevatorAudioLoop.Stop();
     }
 
+    [RuntimeInitializeOnLoadMethod]
+    internal static void InitializeRPCS_VacuityElevator()
+    {
+        NetworkManager.__rpc_func_table.Add(1849749306u, __rpc_handler_1849749306);
+        NetworkManager.__rpc_func_table.Add(3577632944u, __rpc_handler_3577632944);
+    }
+
+    private static void __rpc_handler_1849749306(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((VacuityElevator)target).CallLift_ServerRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    private static void __rpc_handler_3577632944(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        NetworkManager networkManager = target.NetworkManager;
+        if (networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((VacuityElevator)target).CallLift_ClientRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
 }
