@@ -109,6 +109,14 @@ namespace Tests.Menstalker
             return netObject.GetComponent<EnemyAI>();
         }
 
+        private GameObject Make(string name, Vector3 at)
+        {
+            var go = new GameObject(name) { tag = name };
+            go.transform.position = at;
+            created.Add(go);
+            return go;
+        }
+
         /// <summary>A wall that hides what is behind it.</summary>
         private void Wall(Vector3 at, float width = 60f)
         {
@@ -169,6 +177,24 @@ namespace Tests.Menstalker
             Assert.Equal(10f, ai.agent.speed);
             Assert.True(FrameClock.RunUntil(() => ai.currentBehaviourStateIndex == IDLE, 11f, 0.05f));
             Assert.Equal(100, player.health);
+        }
+
+        [Fact]
+        public void WithNoPlayerLeftItGivesUpTheRushAndStopsFarFromTheEntrance()
+        {
+            var o = new Vector3(-500f, 0f, -500f);
+            var player = Player(o);
+            var ai = Spawn(o + new Vector3(0f, 0f, 5f));
+            var near = Make("AINode", o + new Vector3(0f, 0f, 20f));
+            var far = Make("AINode", o - new Vector3(0f, 0f, 600f));
+            ai.allAINodes = new[] { near, far };
+            ai.HitEnemy(1, player);
+            player.KillPlayer(Vector3.zero);
+            FrameClock.Run(0.3f);
+
+            Assert.Equal(IDLE, ai.currentBehaviourStateIndex);
+            Assert.Equal(0f, ai.agent.speed);
+            Assert.Equal(far.transform.position, ai.destination);
         }
 
         [Fact]
