@@ -29,6 +29,7 @@ public class StartOfRound : NetworkBehaviour
     /// <summary>The ship's magnet lever: its InteractTrigger turns the magnet on or off.</summary>
     public GameObject magnetLever;
     public bool magnetOn;
+    public System.Collections.Generic.List<ulong> fullyLoadedPlayers = new System.Collections.Generic.List<ulong>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
