@@ -54,6 +54,10 @@ namespace Host
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
+            var gameItems = new GameObject("GameItems");
+            gameItems.SetActive(false);
+            Ship.allItemsList = ScriptableObject.CreateInstance<AllItemsList>();
+            Ship.allItemsList.itemsList.AddRange(new[] { GameItem("Hive", gameItems.transform), GameItem("Gift", gameItems.transform) });
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
@@ -74,10 +78,24 @@ namespace Host
             return level;
         }
 
+        /// <summary>One of the game's own scrap items; its prefab stays under an inactive holder, as an asset does.</summary>
+        private static Item GameItem(string name, Transform holder)
+        {
+            var item = ScriptableObject.CreateInstance<Item>();
+            item.name = item.itemName = name;
+            item.isScrap = true;
+            item.spawnPrefab = new GameObject(name);
+            item.spawnPrefab.transform.SetParent(holder);
+            item.spawnPrefab.AddComponent<NetworkObject>();
+            item.spawnPrefab.AddComponent<GrabbableObject>().itemProperties = item;
+            return item;
+        }
+
         /// <summary>Lands on a moon, lets the day pass, and leaves.</summary>
         public void Play()
         {
             var moon = Ship.levels[1];
+            BuyFurniture();
             Land(moon);
             SpawnLevelContent();
             for (int hour = 0; hour < 6; hour++)
@@ -87,6 +105,16 @@ namespace Host
             }
             Leave();
             log.LogInfo("Round over");
+        }
+
+        /// <summary>The crew buys what the terminal's store sells of the ship's unlockables; the ship places it.</summary>
+        public void BuyFurniture()
+        {
+            foreach (var node in Terminal.terminalNodes.terminalNodes.Where(n => n.shipUnlockableID >= 0))
+            {
+                log.LogInfo($"Buying {node.creatureName} for {node.itemCost} credits");
+                Ship.SpawnUnlockable(node.shipUnlockableID);
+            }
         }
 
         public void Land(SelectableLevel moon)

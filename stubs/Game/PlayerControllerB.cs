@@ -17,5 +17,6 @@ namespace GameNetcodeStuff
         public bool isInHangarShipRoom;
         public bool isInElevator;
         public Transform gameplayCamera;
+        public GrabbableObject currentlyHeldObjectServer;
     }
 }

@@ -10,6 +10,7 @@ public class RoundManager : NetworkBehaviour
 
     public SelectableLevel currentLevel;
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
+    public Transform spawnedScrapContainer;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

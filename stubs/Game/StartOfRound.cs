@@ -37,6 +37,17 @@ public class StartOfRound : NetworkBehaviour
     {
     }
 
+    /// <summary>A bought unlockable: the ship places its prefab and spawns it on the network.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SpawnUnlockable(int unlockableIndex)
+    {
+        var unlockable = unlockablesList.unlockables[unlockableIndex];
+        unlockable.hasBeenUnlockedByPlayer = true;
+        if (!unlockable.spawnPrefab || unlockable.prefabObject == null) return;
+        var go = Instantiate(unlockable.prefabObject, elevatorTransform != null ? elevatorTransform.position : Vector3.zero, Quaternion.identity);
+        go.GetComponent<NetworkObject>()?.Spawn();
+    }
+
     /// <summary>The ship takes off: the round ends.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void ShipLeave()

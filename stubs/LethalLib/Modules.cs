@@ -92,11 +92,21 @@ namespace LethalLib.Modules
 
         public static readonly List<RegisteredUnlockable> registeredUnlockables = new List<RegisteredUnlockable>();
 
+        /// <summary>An unlockable sold in the store gets a buy node with its price; decor is shown through its shop selection node.</summary>
         public static void RegisterUnlockable(UnlockableItem unlockable, StoreType storeType = StoreType.None, TerminalNode buyNode1 = null, TerminalNode buyNode2 = null, TerminalNode itemInfo = null, int price = -1)
         {
             if (unlockable.prefabObject != null) NetworkPrefabs.RegisterNetworkPrefab(unlockable.prefabObject);
-            registeredUnlockables.Add(new RegisteredUnlockable { unlockable = unlockable, storeType = storeType, buyNode1 = buyNode1, buyNode2 = buyNode2, itemInfo = itemInfo, price = price });
+            if (storeType != StoreType.None)
+            {
+                buyNode1 ??= ScriptableObject.CreateInstance<TerminalNode>();
+                buyNode1.name = buyNode1.creatureName = unlockable.unlockableName;
+                if (price >= 0) buyNode1.itemCost = price;
+                if (storeType == StoreType.Decor) unlockable.shopSelectionNode = buyNode1;
+            }
+            registeredUnlockables.Add(new RegisteredUnlockable { unlockable = unlockable, storeType = storeType, buyNode1 = buyNode1, buyNode2 = buyNode2, itemInfo = itemInfo, price = buyNode1?.itemCost ?? price });
         }
+
+        public static void RegisterUnlockable(UnlockableItem unlockable, StoreType storeType, int cost) => RegisterUnlockable(unlockable, storeType, null, null, null, cost);
     }
 
     /// <summary>The patches that hand the registered content to the game as it starts.</summary>
@@ -119,7 +129,10 @@ namespace LethalLib.Modules
             foreach (var item in Items.scrapItems.Select(s => s.item).Concat(Items.shopItems.Select(s => s.item)).Concat(Items.plainItems))
                 if (!__instance.allItemsList.itemsList.Contains(item)) __instance.allItemsList.itemsList.Add(item);
             foreach (var u in Unlockables.registeredUnlockables)
+            {
                 if (!__instance.unlockablesList.unlockables.Contains(u.unlockable)) __instance.unlockablesList.unlockables.Add(u.unlockable);
+                if (u.buyNode1 != null) u.buyNode1.shipUnlockableID = __instance.unlockablesList.unlockables.IndexOf(u.unlockable);
+            }
         }
 
         [HarmonyPatch(typeof(Terminal), "Awake")]
@@ -135,6 +148,8 @@ namespace LethalLib.Modules
             var buyable = __instance.buyableItemsList.ToList();
             foreach (var s in Items.shopItems.Where(s => !buyable.Contains(s.item))) buyable.Add(s.item);
             __instance.buyableItemsList = buyable.ToArray();
+            foreach (var u in Unlockables.registeredUnlockables.Where(u => u.buyNode1 != null && !__instance.terminalNodes.terminalNodes.Contains(u.buyNode1)))
+                __instance.terminalNodes.terminalNodes.Add(u.buyNode1);
         }
 
         [HarmonyPatch(typeof(GameNetworkManager), "Start")]

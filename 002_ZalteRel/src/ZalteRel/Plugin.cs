@@ -4,9 +4,11 @@ using BepInEx.Logging;
 using LethalLib.Modules;
 using UnityEngine;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using BepInEx.Configuration;
 using Unity.Netcode;
+using NetworkPrefabs = LethalLib.Modules.NetworkPrefabs;
 
 namespace ZalteRel
 {
@@ -20,7 +22,7 @@ namespace ZalteRel
     public Transform newParent;
     public void ParentItem()
     {
-        foreach (Transform t in oldParent)
+        foreach (Transform t in oldParent.Cast<Transform>().ToList())
             {
                 if (t.gameObject.layer != 26 && t.name != "ObjectPlacements")
                 {

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Unity.Netcode;
+using NetworkPrefabs = LethalLib.Modules.NetworkPrefabs;
 using UnityEngine;
 
 namespace NorteNor
@@ -57,7 +58,7 @@ namespace NorteNor
             // Replaces the log source created on the line above, so messages go out under the
             // plugin's own logger.
             LogSource = base.Logger;
-            harmony.PatchAll(typeof(HarmonyPatches));
+            harmony.PatchAll(typeof(global::HarmonyPatches));
 
             string sAssemblyFolderPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             // The bundle file is expected to sit beside the plugin DLL with this exact name and no

@@ -158,6 +158,7 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(type)) return Reference(type, e.GetString(), root);
                 if (type == typeof(string)) return e.GetString();
                 if (type.IsEnum) return e.ValueKind == JsonValueKind.String ? Enum.Parse(type, e.GetString()) : Enum.ToObject(type, e.GetInt64());
+                if (type == typeof(char)) return e.GetString()[0];
                 if (type.IsPrimitive || type == typeof(decimal)) return Convert.ChangeType(e.ValueKind == JsonValueKind.True ? true : e.ValueKind == JsonValueKind.False ? false : (object)e.GetDouble(), type);
                 if (type.IsArray)
                 {
