@@ -227,6 +227,8 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject?.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        /// <summary>A component (a transform too) is named after its object, as in the engine.</summary>
+        public new string name { get => gameObject != null ? gameObject.name : base.name; set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
 
         internal virtual Component CloneFor(GameObject owner)
         {

@@ -131,6 +131,9 @@ namespace UnityEngine
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp); }
+
+        /// <summary>A transform goes with its object only: it stays first among the components while the object's teardown still reads it.</summary>
+        internal override void OnDestroyObject() { }
     }
 
     public class RectTransform : Transform

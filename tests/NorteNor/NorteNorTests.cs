@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameNetcodeStuff;
+using LethalLib.Modules;
+using NorteNor;
+using Unity.Netcode;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.NorteNorPart
+{
+    public class NorteNorTests
+    {
+        private static readonly Dictionary<string, int> DefaultPrices = new Dictionary<string, int>
+        {
+            ["Meat Grinder"] = 120, ["Crockpot"] = 100, ["Carrot Plot"] = 100, ["Mini Oven"] = 100, ["Potato Plot"] = 100,
+            ["Wheat Plot"] = 100, ["Mini Grill"] = 100, ["Fridge"] = 120, ["Oven"] = 200,
+        };
+
+        [Fact]
+        public void ConfigAndRegistrationOfStoreAndFood()
+        {
+            var round = GameFixture.Round;
+            string path = GameFixture.ConfigPath("LorrolorDorritro.FarmAndCook");
+            Assert.Equal(12, File.ReadAllLines(path).Count(l => l.Contains(" = ") && !l.StartsWith("#")));
+            Assert.Contains("Wheat = 20", File.ReadAllText(path));
+
+            foreach (var u in Plugin.unlockList.unlockables)
+            {
+                var registered = Unlockables.registeredUnlockables.First(r => r.unlockable == u);
+                Assert.Equal(StoreType.ShipUpgrade, registered.storeType);
+                Assert.Equal(DefaultPrices[u.unlockableName], registered.buyNode1.itemCost);
+                Assert.Contains(u, round.Ship.unlockablesList.unlockables);
+                Assert.True(NetworkManager.Singleton.NetworkConfig.Prefabs.Contains(u.prefabObject));
+            }
+            Assert.Equal(15, Plugin.itemList.itemsList.Count);
+            foreach (var item in Plugin.itemList.itemsList)
+            {
+                Assert.Contains(item, round.Ship.allItemsList.itemsList);
+                Assert.True(NetworkManager.Singleton.NetworkConfig.Prefabs.Contains(item.spawnPrefab));
+            }
+        }
+
+        private static GameObject Place(string unlockableName, Vector3 at)
+        {
+            var go = Object.Instantiate(Plugin.unlockList.unlockables.Single(u => u.unlockableName == unlockableName).prefabObject, at, Quaternion.identity);
+            go.GetComponent<NetworkObject>().Spawn();
+            return go;
+        }
+
+        private static List<GrabbableObject> Spawned(string name) => Object.FindObjectsOfType<GrabbableObject>().Where(g => g.name == name + "(Clone)").ToList();
+
+        private static void Clear(IEnumerable<GameObject> objects)
+        {
+            foreach (var go in objects.ToList()) Object.DestroyImmediate(go);
+        }
+
+        [Theory]
+        [InlineData(true, 100, 100, 0, 1, 1, 0)]
+        [InlineData(true, 0, 0, 100, 0, 0, 1)]
+        [InlineData(false, 100, 100, 100, 0, 0, 0)]
+        public void EachHourCropsGrowOnTheirPlots(bool hosting, int carrot, int potato, int wheat, int carrots, int potatoes, int wheats)
+        {
+            var round = GameFixture.Round;
+            var plots = new[] { Place("Carrot Plot", new Vector3(200f, 0f, 0f)), Place("Potato Plot", new Vector3(210f, 0f, 0f)), Place("Wheat Plot", new Vector3(220f, 0f, 0f)) };
+            LorrolorCookedConfig.carrotGrow.Value = carrot;
+            LorrolorCookedConfig.potatoGrow.Value = potato;
+            LorrolorCookedConfig.wheatGrow.Value = wheat;
+            round.Session.isHostingGame = hosting;
+            try
+            {
+                round.Clock.OnHourChanged();
+                foreach (var (name, count, plot, max) in new[] { ("Carrot0", carrots, plots[0], 29), ("Potato0", potatoes, plots[1], 24), ("Wheat0", wheats, plots[2], 19) })
+                {
+                    var crops = Spawned(name);
+                    Assert.Equal(count, crops.Count);
+                    Assert.All(crops, c => Assert.InRange(c.scrapValue, 5, max));
+                    Assert.All(crops, c => Assert.InRange(Vector3.Distance(c.transform.position, plot.transform.GetChild(0).position), 0f, 0.5f));
+                    Assert.All(crops, c => Assert.True(c.NetworkObject.IsSpawned));
+                }
+            }
+            finally
+            {
+                round.Session.isHostingGame = true;
+                foreach (var entry in Plugin.instance.Config.Values.Where(e => e.Definition.Section == "Growth Chance")) entry.BoxedValue = entry.DefaultValue;
+                Clear(plots.Concat(new[] { "Carrot0", "Potato0", "Wheat0" }.SelectMany(Spawned).Select(c => c.gameObject)));
+            }
+        }
+
+        private static GrabbableObject Ingredient(string name, int value, Transform parent = null)
+        {
+            var item = new GameObject(name, typeof(NetworkObject)).AddComponent<GrabbableObject>();
+            item.SetScrapValue(value);
+            item.transform.SetParent(parent, false);
+            return item;
+        }
+
+        [Theory]
+        [InlineData("Wheat0(Clone)", "Flour0")]
+        [InlineData("ManticoilBody(Clone)", "Meat0")]
+        [InlineData("RagdollGrabbableObject(Clone)", "Meat0")]
+        [InlineData("Carrot0(Clone)", null)]
+        public void TheGrinderTurnsCarcassesAndWheatIntoTheirProducts(string held, string product)
+        {
+            var round = GameFixture.Round;
+            var grinder = Place("Meat Grinder", new Vector3(300f, 0f, 0f));
+            var player = new GameObject("Cook").AddComponent<PlayerControllerB>();
+            var item = Ingredient(held, 20);
+            player.currentlyHeldObjectServer = item;
+            try
+            {
+                grinder.GetComponent<ItemManager>().Parent(player);
+                FrameClock.Step();
+                var made = Spawned("Meat0").Concat(Spawned("Flour0")).ToList();
+                if (product == null)
+                {
+                    Assert.Empty(made);
+                    Assert.True(item);
+                    Assert.Same(item, player.currentlyHeldObjectServer);
+                    return;
+                }
+                var output = Assert.Single(made);
+                Assert.Equal(product + "(Clone)", output.name);
+                Assert.InRange(output.scrapValue, 20, 49);
+                Assert.Equal(grinder.transform.Find("Output").position, output.transform.position);
+                Assert.True(output.NetworkObject.IsSpawned);
+                Assert.False(item);
+                Assert.Null(player.currentlyHeldObjectServer);
+            }
+            finally
+            {
+                Clear(new[] { grinder, player.gameObject, item ? item.gameObject : null }.Where(g => g != null).Concat(Spawned("Meat0").Concat(Spawned("Flour0")).Select(g => g.gameObject)));
+            }
+        }
+
+        [Theory]
+        [InlineData("Crockpot", "Meat0(Clone),MeatCube(Clone),Carrot0(Clone),Potato0(Clone)", "MeatStew0", 1, 90, 99)]
+        [InlineData("Crockpot", "Carrot0(Clone),Potato0(Clone),Tomato(Clone)", "Stew0", 1, 70, 74)]
+        [InlineData("Crockpot", "Meat0(Clone),Meat1(Clone),Carrot0(Clone)", null, 0, 0, 0)]
+        [InlineData("Mini Oven", "Meat0(Clone),Carrot0(Clone),Flour0(Clone)", "Pie0", 1, 70, 74)]
+        [InlineData("Oven", "Meat0(Clone),Carrot0(Clone),Potato0(Clone)", "Roast0", 1, 70, 74)]
+        [InlineData("Oven", "Flour0(Clone),LoafBread0(Clone),Flour0(Clone)", "LoafBread0", 1, 70, 74)]
+        [InlineData("Mini Grill", "Meat0(Clone),Carrot0(Clone),LoafBread0(Clone)", "Sandwich0", 2, 35, 37)]
+        [InlineData("Mini Grill", "PackagedSurvivalMealPrefab(Clone),Flour0(Clone),Carrot0(Clone),Meat0(Clone)", "Burger0", 1, 90, 99)]
+        [InlineData("Mini Grill", "LoafBread0(Clone),CheeseWedgePrefab(Clone)", "GrilledCheese0", 1, 50, 50)]
+        [InlineData("Crockpot", "CrawlerSample(Clone)", "Meat1", 1, 25, 25)]
+        public void CookingByIngredientNamesGivesTheDish(string appliance, string ingredients, string dish, int count, int min, int max)
+        {
+            var round = GameFixture.Round;
+            var cooker = Place(appliance, new Vector3(400f, 0f, 0f));
+            var manager = cooker.GetComponent<ItemManager>();
+            var names = ingredients.Split(',');
+            foreach (var name in names) Ingredient(name, 20, manager.oldParent);
+            try
+            {
+                manager.Cook();
+                FrameClock.Step();
+                var dishes = dish == null ? new List<GrabbableObject>() : Spawned(dish).Where(d => d.transform.parent == null).ToList();
+                Assert.Equal(count, dishes.Count);
+                Assert.All(dishes, d => Assert.InRange(d.scrapValue, min, max));
+                Assert.All(dishes, d => Assert.Equal(manager.newParent.position, d.transform.position));
+                Assert.Equal(dish == null ? names.Length : 0, manager.oldParent.childCount);
+            }
+            finally
+            {
+                Clear(new[] { cooker }.Concat(dish == null ? new GameObject[0] : Spawned(dish).Select(d => d.gameObject)));
+            }
+        }
+
+        [Fact]
+        public void TheGazpachoExplodesAfterTwoSeconds()
+        {
+            var round = GameFixture.Round;
+            var cooker = Place("Crockpot", new Vector3(600f, 0f, 0f));
+            var manager = cooker.GetComponent<ItemManager>();
+            Ingredient("Gazpacho(Clone)", 40, manager.oldParent);
+            var near = new GameObject("Near").AddComponent<PlayerControllerB>();
+            var hurt = new GameObject("Hurt").AddComponent<PlayerControllerB>();
+            near.transform.position = manager.oldParent.position;
+            hurt.transform.position = manager.oldParent.position + new Vector3(3f, 0f, 0f);
+            try
+            {
+                manager.Cook();
+                FrameClock.Run(1.8f);
+                Assert.Equal(100, hurt.health);
+                Assert.False(near.isPlayerDead);
+                FrameClock.Run(0.4f);
+                Assert.True(near.isPlayerDead);
+                Assert.Equal(50, hurt.health);
+                Assert.Equal(1, manager.oldParent.childCount);
+            }
+            finally
+            {
+                Clear(new[] { cooker, near.gameObject, hurt.gameObject });
+            }
+        }
+    }
+}
