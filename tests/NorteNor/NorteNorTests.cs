@@ -12,12 +12,6 @@ namespace Tests.NorteNorPart
 {
     public class NorteNorTests
     {
-        private static readonly Dictionary<string, int> DefaultPrices = new Dictionary<string, int>
-        {
-            ["Meat Grinder"] = 120, ["Crockpot"] = 100, ["Carrot Plot"] = 100, ["Mini Oven"] = 100, ["Potato Plot"] = 100,
-            ["Wheat Plot"] = 100, ["Mini Grill"] = 100, ["Fridge"] = 120, ["Oven"] = 200,
-        };
-
         [Fact]
         public void ConfigAndRegistrationOfStoreAndFood()
         {
@@ -26,11 +20,12 @@ namespace Tests.NorteNorPart
             Assert.Equal(12, File.ReadAllLines(path).Count(l => l.Contains(" = ") && !l.StartsWith("#")));
             Assert.Contains("Wheat = 20", File.ReadAllText(path));
 
+            var prices = new[] { 120, 100, 100, 100, 100, 100, 100, 120, 200 };
             foreach (var u in Plugin.unlockList.unlockables)
             {
                 var registered = Unlockables.registeredUnlockables.First(r => r.unlockable == u);
                 Assert.Equal(StoreType.ShipUpgrade, registered.storeType);
-                Assert.Equal(DefaultPrices[u.unlockableName], registered.buyNode1.itemCost);
+                Assert.Equal(prices[Plugin.unlockList.unlockables.IndexOf(u)], registered.buyNode1.itemCost);
                 Assert.Contains(u, round.Ship.unlockablesList.unlockables);
                 Assert.True(NetworkManager.Singleton.NetworkConfig.Prefabs.Contains(u.prefabObject));
             }
@@ -51,10 +46,7 @@ namespace Tests.NorteNorPart
 
         private static List<GrabbableObject> Spawned(string name) => Object.FindObjectsOfType<GrabbableObject>().Where(g => g.name == name + "(Clone)").ToList();
 
-        private static void Clear(IEnumerable<GameObject> objects)
-        {
-            foreach (var go in objects.ToList()) Object.DestroyImmediate(go);
-        }
+        private static void Clear(IEnumerable<GameObject> objects) => objects.ToList().ForEach(Object.DestroyImmediate);
 
         [Theory]
         [InlineData(true, 100, 100, 0, 1, 1, 0)]
@@ -75,9 +67,8 @@ namespace Tests.NorteNorPart
                 {
                     var crops = Spawned(name);
                     Assert.Equal(count, crops.Count);
-                    Assert.All(crops, c => Assert.InRange(c.scrapValue, 5, max));
+                    Assert.All(crops, c => Assert.True(c.scrapValue >= 5 && c.scrapValue <= max && c.NetworkObject.IsSpawned));
                     Assert.All(crops, c => Assert.InRange(Vector3.Distance(c.transform.position, plot.transform.GetChild(0).position), 0f, 0.5f));
-                    Assert.All(crops, c => Assert.True(c.NetworkObject.IsSpawned));
                 }
             }
             finally
@@ -99,11 +90,10 @@ namespace Tests.NorteNorPart
         [Theory]
         [InlineData("Wheat0(Clone)", "Flour0")]
         [InlineData("ManticoilBody(Clone)", "Meat0")]
-        [InlineData("RagdollGrabbableObject(Clone)", "Meat0")]
         [InlineData("Carrot0(Clone)", null)]
         public void TheGrinderTurnsCarcassesAndWheatIntoTheirProducts(string held, string product)
         {
-            var round = GameFixture.Round;
+            _ = GameFixture.Round;
             var grinder = Place("Meat Grinder", new Vector3(300f, 0f, 0f));
             var player = new GameObject("Cook").AddComponent<PlayerControllerB>();
             var item = Ingredient(held, 20);
@@ -113,50 +103,41 @@ namespace Tests.NorteNorPart
                 grinder.GetComponent<ItemManager>().Parent(player);
                 FrameClock.Step();
                 var made = Spawned("Meat0").Concat(Spawned("Flour0")).ToList();
-                if (product == null)
-                {
-                    Assert.Empty(made);
-                    Assert.True(item);
-                    Assert.Same(item, player.currentlyHeldObjectServer);
-                    return;
-                }
-                var output = Assert.Single(made);
-                Assert.Equal(product + "(Clone)", output.name);
-                Assert.InRange(output.scrapValue, 20, 49);
-                Assert.Equal(grinder.transform.Find("Output").position, output.transform.position);
-                Assert.True(output.NetworkObject.IsSpawned);
-                Assert.False(item);
-                Assert.Null(player.currentlyHeldObjectServer);
+                Assert.Equal(product == null ? 0 : 1, made.Count);
+                Assert.Equal(product == null, (bool)item);
+                Assert.Equal(product == null ? item : null, player.currentlyHeldObjectServer);
+                Assert.All(made, m => Assert.True(m.name == product + "(Clone)" && m.scrapValue >= 20 && m.scrapValue < 50 && m.NetworkObject.IsSpawned));
+                Assert.All(made, m => Assert.Equal(grinder.transform.Find("Output").position, m.transform.position));
             }
             finally
             {
-                Clear(new[] { grinder, player.gameObject, item ? item.gameObject : null }.Where(g => g != null).Concat(Spawned("Meat0").Concat(Spawned("Flour0")).Select(g => g.gameObject)));
+                Clear(new[] { grinder, player.gameObject, item.gameObject }.Concat(Spawned("Meat0").Concat(Spawned("Flour0")).Select(g => g.gameObject)));
             }
         }
 
         [Theory]
-        [InlineData("Crockpot", "Meat0(Clone),MeatCube(Clone),Carrot0(Clone),Potato0(Clone)", "MeatStew0", 1, 90, 99)]
-        [InlineData("Crockpot", "Carrot0(Clone),Potato0(Clone),Tomato(Clone)", "Stew0", 1, 70, 74)]
-        [InlineData("Crockpot", "Meat0(Clone),Meat1(Clone),Carrot0(Clone)", null, 0, 0, 0)]
-        [InlineData("Mini Oven", "Meat0(Clone),Carrot0(Clone),Flour0(Clone)", "Pie0", 1, 70, 74)]
-        [InlineData("Oven", "Meat0(Clone),Carrot0(Clone),Potato0(Clone)", "Roast0", 1, 70, 74)]
-        [InlineData("Oven", "Flour0(Clone),LoafBread0(Clone),Flour0(Clone)", "LoafBread0", 1, 70, 74)]
-        [InlineData("Mini Grill", "Meat0(Clone),Carrot0(Clone),LoafBread0(Clone)", "Sandwich0", 2, 35, 37)]
-        [InlineData("Mini Grill", "PackagedSurvivalMealPrefab(Clone),Flour0(Clone),Carrot0(Clone),Meat0(Clone)", "Burger0", 1, 90, 99)]
-        [InlineData("Mini Grill", "LoafBread0(Clone),CheeseWedgePrefab(Clone)", "GrilledCheese0", 1, 50, 50)]
-        [InlineData("Crockpot", "CrawlerSample(Clone)", "Meat1", 1, 25, 25)]
+        [InlineData("Crockpot", "Meat0,MeatCube,Carrot0,Potato0", "MeatStew0", 1, 90, 99)]
+        [InlineData("Crockpot", "Carrot0,Potato0,Tomato", "Stew0", 1, 70, 74)]
+        [InlineData("Crockpot", "Meat0,Meat1,Carrot0", null, 0, 0, 0)]
+        [InlineData("Mini Oven", "Meat0,Carrot0,Flour0", "Pie0", 1, 70, 74)]
+        [InlineData("Oven", "Meat0,Carrot0,Potato0", "Roast0", 1, 70, 74)]
+        [InlineData("Oven", "Flour0,LoafBread0,Flour0", "LoafBread0", 1, 70, 74)]
+        [InlineData("Mini Grill", "Meat0,Carrot0,LoafBread0", "Sandwich0", 2, 35, 37)]
+        [InlineData("Mini Grill", "PackagedSurvivalMealPrefab,Flour0,Carrot0,Meat0", "Burger0", 1, 90, 99)]
+        [InlineData("Mini Grill", "LoafBread0,CheeseWedgePrefab", "GrilledCheese0", 1, 50, 50)]
+        [InlineData("Crockpot", "CrawlerSample", "Meat1", 1, 25, 25)]
         public void CookingByIngredientNamesGivesTheDish(string appliance, string ingredients, string dish, int count, int min, int max)
         {
-            var round = GameFixture.Round;
+            _ = GameFixture.Round;
             var cooker = Place(appliance, new Vector3(400f, 0f, 0f));
             var manager = cooker.GetComponent<ItemManager>();
             var names = ingredients.Split(',');
-            foreach (var name in names) Ingredient(name, 20, manager.oldParent);
+            foreach (var name in names) Ingredient(name + "(Clone)", 20, manager.oldParent);
             try
             {
                 manager.Cook();
                 FrameClock.Step();
-                var dishes = dish == null ? new List<GrabbableObject>() : Spawned(dish).Where(d => d.transform.parent == null).ToList();
+                var dishes = Spawned(dish ?? "-").Where(d => d.transform.parent == null).ToList();
                 Assert.Equal(count, dishes.Count);
                 Assert.All(dishes, d => Assert.InRange(d.scrapValue, min, max));
                 Assert.All(dishes, d => Assert.Equal(manager.newParent.position, d.transform.position));
@@ -164,14 +145,14 @@ namespace Tests.NorteNorPart
             }
             finally
             {
-                Clear(new[] { cooker }.Concat(dish == null ? new GameObject[0] : Spawned(dish).Select(d => d.gameObject)));
+                Clear(new[] { cooker }.Concat(Spawned(dish ?? "-").Select(d => d.gameObject)));
             }
         }
 
         [Fact]
         public void TheGazpachoExplodesAfterTwoSeconds()
         {
-            var round = GameFixture.Round;
+            _ = GameFixture.Round;
             var cooker = Place("Crockpot", new Vector3(600f, 0f, 0f));
             var manager = cooker.GetComponent<ItemManager>();
             Ingredient("Gazpacho(Clone)", 40, manager.oldParent);

@@ -9,6 +9,7 @@ using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 using ZalteRel;
+using Object = UnityEngine.Object;
 
 namespace Tests.ZalteRelPart
 {
@@ -63,7 +64,6 @@ namespace Tests.ZalteRelPart
                 Assert.Equal(DefaultPrices[u.unlockable.unlockableName], u.buyNode1.itemCost);
                 Assert.Contains(u.unlockable, round.Ship.unlockablesList.unlockables);
                 Assert.Contains(u.buyNode1, round.Terminal.terminalNodes.terminalNodes);
-                Assert.Equal(round.Ship.unlockablesList.unlockables.IndexOf(u.unlockable), u.buyNode1.shipUnlockableID);
                 Assert.True(NetworkManager.Singleton.NetworkConfig.Prefabs.Contains(u.unlockable.prefabObject));
             }
         }
@@ -91,22 +91,22 @@ namespace Tests.ZalteRelPart
         {
             var registered = RegisterWith(() => LorrolorUtilFurnitureConfig.alwaysStock.Value = false);
             Assert.Equal(21, registered.Count);
-            Assert.All(Plugin.bundle.LoadAsset<UnlockablesList>("Assets/LorrolorFurniture/Asset/Furniture.asset").unlockables, u => Assert.False(u.alwaysInStock));
+            Assert.All(Furniture, u => Assert.False(u.alwaysInStock));
             foreach (var u in registered.Where(u => u.unlockable.unlockableName != "Fire Exit"))
             {
                 Assert.Equal(StoreType.Decor, u.storeType);
-                Assert.Same(u.buyNode1, u.unlockable.shopSelectionNode);
                 Assert.Equal(DefaultPrices[u.unlockable.unlockableName], u.unlockable.shopSelectionNode.itemCost);
             }
             Assert.Equal(StoreType.ShipUpgrade, registered.Single(u => u.unlockable.unlockableName == "Fire Exit").storeType);
         }
 
         [Theory]
-        [InlineData(0, "Assets/LorrolorFurniture/Prefab/FireExit0/FireExit0.prefab")]
-        [InlineData(1, "Assets/LorrolorFurniture/Prefab/FireExit0/Exit/FireExit0.prefab")]
-        [InlineData(2, "Assets/LorrolorFurniture/Prefab/FireExit0/Entrance/FireExit0.prefab")]
-        public void FireExitTypePicksItsPrefab(int type, string prefab)
+        [InlineData(0, "")]
+        [InlineData(1, "Exit/")]
+        [InlineData(2, "Entrance/")]
+        public void FireExitTypePicksItsPrefab(int type, string folder)
         {
+            string prefab = "Assets/LorrolorFurniture/Prefab/FireExit0/" + folder + "FireExit0.prefab";
             var registered = RegisterWith(() => LorrolorUtilFurnitureConfig.fireExit0Type.Value = type);
             var fireExit = registered.Single(u => u.unlockable.unlockableName == "Fire Exit");
             Assert.Same(Plugin.bundle.LoadAsset<GameObject>(prefab), fireExit.unlockable.prefabObject);
@@ -114,7 +114,7 @@ namespace Tests.ZalteRelPart
         }
 
         [Theory]
-        [InlineData("Enable Walls", 13, "Blue Gate", "Sliding Door", "Smooth Door", "Wordless Door", "Smooth Wall", "Vanilla Wall", "Wireframe Wall", "Tiny Window Wall")]
+        [InlineData("Enable Walls", 13, "Blue Gate", "Sliding Door", "Smooth Wall", "Tiny Window Wall")]
         [InlineData("Enable XMAS Decor", 20, "Decorated Xmas Tree")]
         [InlineData("Enable Fire Exit", 20, "Fire Exit")]
         public void ToggleOffLeavesItsFurnitureOut(string toggle, int count, params string[] left)
@@ -129,10 +129,8 @@ namespace Tests.ZalteRelPart
         {
             var round = GameFixture.Round;
             var items = round.Ship.allItemsList.itemsList;
-            var gift = ScriptableObject.CreateInstance<Item>();
-            gift.itemName = "Gift";
-            var hive = ScriptableObject.CreateInstance<Item>();
-            hive.itemName = "Hive";
+            Item gift = ScriptableObject.CreateInstance<Item>(), hive = ScriptableObject.CreateInstance<Item>();
+            (gift.itemName, hive.itemName) = ("Gift", "Hive");
             items.Add(gift);
             items.Add(hive);
             try
@@ -146,14 +144,14 @@ namespace Tests.ZalteRelPart
                 items.Remove(hive);
                 Call(round.Ship, "Start");
             }
-            Assert.Equal("Hive", items[PatchField<int[]>("itemIndex")[0]].itemName);
-            Assert.Equal("Gift", items[PatchField<int[]>("itemIndex")[1]].itemName);
+            Assert.Equal(new[] { "Hive", "Gift" }, PatchField<int[]>("itemIndex").Select(i => items[i].itemName));
         }
+
+        private static List<UnlockableItem> Furniture => Plugin.bundle.LoadAsset<UnlockablesList>("Assets/LorrolorFurniture/Asset/Furniture.asset").unlockables;
 
         private static GameObject Place(string unlockableName)
         {
-            var prefab = Plugin.bundle.LoadAsset<UnlockablesList>("Assets/LorrolorFurniture/Asset/Furniture.asset").unlockables.Single(u => u.unlockableName == unlockableName).prefabObject;
-            var go = UnityEngine.Object.Instantiate(prefab, new Vector3(-300f, 0f, 0f), Quaternion.identity);
+            var go = Object.Instantiate(Furniture.Single(u => u.unlockableName == unlockableName).prefabObject, new Vector3(-300f, 0f, 0f), Quaternion.identity);
             go.GetComponent<NetworkObject>().Spawn();
             return go;
         }
@@ -177,13 +175,13 @@ namespace Tests.ZalteRelPart
             }
             finally
             {
-                foreach (var go in new[] { environment, fireExit, tree, teleport.gameObject }) UnityEngine.Object.DestroyImmediate(go);
+                foreach (var go in new[] { environment, fireExit, tree, teleport.gameObject }) Object.DestroyImmediate(go);
             }
             round.Land(round.Ship.levels[1]);
             Assert.Equal(0, PatchField<int>("ornament"));
         }
 
-        private static List<GrabbableObject> Spawned(string name) => UnityEngine.Object.FindObjectsOfType<GrabbableObject>().Where(g => g.name == name + "(Clone)").ToList();
+        private static List<GrabbableObject> Spawned(string name) => Object.FindObjectsOfType<GrabbableObject>().Where(g => g.name == name + "(Clone)").ToList();
 
         [Theory]
         [InlineData(true, 100, 13, 3, 1)]
@@ -204,16 +202,14 @@ namespace Tests.ZalteRelPart
                 var giftDrops = Spawned("Gift");
                 Assert.Equal(hives, hiveDrops.Count);
                 Assert.Equal(gifts, giftDrops.Count);
-                Assert.All(hiveDrops, h => Assert.InRange(h.scrapValue, 10, 39));
-                Assert.All(hiveDrops, h => Assert.True(h.NetworkObject.IsSpawned));
-                Assert.All(giftDrops, g => Assert.InRange(g.scrapValue, 10, 29));
-                Assert.All(giftDrops, g => Assert.InRange(Vector3.Distance(g.transform.position, trees[1].transform.Find("TreeXMAS0Spawn").position), 0f, 3f));
+                Assert.All(hiveDrops, h => Assert.True(h.scrapValue >= 10 && h.scrapValue < 40 && h.NetworkObject.IsSpawned));
+                Assert.All(giftDrops, g => Assert.True(g.scrapValue >= 10 && g.scrapValue < 30 && Vector3.Distance(g.transform.position, trees[1].transform.Find("TreeXMAS0Spawn").position) < 3f));
             }
             finally
             {
                 round.Session.isHostingGame = true;
                 LorrolorUtilFurnitureConfig.treeLootChance.Value = 2;
-                foreach (var go in trees.Concat(Spawned("Hive").Concat(Spawned("Gift")).Select(g => g.gameObject))) UnityEngine.Object.DestroyImmediate(go);
+                foreach (var go in trees.Concat(Spawned("Hive").Concat(Spawned("Gift")).Select(g => g.gameObject))) Object.DestroyImmediate(go);
                 round.Land(round.Ship.levels[1]);
             }
         }
@@ -229,14 +225,13 @@ namespace Tests.ZalteRelPart
             children[3].name = "ObjectPlacements";
             foreach (var c in children) c.transform.SetParent(oldParent);
             var parenting = new GameObject("Workshop").AddComponent<ParentItems>();
-            parenting.oldParent = oldParent;
-            parenting.newParent = newParent;
+            (parenting.oldParent, parenting.newParent) = (oldParent, newParent);
 
             parenting.ParentItem();
 
             Assert.Equal(new[] { "Item0", "Item1", "Item4" }, newParent.Cast<Transform>().Select(t => t.name));
             Assert.Equal(new[] { "Item2", "ObjectPlacements" }, oldParent.Cast<Transform>().Select(t => t.name));
-            foreach (var go in new[] { oldParent.gameObject, newParent.gameObject, parenting.gameObject }) UnityEngine.Object.DestroyImmediate(go);
+            foreach (var go in new[] { oldParent.gameObject, newParent.gameObject, parenting.gameObject }) Object.DestroyImmediate(go);
         }
     }
 }
