@@ -103,6 +103,7 @@ namespace Host
                 FrameClock.Run(1f);
                 Clock.OnHourChanged();
             }
+            log.LogInfo("Items lying about: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<GrabbableObject>().Select(g => $"{g.name} ({g.scrapValue})")));
             Leave();
             log.LogInfo("Round over");
         }

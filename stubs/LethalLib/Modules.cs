@@ -98,8 +98,11 @@ namespace LethalLib.Modules
             if (unlockable.prefabObject != null) NetworkPrefabs.RegisterNetworkPrefab(unlockable.prefabObject);
             if (storeType != StoreType.None)
             {
-                buyNode1 ??= ScriptableObject.CreateInstance<TerminalNode>();
-                buyNode1.name = buyNode1.creatureName = unlockable.unlockableName;
+                if (buyNode1 == null)
+                {
+                    buyNode1 = ScriptableObject.CreateInstance<TerminalNode>();
+                    buyNode1.name = buyNode1.creatureName = unlockable.unlockableName;
+                }
                 if (price >= 0) buyNode1.itemCost = price;
                 if (storeType == StoreType.Decor) unlockable.shopSelectionNode = buyNode1;
             }
