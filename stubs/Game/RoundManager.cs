@@ -15,6 +15,7 @@ public class RoundManager : NetworkBehaviour
     public float scrapValueMultiplier = 1f;
     /// <summary>Every noise made, as (position, range, loudness).</summary>
     public readonly List<(Vector3 position, float range, float loudness)> noises = new List<(Vector3, float, float)>();
+    public Transform spawnedScrapContainer;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

@@ -1,3 +1,5 @@
+extern alias Ship2;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +10,10 @@ using BepInEx.Configuration;
 using Unity.AI.Navigation;
 using UnityEngine;
 using Xunit;
+using ShipPatches = Ship2::HarmonyPatches;
+using Plugin = Ship2::Plugin;
+using Setup = Ship2::Setup;
+using TwoStoryShipConfig = Ship2::TwoStoryShipConfig;
 
 namespace Tests.TwoStoryShip
 {
@@ -100,7 +106,7 @@ namespace Tests.TwoStoryShip
 
             var ship = GameObject.Find(Ship + "LorrolorShip");
             Assert.NotNull(ship);
-            Assert.Equal(wider, HarmonyPatches.enabledWiderShip);
+            Assert.Equal(wider, ShipPatches.enabledWiderShip);
             Assert.Equal(porch, GameObject.Find("LorrolorShip/Catwalk1/Catwalk") != null);
             Assert.False(made[Ship + "CatwalkShip"].activeSelf);
             Assert.False(made[Ship + "ShipInside"].activeSelf);
@@ -139,7 +145,7 @@ namespace Tests.TwoStoryShip
             for (int i = 1; i <= 3; i++) Rendered(Ship + "Window" + i, "ModGlass");
             StartRound();
 
-            Assert.True(HarmonyPatches.enabledShipWindow);
+            Assert.True(ShipPatches.enabledShipWindow);
             foreach (var window in new[] { "Window1", "Window2", "Window3", "2StoryWindow0", "2StoryWindow1", "2StoryWindow2" })
                 Assert.NotNull(GameObject.Find("LorrolorShip/" + window));
             Assert.Equal(new[] { "Base", "Wall", "Invis", "Invis" }, Materials("LorrolorShip/Wall2"));

@@ -120,9 +120,9 @@ namespace Tests.VacuityMoon
             var a = ship ? Ship(animator, "HangarShipLandA") : null;
             var replacer = Make("Replacer").AddComponent<VHangarShipReplacer>();
             replacer.customClip = new AnimationClip { name = "VacuityLanding" };
-            GameFixture.Log.Lines.Clear();
+            int seen = GameFixture.Log.Lines.Count(l => l.Contains(error));
             FrameClock.Step();
-            Assert.True(GameFixture.Log.Has(error));
+            Assert.True(GameFixture.Log.Lines.Count(l => l.Contains(error)) > seen);
             if (a != null) Assert.IsNotType<AnimatorOverrideController>(a.runtimeAnimatorController);
         }
 
