@@ -4,7 +4,8 @@ using System.Runtime.CompilerServices;
 public class ButlerBeesEnemyAI : EnemyAI
 {
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void Start()
+    public override void Start()
     {
+        base.Start();
     }
 }

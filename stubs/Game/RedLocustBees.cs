@@ -11,9 +11,9 @@ public class RedLocustBees : EnemyAI
     public Vector3 lastKnownHivePosition;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void Start()
+    public override void Start()
     {
-        agent = GetComponentInChildren<NavMeshAgent>();
+        base.Start();
         if (IsServer) SpawnHiveNearEnemy();
     }
 
