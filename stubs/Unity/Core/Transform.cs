@@ -29,7 +29,8 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        /// <summary>Walks the children by index over the live list, as the engine does: moving a child away while walking skips the next one.</summary>
+        public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         public void SetParent(Transform p) => SetParent(p, true);
 
