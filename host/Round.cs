@@ -47,12 +47,24 @@ namespace Host
                 player.actualClientId = (ulong)i;
                 player.playerUsername = $"Player #{i}";
                 player.isPlayerControlled = i == 0;
+                go.layer = 3;
+                go.tag = "Player";
+                player.thisController = go.AddComponent<CharacterController>();
+                go.AddComponent<Rigidbody>();
+                player.gameplayCamera = new GameObject("PlayerCamera").transform;
+                player.gameplayCamera.SetParent(go.transform, false);
+                player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
                 Players.Add(player);
                 go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
             }
             Ship.allPlayerScripts = Players.ToArray();
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
+            Ship.shipBounds = new GameObject("ShipBounds") { layer = 2 }.AddComponent<BoxCollider>();
+            Ship.shipBounds.transform.position = new Vector3(0f, 0f, -40f);
+            ((BoxCollider)Ship.shipBounds).size = new Vector3(20f, 10f, 20f);
+            Ship.explosionPrefab = new GameObject("Explosion");
+            Ship.explosionPrefab.SetActive(false);
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
@@ -135,6 +147,7 @@ namespace Host
         {
             log.LogInfo("The ship leaves");
             Ship.ShipLeave();
+            Rounds.UnloadSceneObjectsEarly();
             FrameClock.Run(0.5f);
         }
     }

@@ -13,6 +13,12 @@ public class GrabbableObject : NetworkBehaviour
     public bool isInFactory = true;
     public bool grabbable = true;
     public GameNetcodeStuff.PlayerControllerB playerHeldBy;
+    public MeshRenderer mainObjectRenderer;
+
+    /// <summary>The holder uses the item.</summary>
+    public virtual void ItemActivate(bool used, bool buttonDown = true)
+    {
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()

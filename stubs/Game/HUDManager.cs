@@ -10,6 +10,20 @@ public class HUDManager : MonoBehaviour
     /// <summary>Every tip shown, as "header: body".</summary>
     public readonly List<string> tips = new List<string>();
 
+    /// <summary>Every camera shake asked for.</summary>
+    public readonly List<ScreenShakeType> shakes = new List<ScreenShakeType>();
+
+    public void ShakeCamera(ScreenShakeType shakeType) => shakes.Add(shakeType);
+
+    public void ClearControlTips() { }
+
+    /// <summary>A creature seen for the first time is added to the terminal's scanned creatures.</summary>
+    public void AttemptScanNewCreature(int enemyID)
+    {
+        var terminal = FindObjectOfType<Terminal>();
+        if (enemyID >= 0 && terminal != null && !terminal.scannedEnemyIDs.Contains(enemyID)) terminal.scannedEnemyIDs.Add(enemyID);
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
     {

@@ -10,6 +10,11 @@ public class RoundManager : NetworkBehaviour
 
     public SelectableLevel currentLevel;
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
+    public GameObject[] insideAINodes = new GameObject[0];
+    public GameObject[] outsideAINodes = new GameObject[0];
+    public GameObject mapPropsContainer;
+    public float scrapValueMultiplier = 1f;
+    public int numberOfEnemiesInScene;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -41,10 +46,45 @@ public class RoundManager : NetworkBehaviour
         enemyType.numberSpawned++;
         return netObject;
     }
-}
 
-public class EnemyAI : NetworkBehaviour
-{
-    public EnemyType enemyType;
-    public bool isEnemyDead;
+    /// <summary>A random point within the radius around the position, on the navigation mesh.</summary>
+    public Vector3 GetRandomNavMeshPositionInRadius(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default)
+    {
+        var point = pos + Random.insideUnitSphere * radius;
+        return UnityEngine.AI.NavMesh.SamplePosition(new Vector3(point.x, pos.y, point.z), out navHit, radius, -1) ? navHit.position : pos;
+    }
+
+    /// <summary>A point in the box of that half size around the position, drawn from the given random.</summary>
+    public Vector3 GetRandomNavMeshPositionInBoxPredictable(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default, System.Random randomSeed = null, int layerMask = -1)
+    {
+        randomSeed ??= new System.Random();
+        float Offset() => ((float)randomSeed.NextDouble() * 2f - 1f) * radius;
+        return pos + new Vector3(Offset(), 0f, Offset());
+    }
+
+    public Vector3 GetNavMeshPosition(Vector3 pos, UnityEngine.AI.NavMeshHit navMeshHit = default, float sampleRadius = 5f, int areaMask = -1) =>
+        UnityEngine.AI.NavMesh.SamplePosition(pos, out navMeshHit, sampleRadius, areaMask) ? navMeshHit.position : pos;
+
+    /// <summary>The yaw (degrees) of the direction with the most free room around the position.</summary>
+    public float YRotationThatFacesTheFarthestFromPosition(Vector3 pos, float maxDistance = 25f, int resolution = 6)
+    {
+        float best = 0f, bestDistance = -1f;
+        for (int i = 0; i < resolution; i++)
+        {
+            float yaw = 360f / resolution * i;
+            var direction = Quaternion.Euler(0f, yaw, 0f) * Vector3.forward;
+            float distance = Physics.Raycast(pos, direction, out var hit, maxDistance, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore) ? hit.distance : maxDistance;
+            if (distance > bestDistance) { bestDistance = distance; best = yaw; }
+        }
+        return best;
+    }
+
+    /// <summary>The round's scene objects go early as the ship leaves: the spawned enemies are despawned.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void UnloadSceneObjectsEarly()
+    {
+        foreach (var enemy in SpawnedEnemies.ToArray())
+            if (enemy != null && enemy.NetworkObject != null && enemy.NetworkObject.IsSpawned) enemy.NetworkObject.Despawn();
+        SpawnedEnemies.Clear();
+    }
 }

@@ -23,6 +23,11 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    public Collider shipBounds;
+    public Transform propsContainer;
+    public GameObject explosionPrefab;
+    public int collidersAndRoomMaskAndDefault = 2305;
+    public int collidersRoomMaskDefaultAndPlayers = 2313;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

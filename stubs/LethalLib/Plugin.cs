@@ -16,6 +16,7 @@ namespace LethalLib
         {
             var harmony = new Harmony(ModGUID);
             harmony.PatchAll(typeof(Hooks));
+            harmony.PatchAll(typeof(MapObjects));
         }
     }
 }

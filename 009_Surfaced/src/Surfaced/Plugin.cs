@@ -12,17 +12,13 @@ using SolidLib;
 using Surfaced.Patches;
 using SolidLib.Registry;
 using UnityEngine.AI;
-using Surfaced.Enemies;
-using UnityEngine.Animations;
 using UnityEngine.Rendering;
-using UnityEngine.InputSystem;
 using Unity.Netcode;
-using static Surfaced.Enemies.Mantisshrimp;
 
 namespace Surfaced
 {
     //Plugin Initialization & Data
-    [BepInPlugin(MyPluginInfo.PLUGIN_GUID, MyPluginInfo.PLUGIN_NAME, MyPluginInfo.PLUGIN_VERSION)]
+    [BepInPlugin(PluginInfo.PLUGIN_GUID, PluginInfo.PLUGIN_NAME, PluginInfo.PLUGIN_VERSION)]
     [BepInDependency("evaisa.lethallib", BepInDependency.DependencyFlags.HardDependency)]
     [BepInDependency("solidlib", BepInDependency.DependencyFlags.HardDependency)]
     public class Plugin : BaseUnityPlugin

@@ -10,9 +10,7 @@ using static SolidLib.Registry.Registries;
 using Surfaced.Patches;
 using Unity.Netcode;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.AI;
-using UnityEngine.BIRP;
 using UnityEngine.Rendering;
 using static UnityEngine.Object;
 

@@ -162,7 +162,7 @@ namespace UnityEngine
                 for (int i = parts.Length - 2; i >= 0 && ok; i--)
                 {
                     t = t.parent;
-                    ok = t != null && t.name == parts[i];
+                    ok = t != null && t.gameObject.name == parts[i];
                 }
                 if (ok && (!rooted || t.parent == null)) return go;
             }
@@ -209,12 +209,13 @@ namespace UnityEngine
         {
             if (destroyed) return;
             foreach (Transform child in transform.children.ToArray()) child.gameObject.OnDestroyObject();
-            foreach (var c in components.ToArray())
+            foreach (var c in components.Where(x => !(x is Transform)).ToArray())
             {
                 if (c is Behaviour b && b.enabled && activeInHierarchy) LifeCycle.Call(b, "OnDisable");
                 c.OnDestroyObject();
             }
             transform.SetParent(null, false);
+            transform.destroyed = true;
             destroyed = true;
             All.Remove(this);
         }

@@ -52,6 +52,8 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindObjectsOfType<T>(true);
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindObjectsOfType(type, true);
         public static T Load<T>(string path) where T : Object => null;
+        /// <summary>The loaded assets of that type (those of the loaded bundles).</summary>
+        public static T[] LoadAll<T>(string path) where T : Object => AssetBundle.GetAllLoadedAssetBundles().SelectMany(b => b.LoadAllAssets<T>()).ToArray();
         public static void UnloadUnusedAssets() { }
     }
 

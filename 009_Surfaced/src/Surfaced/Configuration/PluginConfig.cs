@@ -170,7 +170,7 @@ namespace Surfaced.Configuration {
             BellCrabMaxSpawn = cfg.Bind("Bell Crab", "Bell Crab Max Spawn", 5, "The max amount of Bell Crabs that can spawn on a map.");
             // Keep the minimum scrap value at or below the maximum; defaults give 80 to 112.
             BellCrabScrapMinimumValue = cfg.Bind("Bell Crab", "Bell Crab Scrap Minimum Value", 80, "The minimum value a Bell Crab Scrap can be worth.");
-            BellCrabScrapMaximumValue = cfg.Bind("Bell Crab", "Bell Crab Scrap Maximum Value", 112, "The minimum value a Bell Crab Scrap can be worth.");
+            BellCrabScrapMaximumValue = cfg.Bind("Bell Crab", "Bell Crab Scrap Maximum Value", 112, "The maximum value a Bell Crab Scrap can be worth.");
             BellCrabDamageValue = cfg.Bind("Bell Crab", "Bell Crab Damage Value", 10, "The amount of damage you will take when a Bell Crab snips you.");
 
             //Horse shoot cave crab

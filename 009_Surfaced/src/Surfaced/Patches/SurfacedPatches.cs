@@ -26,6 +26,7 @@ namespace Surfaced.Patches {
             foreach (var item in RalvaviaPlush.spawnedPrefabs) {
                 item?.Despawn(true);
             }
+            RalvaviaPlush.spawnedPrefabs.Clear();
         }
 
         /// <summary>
