@@ -1,0 +1,72 @@
+using System.Linq;
+using GameNetcodeStuff;
+using Host;
+using SolidLib.Registry;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace Tests.SurfacedPart
+{
+    /// <summary>What the tests of part 009 place in the shared round: the local player ready at a spot, enemies and items from the part's registrations.</summary>
+    internal static class SurfacedScene
+    {
+        public static Round Round => GameFixture.Round;
+
+        /// <summary>The local player alive, unhurt, empty-handed and facing +z at the position; the ship landed.</summary>
+        public static PlayerControllerB Ready(Vector3 at)
+        {
+            var p = Round.Players[0];
+            p.transform.position = at;
+            p.transform.rotation = Quaternion.identity;
+            p.health = 100;
+            p.isPlayerDead = false;
+            p.isPlayerControlled = true;
+            p.deadBody = null;
+            p.inAnimationWithEnemy = null;
+            p.externalForces = Vector3.zero;
+            p.fallValueUncapped = 0f;
+            p.currentlyHeldObjectServer = null;
+            p.isHoldingObject = p.twoHanded = p.performingEmote = false;
+            Round.Ship.inShipPhase = false;
+            Round.Ship.shipHasLanded = true;
+            Round.Ship.shipIsLeaving = false;
+            return p;
+        }
+
+        /// <summary>Spawns the enemy the part registered under that name, as the round does, and runs its first frame.</summary>
+        public static T Spawn<T>(string name, Vector3 at) where T : EnemyAI
+        {
+            var reference = Round.Rounds.SpawnEnemyGameObject(at, 0f, -1, Registries.EnemyRegistry[name]);
+            reference.TryGet(out NetworkObject spawned);
+            FrameClock.Step();
+            return spawned.GetComponent<T>();
+        }
+
+        /// <summary>Spawns the item registered under that name, as the round does.</summary>
+        public static T Item<T>(string name, Vector3 at) where T : GrabbableObject
+        {
+            var go = Object.Instantiate(Registries.ItemRegistry[name].spawnPrefab, at, Quaternion.identity);
+            go.GetComponent<NetworkObject>().Spawn();
+            FrameClock.Step();
+            return go.GetComponent<T>();
+        }
+
+        public static void Hold(PlayerControllerB player, GrabbableObject item)
+        {
+            item.playerHeldBy = player;
+            item.isHeld = true;
+            player.currentlyHeldObjectServer = player.ItemSlots[0] = item;
+            player.isHoldingObject = true;
+        }
+
+        public static T Place<T>(Vector3 at, int layer) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name) { layer = layer };
+            go.transform.position = at;
+            go.AddComponent<SphereCollider>();
+            return go.AddComponent<T>();
+        }
+
+        public static int Count(AudioSource source, string clip) => source.played.Count(c => c != null && c.name == clip);
+    }
+}
