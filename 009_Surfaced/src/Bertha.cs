@@ -184,11 +184,11 @@ public class Bertha : NetworkBehaviour, IHittable
             // Enemies are added to the overlap mask only when the config allows enemy kills.
             // Without that layer the enemy branch never matches.
             enemiesMask = StartOfRound.Instance.collidersRoomMaskDefaultAndPlayers |
-                          LayerMask.GetMask("Enemies");
+                          LayerMask.GetMask("Enemies", "MapHazards");
         }
         else
         {
-            enemiesMask = StartOfRound.Instance.collidersRoomMaskDefaultAndPlayers;
+            enemiesMask = StartOfRound.Instance.collidersRoomMaskDefaultAndPlayers | LayerMask.GetMask("MapHazards");
         }
 
         Collider[] colliders = Physics.OverlapSphere(explosionPosition, damageRange,

@@ -51,6 +51,15 @@ namespace Tests.SurfacedPart
             return go.GetComponent<T>();
         }
 
+        /// <summary>Spawns the map object the part registered under that name, as the round does; returns its script.</summary>
+        public static T MapObject<T>(string name, Vector3 at) where T : Component
+        {
+            var go = Object.Instantiate(Registries.MapObjectRegistry[name], at, Quaternion.identity);
+            go.GetComponent<NetworkObject>().Spawn(true);
+            FrameClock.Step();
+            return go.GetComponentInChildren<T>();
+        }
+
         public static void Hold(PlayerControllerB player, GrabbableObject item)
         {
             item.playerHeldBy = player;
