@@ -32,7 +32,7 @@ namespace Tests.SurfacedPart
             Assert.True(landmine.hasExploded);
             Assert.Equal(2, urchin.currentBehaviourStateIndex);
             Assert.NotEqual(2, farUrchin.currentBehaviourStateIndex);
-            FrameClock.Step();
+            FrameClock.Run(0.2f);
             Assert.True(mine == null);
         }
 
