@@ -36,6 +36,7 @@ public class EnemyAI : NetworkBehaviour
     {
         if (agent == null) agent = GetComponentInChildren<NavMeshAgent>();
         thisEnemyIndex = RoundManager.Instance.numberOfEnemiesInScene++;
+        destination = transform.position;
         isOutside = enemyType != null && enemyType.isOutsideEnemy;
         foreach (var hitBox in GetComponentsInChildren<EnemyAICollisionDetect>()) hitBox.mainScript ??= this;
     }

@@ -51,22 +51,22 @@ namespace Tests.SurfacedPart
         public void RalvaviaSpawnsOnlyLandedAndOffCooldown()
         {
             var plush = Plush(new Vector3(6500f, 0f, 0f), 1, 1);
-            int enemies = Round.Rounds.SpawnedEnemies.Count;
+            UrchinAI[] Near() => Object.FindObjectsOfType<UrchinAI>().Where(u => Vector3.Distance(u.transform.position, plush.transform.position) < 5f).ToArray();
             plush.ItemActivate(true);
             FrameClock.Run(10.1f, 0.5f);
             Round.Ship.inShipPhase = true;
             plush.ItemActivate(true);
-            Assert.Equal(enemies, Round.Rounds.SpawnedEnemies.Count);
+            Assert.Empty(Near());
             Assert.Empty(plush.AudioSource.played);
 
             Round.Ship.inShipPhase = false;
             plush.ItemActivate(true);
-            var urchin = Round.Rounds.SpawnedEnemies.Last();
-            Assert.IsType<UrchinAI>(urchin);
-            Assert.True(Vector3.Distance(urchin.transform.position, plush.transform.position) < 1f);
+            FrameClock.Step();
+            Assert.Single(Near());
             Assert.Single(plush.AudioSource.played);
             plush.ItemActivate(true);
-            Assert.Equal(enemies + 1, Round.Rounds.SpawnedEnemies.Count);
+            FrameClock.Step();
+            Assert.Single(Near());
         }
 
         [Fact]

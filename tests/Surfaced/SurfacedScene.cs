@@ -15,6 +15,9 @@ namespace Tests.SurfacedPart
         /// <summary>The local player alive, unhurt, empty-handed and facing +z at the position; the ship landed.</summary>
         public static PlayerControllerB Ready(Vector3 at)
         {
+            foreach (var o in Object.FindObjectsOfType<Component>().Where(c => c is NetworkObject && c.GetComponentsInChildren<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(Surfaced.Plugin).Assembly || b is Seamine || b is Bertha)))
+                Object.Destroy(o.gameObject);
+            FrameClock.Step();
             var p = Round.Players[0];
             p.transform.position = at;
             p.transform.rotation = Quaternion.identity;
@@ -75,6 +78,9 @@ namespace Tests.SurfacedPart
             go.AddComponent<SphereCollider>();
             return go.AddComponent<T>();
         }
+
+        public static T Field<T>(object target, string name) =>
+            (T)(target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)).GetValue(target);
 
         public static int Count(AudioSource source, string clip) => source.played.Count(c => c != null && c.name == clip);
     }

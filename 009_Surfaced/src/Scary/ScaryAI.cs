@@ -165,6 +165,8 @@ namespace Scary
 
         private IEnumerator PerformTeleportIfFacingPlayer()
         {
+            // Yields once first, so the handle is stored before the end of the routine clears it.
+            yield return null;
             if (targetPlayer != null)
             {
                 Vector3 directionToEnemy = Vector3.Normalize(targetPlayer.gameplayCamera.transform.position - this.transform.position);

@@ -88,7 +88,7 @@ internal class MantisshrimpAI : ExtendedEnemyAI
                 NetworkObjectReference instantiatedMantis = RoundManager.Instance.SpawnEnemyGameObject(
                     RoundManager.Instance.GetRandomNavMeshPositionInBoxPredictable(
                         transform.position, 4f, default,
-                        new System.Random(), -1), transform.rotation.y, -1, enemyType);
+                        new System.Random(), -1), transform.eulerAngles.y, -1, enemyType);
                 instantiatedMantis.TryGet(out NetworkObject instantiatedMantisObject);
                 MantisshrimpAI instantiatedMantisAI = instantiatedMantisObject.gameObject.GetComponent<MantisshrimpAI>();
                 // Only the spawning instance runs this loop; each spawned copy is marked

@@ -472,7 +472,7 @@ namespace Surfaced
 
                         // Spawn a child urchin at current position
                         var spawnPos = RoundManager.Instance.GetRandomNavMeshPositionInBoxPredictable(transform.position, 4, default(NavMeshHit), new System.Random());
-                        RoundManager.Instance.SpawnEnemyGameObject(spawnPos, transform.rotation.y, -1, enemyType);
+                        RoundManager.Instance.SpawnEnemyGameObject(spawnPos, transform.eulerAngles.y, -1, enemyType);
 
                         SyncTransformScaleClientRpc(transform.localScale);
 
@@ -612,7 +612,7 @@ namespace Surfaced
                         if (!PaddedShipBounds.Contains(spawnLocation) || i == 3)
                         {
                             //Spawn the new one
-                            RoundManager.Instance.SpawnEnemyGameObject(spawnLocation, transform.rotation.y, -1, enemyType);
+                            RoundManager.Instance.SpawnEnemyGameObject(spawnLocation, transform.eulerAngles.y, -1, enemyType);
 
                             //reset my HP
                             ResetEnemyHPServerRpc();
