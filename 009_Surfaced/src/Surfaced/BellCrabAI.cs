@@ -685,4 +685,100 @@ internal class BellCrabAI : EnemyAI
         if (__rpc_exec_stage != __RpcExecStage.Client || !networkManager.IsClient && !networkManager.IsHost) return;
         creatureAnimator.SetTrigger(animationName);
     }
+
+    [RuntimeInitializeOnLoadMethod]
+    internal static void InitializeRPCS_BellCrabAI()
+    {
+        NetworkManager.__rpc_func_table.Add(487414722u, __rpc_handler_487414722);
+        NetworkManager.__rpc_func_table.Add(1614733662u, __rpc_handler_1614733662);
+        NetworkManager.__rpc_func_table.Add(510543919u, __rpc_handler_510543919);
+        NetworkManager.__rpc_func_table.Add(887584623u, __rpc_handler_887584623);
+        NetworkManager.__rpc_func_table.Add(789925258u, __rpc_handler_789925258);
+        NetworkManager.__rpc_func_table.Add(2496658613u, __rpc_handler_2496658613);
+        NetworkManager.__rpc_func_table.Add(4015559398u, __rpc_handler_4015559398);
+    }
+
+    static void __rpc_handler_487414722(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int playerID);
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((BellCrabAI)target).PickupCrabServerRpc(playerID);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_1614733662(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int playerID);
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((BellCrabAI)target).PickupCrabClientRpc(playerID);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_510543919(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int playerID);
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((BellCrabAI)target).DropCrabServerRpc(playerID);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_887584623(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            ByteUnpacker.ReadValueBitPacked(reader, out int playerID);
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((BellCrabAI)target).DropCrabClientRpc(playerID);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_789925258(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Server;
+            ((BellCrabAI)target).HandleGoingFromRunningToIdleServerRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_2496658613(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((BellCrabAI)target).HandleGoingFromRunningToIdleClientRpc();
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
+
+    static void __rpc_handler_4015559398(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+    {
+        var networkManager = target.NetworkManager;
+        if ((object)networkManager != null && networkManager.IsListening)
+        {
+            reader.ReadValueSafe(out bool hasName, default);
+            string animationName = null;
+            if (hasName) reader.ReadValueSafe(out animationName, false);
+            target.__rpc_exec_stage = __RpcExecStage.Client;
+            ((BellCrabAI)target).DoAnimationClientRpc(animationName);
+            target.__rpc_exec_stage = __RpcExecStage.None;
+        }
+    }
 }

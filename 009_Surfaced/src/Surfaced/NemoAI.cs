@@ -896,5 +896,107 @@ namespace Surfaced
             playerModified.disableMoveInput = false;
             clownfishPlayerData[playerModified] = false;
         }
+    
+
+        [RuntimeInitializeOnLoadMethod]
+        internal static void InitializeRPCS_NemoAI()
+        {
+            NetworkManager.__rpc_func_table.Add(3413805928u, __rpc_handler_3413805928);
+            NetworkManager.__rpc_func_table.Add(3217175429u, __rpc_handler_3217175429);
+            NetworkManager.__rpc_func_table.Add(3199865881u, __rpc_handler_3199865881);
+            NetworkManager.__rpc_func_table.Add(3375272596u, __rpc_handler_3375272596);
+            NetworkManager.__rpc_func_table.Add(3179090900u, __rpc_handler_3179090900);
+            NetworkManager.__rpc_func_table.Add(3725977499u, __rpc_handler_3725977499);
+            NetworkManager.__rpc_func_table.Add(1959893463u, __rpc_handler_1959893463);
+        }
+
+        static void __rpc_handler_3413805928(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                ByteUnpacker.ReadValueBitPacked(reader, out int playerIndex);
+                target.__rpc_exec_stage = __RpcExecStage.Server;
+                ((NemoAI)target).ZalmetiaSqueezeFishServerRpc(playerIndex);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_3217175429(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                ByteUnpacker.ReadValueBitPacked(reader, out int playerIndex);
+                target.__rpc_exec_stage = __RpcExecStage.Client;
+                ((NemoAI)target).ZalmetiaSqueezeFishClientRpc(playerIndex);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_3199865881(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                target.__rpc_exec_stage = __RpcExecStage.Server;
+                ((NemoAI)target).SqueezeFishServerRpc();
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_3375272596(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                ByteUnpacker.ReadValueBitPacked(reader, out int playerIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int positiveIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int negativeIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int randomChance);
+                target.__rpc_exec_stage = __RpcExecStage.Server;
+                ((NemoAI)target).ExecuteNegativeOrPositiveEffectServerRpc(playerIndex, positiveIndex, negativeIndex, randomChance);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_3179090900(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                ByteUnpacker.ReadValueBitPacked(reader, out int playerIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int positiveIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int negativeIndex);
+                ByteUnpacker.ReadValueBitPacked(reader, out int randomChance);
+                target.__rpc_exec_stage = __RpcExecStage.Client;
+                ((NemoAI)target).ExecuteNegativeOrPositiveEffectClientRpc(playerIndex, positiveIndex, negativeIndex, randomChance);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_3725977499(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                reader.ReadValueSafe(out bool setOutside, default);
+                target.__rpc_exec_stage = __RpcExecStage.Server;
+                ((NemoAI)target).SetEnemyOutsideServerRpc(setOutside);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
+
+        static void __rpc_handler_1959893463(NetworkBehaviour target, FastBufferReader reader, __RpcParams rpcParams)
+        {
+            var networkManager = target.NetworkManager;
+            if ((object)networkManager != null && networkManager.IsListening)
+            {
+                reader.ReadValueSafe(out bool setOutside, default);
+                target.__rpc_exec_stage = __RpcExecStage.Client;
+                ((NemoAI)target).SetEnemyOutsideClientRpc(setOutside);
+                target.__rpc_exec_stage = __RpcExecStage.None;
+            }
+        }
     }
 }
