@@ -28,7 +28,6 @@ public class EnemyAI : NetworkBehaviour
     public float mostOptimalDistance = 2000f;
     public float tempDist;
     public float stunNormalizedTimer;
-    public PlayerControllerB stunnedByPlayer;
     public AISearchRoutine currentSearch;
     private float updateDestinationInterval;
 
@@ -126,7 +125,6 @@ public class EnemyAI : NetworkBehaviour
     public virtual void KillEnemy(bool destroy = false)
     {
         isEnemyDead = true;
-        if (creatureAnimator != null) creatureAnimator.SetBool("Stunned", false);
         if (destroy && IsServer) NetworkObject.Despawn();
     }
 
@@ -135,12 +133,5 @@ public class EnemyAI : NetworkBehaviour
     public void StopSearch(AISearchRoutine search, bool clear = true)
     {
         if (search != null) search.inProgress = false;
-    }
-
-    public virtual void SetEnemyStunned(bool setToStunned, float setToStunTime = 1f, PlayerControllerB setStunnedByPlayer = null)
-    {
-        if (isEnemyDead || enemyType == null || !enemyType.canBeStunned) return;
-        stunNormalizedTimer = setToStunned ? setToStunTime : 0f;
-        stunnedByPlayer = setStunnedByPlayer;
     }
 }

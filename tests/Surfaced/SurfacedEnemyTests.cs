@@ -53,7 +53,7 @@ namespace Tests.SurfacedPart
             var bruce = Spawn<BruceAI>("Bruce", player.transform.position + new Vector3(0f, 0f, 30f));
             FrameClock.Run(0.5f);
             Assert.Equal(1, bruce.currentBehaviourStateIndex);
-            bruce.SetEnemyStunned(true, 1f, player);
+            bruce.stunNormalizedTimer = 1f;
             FrameClock.Run(0.3f);
             Assert.Equal((0, 0f), (bruce.currentBehaviourStateIndex, bruce.agent.speed));
         }
