@@ -896,7 +896,6 @@ namespace Surfaced
             playerModified.disableMoveInput = false;
             clownfishPlayerData[playerModified] = false;
         }
-    
 
         [RuntimeInitializeOnLoadMethod]
         internal static void InitializeRPCS_NemoAI()
