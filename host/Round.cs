@@ -49,7 +49,9 @@ namespace Host
                 player.playerUsername = $"Player #{i}";
                 player.isPlayerControlled = i == 0;
                 go.layer = 3;
-                go.AddComponent<CharacterController>();
+                go.tag = "Player";
+                player.thisController = go.AddComponent<CharacterController>();
+                go.AddComponent<Rigidbody>();
                 player.gameplayCamera = new GameObject("PlayerCamera").transform;
                 player.gameplayCamera.SetParent(go.transform, false);
                 player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
@@ -60,6 +62,11 @@ namespace Host
             Ship.allPlayerObjects = Players.Select(p => p.gameObject).ToArray();
             Ship.localPlayerController = Players[0];
             Session.localPlayerController = Players[0];
+            Ship.shipBounds = new GameObject("ShipBounds") { layer = 2 }.AddComponent<BoxCollider>();
+            Ship.shipBounds.transform.position = new Vector3(0f, 0f, -40f);
+            ((BoxCollider)Ship.shipBounds).size = new Vector3(20f, 10f, 20f);
+            Ship.explosionPrefab = new GameObject("Explosion");
+            Ship.explosionPrefab.SetActive(false);
             Ship.levels = new[] { Level("Company", "Safe", 0), Level("Alpha", "D", 1), Level("Beta", "B", 2) };
             Ship.magnetLever = new GameObject("MagnetLever", typeof(InteractTrigger));
             Ship.magnetLever.GetComponent<InteractTrigger>().onInteract.AddListener(p => Ship.magnetOn = !Ship.magnetOn);
@@ -197,6 +204,7 @@ namespace Host
             log.LogInfo("The ship leaves");
             Ship.ShipLeave();
             Hud.SetPlayerLevel(Players[0].isPlayerDead, false, Players.All(p => p.isPlayerDead));
+            Rounds.UnloadSceneObjectsEarly();
             FrameClock.Run(0.5f);
             Ship.ShipHasLeft();
         }

@@ -18,5 +18,5 @@ public enum CauseOfDeath
     Stabbing,
     Fan,
     Inertia,
-    Snipped
+    Snipping
 }

@@ -34,12 +34,20 @@ public class EnemyAI : NetworkBehaviour
     public float mostOptimalDistance;
     public AISearchRoutine currentSearch;
     public Vector3 serverPosition;
+    public SkinnedMeshRenderer[] skinnedMeshRenderers = new SkinnedMeshRenderer[0];
+    public MeshRenderer[] meshRenderers = new MeshRenderer[0];
+    public int thisEnemyIndex;
+    public bool isOutside;
+    public float tempDist;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()
     {
         agent ??= GetComponentInChildren<NavMeshAgent>();
+        thisEnemyIndex = RoundManager.Instance.numberOfEnemiesInScene++;
         destination = transform.position;
+        isOutside = enemyType != null && enemyType.isOutsideEnemy;
+        foreach (var hitBox in GetComponentsInChildren<EnemyAICollisionDetect>()) hitBox.mainScript ??= this;
         allAINodes = GameObject.FindGameObjectsWithTag("AINode");
         if (currentBehaviourStateIndex < enemyBehaviourStates.Length) currentBehaviourState = enemyBehaviourStates[currentBehaviourStateIndex];
     }
@@ -109,10 +117,30 @@ public class EnemyAI : NetworkBehaviour
 
     public bool SetDestinationToPosition(Vector3 position, bool checkForPath = false)
     {
+        if (checkForPath && (agent == null || !agent.enabled || !NavMesh.CalculatePath(transform.position, position, agent.areaMask, new NavMeshPath()))) return false;
         moveTowardsDestination = true;
         movingTowardsTargetPlayer = false;
         destination = position;
         return true;
+    }
+
+    /// <summary>Targets the closest targetable player (in view when asked); keeps the old target within the buffer distance.</summary>
+    public bool TargetClosestPlayer(float bufferDistance = 1.5f, bool requireLineOfSight = false, float viewWidth = 70f)
+    {
+        mostOptimalDistance = 2000f;
+        var previous = targetPlayer;
+        targetPlayer = null;
+        var from = eye != null ? eye : transform;
+        foreach (var player in StartOfRound.Instance.allPlayerScripts.Where(p => PlayerIsTargetable(p)))
+        {
+            var to = player.transform.position - from.position;
+            if (requireLineOfSight && (Vector3.Angle(from.forward, to) > viewWidth || Physics.Linecast(from.position, player.transform.position, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))) continue;
+            tempDist = to.magnitude;
+            if (tempDist < mostOptimalDistance) { mostOptimalDistance = tempDist; targetPlayer = player; }
+        }
+        if (targetPlayer != null && previous != null && bufferDistance > 0f && Mathf.Abs(mostOptimalDistance - Vector3.Distance(transform.position, previous.transform.position)) < bufferDistance)
+            targetPlayer = previous;
+        return targetPlayer != null;
     }
 
     public void SetMovingTowardsTargetPlayer(PlayerControllerB playerScript)
@@ -157,7 +185,7 @@ public class EnemyAI : NetworkBehaviour
             Debug.Log("Targetable A");
             return false;
         }
-        return playerScript.isPlayerControlled && !playerScript.isPlayerDead;
+        return playerScript.isPlayerControlled && !playerScript.isPlayerDead && playerScript.inAnimationWithEnemy == null;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -191,10 +219,25 @@ public class EnemyAI : NetworkBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void KillEnemyOnOwnerClient(bool overrideDestroy = false)
     {
-        if (isEnemyDead || (enemyType != null && !enemyType.canDie)) return;
-        isEnemyDead = true;
-        if (overrideDestroy || (enemyType != null && enemyType.destroyOnDeath)) NetworkObject.Despawn();
+        if (!IsOwner || isEnemyDead || (enemyType != null && !enemyType.canDie)) return;
+        KillEnemy(overrideDestroy || (enemyType != null && enemyType.destroyOnDeath));
     }
+
+    public virtual void KillEnemy(bool destroy = false)
+    {
+        isEnemyDead = true;
+        if (destroy && IsServer) NetworkObject.Despawn();
+    }
+
+    public void SetEnemyOutside(bool outside = false) => isOutside = outside;
+
+    public void HitEnemyOnLocalClient(int force = 1, Vector3 hitDirection = default, PlayerControllerB playerWhoHit = null, bool playHitSFX = false, int hitID = -1) =>
+        HitEnemy(force, playerWhoHit, playHitSFX, hitID);
+
+    public void SwitchToBehaviourState(int stateIndex) => SwitchToBehaviourClientRpc(stateIndex);
+
+    [ServerRpc(RequireOwnership = false)]
+    public void SwitchToBehaviourServerRpc(int stateIndex) => SwitchToBehaviourClientRpc(stateIndex);
 
     [ClientRpc]
     public void SwitchToBehaviourClientRpc(int stateIndex)

@@ -14,6 +14,7 @@ public class GrabbableObject : NetworkBehaviour
     public bool grabbable = true;
     public GameNetcodeStuff.PlayerControllerB playerHeldBy;
     public bool isBeingUsed;
+    public MeshRenderer mainObjectRenderer;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()

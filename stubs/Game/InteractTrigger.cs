@@ -4,8 +4,18 @@ using UnityEngine;
 
 public class InteractTrigger : MonoBehaviour
 {
+    public string hoverTip = "";
     public bool interactable = true;
+    public bool hasTriggered;
+    public float cooldownTime;
     public InteractEvent onInteract = new InteractEvent();
+
+    /// <summary>The player interacts: the listeners run.</summary>
+    public void Interact(Transform playerTransform)
+    {
+        if (!interactable) return;
+        onInteract.Invoke(playerTransform.GetComponent<GameNetcodeStuff.PlayerControllerB>());
+    }
 
     public bool specialCharacterAnimation;
     public bool isLadder;

@@ -1,4 +1,5 @@
 // Stand-in for the game's landmine: its explosion kills the players within the kill range and hurts those within the damage range.
+using System.Collections;
 using System.Runtime.CompilerServices;
 using GameNetcodeStuff;
 using Unity.Netcode;
@@ -13,8 +14,32 @@ public class Landmine : NetworkBehaviour
         {
             float distance = Vector3.Distance(player.transform.position, explosionPosition);
             if (player.isPlayerDead || distance >= Mathf.Max(killRange, damageRange)) continue;
-            player.health = distance < killRange ? 0 : Mathf.Max(0, player.health - 50);
-            player.isPlayerDead = player.health == 0;
+            if (distance < killRange) player.KillPlayer(Vector3.zero, true, CauseOfDeath.Blast);
+            else player.DamagePlayer(50, true, true, CauseOfDeath.Blast);
         }
+    }
+
+    public bool hasExploded;
+    public AudioSource mineAudio;
+
+    public void SetOffMineAnimation()
+    {
+        hasExploded = true;
+        StartCoroutine(Detonate());
+    }
+
+    private IEnumerator Detonate()
+    {
+        yield return new WaitForSeconds(0.5f);
+        foreach (var player in StartOfRound.Instance.allPlayerScripts)
+            if (Vector3.Distance(player.transform.position, transform.position) < 6f) player.DamagePlayer(100, true, true, CauseOfDeath.Blast);
+    }
+
+    public IEnumerator TriggerOtherMineDelayed(Landmine mine)
+    {
+        if (mine.hasExploded) yield break;
+        mine.hasExploded = true;
+        yield return new WaitForSeconds(0.2f);
+        mine.SetOffMineAnimation();
     }
 }

@@ -41,6 +41,29 @@ namespace GameNetcodeStuff
         public bool jetpackControls;
         private bool grabInvalidated;
 
+        public ulong playerSteamId;
+        public CharacterController thisController;
+        public Transform[] bodyParts = new Transform[0];
+        public GrabbableObject[] ItemSlots = new GrabbableObject[4];
+        public bool isHoldingObject;
+        public bool isGrabbingObjectAnimation;
+        public InteractTrigger hoveringOverTrigger;
+        public EnemyAI inAnimationWithEnemy;
+        public DeadBodyInfo deadBody;
+        public bool performingEmote;
+        public float grabDistance = 3f;
+        public int interactableObjectsMask = 832;
+        public Vector3 externalForces;
+        public Vector3 velocityLastFrame;
+        public float fallValue;
+        public float fallValueUncapped;
+        public float jumpForce = 13f;
+        public float movementSpeed = 4.6f;
+        public float sprintMeter = 1f;
+        public float drunkness;
+        public bool disableLookInput;
+        public bool disableMoveInput;
+
         /// <summary>While something makes the player sink, the sinking value rises to 1; otherwise it falls back.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update()
@@ -82,6 +105,19 @@ namespace GameNetcodeStuff
             health = 0;
             isSinking = false;
             this.causeOfDeath = causeOfDeath;
+            DropAllHeldItems();
+            if (!spawnBody) return;
+            deadBody = new GameObject($"{playerUsername} body").AddComponent<DeadBodyInfo>();
+            deadBody.transform.position = transform.position + positionOffset;
+            deadBody.playerScript = this;
+            deadBody.causeOfDeath = causeOfDeath;
+            deadBody.bodyParts = new Rigidbody[11];
+            for (int i = 0; i < deadBody.bodyParts.Length; i++)
+            {
+                deadBody.bodyParts[i] = new GameObject($"Limb {i}").AddComponent<Rigidbody>();
+                deadBody.bodyParts[i].transform.SetParent(deadBody.transform, false);
+                deadBody.bodyParts[i].velocity = bodyVelocity;
+            }
         }
 
         public void JumpToFearLevel(float targetFearLevel, bool onlyGoUp = true)
@@ -148,5 +184,46 @@ namespace GameNetcodeStuff
             yield return null;
             Debug.Log(string.Format("grabInvalidated: {0}", grabInvalidated));
         }
+
+        /// <summary>Drops every held item where the player stands.</summary>
+        public void DropAllHeldItems(bool itemsFall = true, bool disconnecting = false)
+        {
+            for (int i = 0; i < ItemSlots.Length; i++)
+            {
+                if (ItemSlots[i] != null) { ItemSlots[i].isHeld = false; ItemSlots[i].playerHeldBy = null; }
+                ItemSlots[i] = null;
+            }
+            if (currentlyHeldObjectServer != null) { currentlyHeldObjectServer.isHeld = false; currentlyHeldObjectServer.playerHeldBy = null; }
+            currentlyHeldObjectServer = null;
+        }
+
+        /// <summary>The discard key: the held item is dropped.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Discard_performed()
+        {
+            if (currentlyHeldObjectServer == null) return;
+            currentlyHeldObjectServer.isHeld = false;
+            currentlyHeldObjectServer.playerHeldBy = null;
+            for (int i = 0; i < ItemSlots.Length; i++) if (ItemSlots[i] == currentlyHeldObjectServer) ItemSlots[i] = null;
+            currentlyHeldObjectServer = null;
+            isHoldingObject = false;
+            twoHanded = false;
+        }
+
+        /// <summary>The player lands: a long fall hurts.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void PlayerHitGroundEffects()
+        {
+            if (fallValueUncapped < -38f) DamagePlayer(fallValueUncapped < -48.5f ? 100 : fallValueUncapped < -45f ? 80 : fallValueUncapped < -40f ? 50 : 30, true, true, CauseOfDeath.Gravity, 0, true);
+            fallValue = fallValueUncapped = 0f;
+        }
+
+        public void ResetFallGravity()
+        {
+            fallValue = 0f;
+            fallValueUncapped = 0f;
+        }
+
+        public void SetHoverTipAndCurrentInteractTrigger() => hoveringOverTrigger = null;
     }
 }

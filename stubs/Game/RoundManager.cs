@@ -16,6 +16,8 @@ public class RoundManager : NetworkBehaviour
     /// <summary>Every noise made, as (position, range, loudness).</summary>
     public readonly List<(Vector3 position, float range, float loudness)> noises = new List<(Vector3, float, float)>();
     public Transform spawnedScrapContainer;
+    public GameObject[] outsideAINodes = new GameObject[0];
+    public int numberOfEnemiesInScene;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -91,5 +93,39 @@ public class RoundManager : NetworkBehaviour
         if (radius > 0f && UnityEngine.AI.NavMesh.SamplePosition(pos, out navHit, radius, -1)) return navHit.position;
         Debug.Log("Unable to get random nav mesh position in radius! Returning old pos");
         return pos;
+    }
+
+    /// <summary>A point in the box of that half size around the position, drawn from the given random.</summary>
+    public Vector3 GetRandomNavMeshPositionInBoxPredictable(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default, System.Random randomSeed = null, int layerMask = -1)
+    {
+        randomSeed ??= new System.Random();
+        float Offset() => ((float)randomSeed.NextDouble() * 2f - 1f) * radius;
+        return pos + new Vector3(Offset(), 0f, Offset());
+    }
+
+    public Vector3 GetNavMeshPosition(Vector3 pos, UnityEngine.AI.NavMeshHit navMeshHit = default, float sampleRadius = 5f, int areaMask = -1) =>
+        UnityEngine.AI.NavMesh.SamplePosition(pos, out navMeshHit, sampleRadius, areaMask) ? navMeshHit.position : pos;
+
+    /// <summary>The yaw (degrees) of the direction with the most free room around the position.</summary>
+    public float YRotationThatFacesTheFarthestFromPosition(Vector3 pos, float maxDistance = 25f, int resolution = 6)
+    {
+        float best = 0f, bestDistance = -1f;
+        for (int i = 0; i < resolution; i++)
+        {
+            float yaw = 360f / resolution * i;
+            var direction = Quaternion.Euler(0f, yaw, 0f) * Vector3.forward;
+            float distance = Physics.Raycast(pos, direction, out var hit, maxDistance, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore) ? hit.distance : maxDistance;
+            if (distance > bestDistance) { bestDistance = distance; best = yaw; }
+        }
+        return best;
+    }
+
+    /// <summary>The round's scene objects go early as the ship leaves: the spawned enemies are despawned.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void UnloadSceneObjectsEarly()
+    {
+        foreach (var enemy in SpawnedEnemies.ToArray())
+            if (enemy != null && enemy.NetworkObject != null && enemy.NetworkObject.IsSpawned) enemy.NetworkObject.Despawn();
+        SpawnedEnemies.Clear();
     }
 }

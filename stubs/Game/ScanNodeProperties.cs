@@ -9,4 +9,6 @@ public class ScanNodeProperties : MonoBehaviour
     public int minRange = 5;
     public int maxRange = 7;
     public bool requiresLineOfSight = true;
+    public int scrapValue;
+    public int creatureScanID = -1;
 }

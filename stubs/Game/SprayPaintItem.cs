@@ -4,6 +4,7 @@ using UnityEngine;
 
 public class SprayPaintItem : GrabbableObject
 {
+    public bool isWeedKillerSprayBottle;
     public float sprayCanTank = 1f;
     public bool isSpraying;
 

@@ -25,7 +25,10 @@ public class StartOfRound : NetworkBehaviour
     public UnlockablesList unlockablesList;
     public int collidersAndRoomMaskAndDefault = 1 << 0 | 1 << 8 | 1 << 11;
     public FootstepSurface[] footstepSurfaces = new FootstepSurface[0];
-    public BoxCollider shipBounds;
+    public Collider shipBounds;
+    public Transform propsContainer;
+    public GameObject explosionPrefab;
+    public int collidersRoomMaskDefaultAndPlayers = 2313;
     /// <summary>The ship's magnet lever: its InteractTrigger turns the magnet on or off.</summary>
     public GameObject magnetLever;
     public bool magnetOn;

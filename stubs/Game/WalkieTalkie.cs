@@ -6,11 +6,14 @@ using UnityEngine;
 public class WalkieTalkie : GrabbableObject
 {
     public static List<WalkieTalkie> allWalkieTalkies = new List<WalkieTalkie>();
+    /// <summary>Every one-shot sent through the walkie-talkies.</summary>
+    public static readonly List<AudioClip> transmitted = new List<AudioClip>();
     public AudioSource target;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void TransmitOneShotAudio(AudioSource audioSource, AudioClip clip, float vol = 1f)
     {
+        if (clip != null) transmitted.Add(clip);
         if (clip == null || audioSource == null) return;
         foreach (var walkie in allWalkieTalkies)
             if (walkie && walkie.isBeingUsed && walkie.target != null && Vector3.Distance(walkie.transform.position, audioSource.transform.position) < 6f)

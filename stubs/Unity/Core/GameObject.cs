@@ -162,7 +162,7 @@ namespace UnityEngine
                 for (int i = parts.Length - 2; i >= 0 && ok; i--)
                 {
                     t = t.parent;
-                    ok = t != null && t.name == parts[i];
+                    ok = t != null && t.gameObject.name == parts[i];
                 }
                 if (ok && (!rooted || t.parent == null)) return go;
             }
