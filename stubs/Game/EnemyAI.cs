@@ -52,7 +52,7 @@ public class EnemyAI : NetworkBehaviour
         if (currentBehaviourStateIndex < enemyBehaviourStates.Length) currentBehaviourState = enemyBehaviourStates[currentBehaviourStateIndex];
     }
 
-    /// <summary>Each frame: stun and target-following; on the owner, DoAIInterval every AIIntervalTime; then touches with players.</summary>
+    /// <summary>Each frame: stun and target-following; on the owner, DoAIInterval every AIIntervalTime.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Update()
     {
@@ -68,12 +68,6 @@ public class EnemyAI : NetworkBehaviour
         {
             updateDestinationInterval = AIIntervalTime;
             DoAIInterval();
-        }
-        var own = GetComponentsInChildren<Collider>().Where(c => c.enabled).ToArray();
-        foreach (var player in StartOfRound.Instance.allPlayerScripts)
-        {
-            var other = player != null ? player.GetComponent<Collider>() : null;
-            if (other != null && other.enabled && own.Any(c => c.bounds.Intersects(other.bounds))) OnCollideWithPlayer(other);
         }
     }
 

@@ -12,7 +12,7 @@ public class EnemyType : ScriptableObject
     public bool isOutsideEnemy;
     public bool isDaytimeEnemy;
     public bool canDie = true;
-    public bool destroyOnDeath = true;
+    public bool destroyOnDeath;
     public bool canBeStunned = true;
     public float stunTimeMultiplier = 1f;
     public float doorSpeedMultiplier = 1f;
