@@ -47,6 +47,11 @@ namespace Host
                 player.actualClientId = (ulong)i;
                 player.playerUsername = $"Player #{i}";
                 player.isPlayerControlled = i == 0;
+                player.gameplayCamera = new GameObject("PlayerCamera").transform;
+                player.gameplayCamera.SetParent(go.transform, false);
+                player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
+                go.AddComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+                go.layer = 3;
                 Players.Add(player);
                 go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
             }
@@ -58,6 +63,10 @@ namespace Host
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
             Terminal = new GameObject("Terminal").AddComponent<Terminal>();
+            var info = ScriptableObject.CreateInstance<TerminalKeyword>();
+            info.word = info.name = "info";
+            info.isVerb = true;
+            Terminal.terminalNodes.allKeywords = new[] { info };
             Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
             Session.connectedPlayers = PlayerCount;
             FrameClock.Run(0.1f);
@@ -96,6 +105,8 @@ namespace Host
             Rounds.LoadNewLevel(Seed, moon);
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
+            Rounds.outsideAINodes = AINodes("OutsideAINode", new Vector3(0f, 0f, 40f));
+            AINodes("AINode", new Vector3(0f, -100f, 0f));
         }
 
         /// <summary>Spawns one of each enemy, map object and scrap item on the current level's lists, near the first player.</summary>
@@ -129,6 +140,17 @@ namespace Host
                 }
                 Spawned.Add(go);
             }
+        }
+
+        /// <summary>The level's AI nodes: a ring of tagged points around the center, as the moon's scene places them.</summary>
+        private static GameObject[] AINodes(string tag, Vector3 center)
+        {
+            return Enumerable.Range(0, 8).Select(i =>
+            {
+                var node = new GameObject(tag) { tag = tag };
+                node.transform.position = center + Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 25f);
+                return node;
+            }).ToArray();
         }
 
         public void Leave()

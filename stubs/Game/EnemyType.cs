@@ -30,6 +30,7 @@ public class Item : ScriptableObject
     public int maxValue;
     public float weight = 1f;
     public bool twoHanded;
+    public bool isDefensiveWeapon;
     public bool canBeGrabbedBeforeGameStart;
     public List<string> spawnPositionTypes = new List<string>();
 }

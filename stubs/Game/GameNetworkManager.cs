@@ -10,6 +10,7 @@ public class GameNetworkManager : MonoBehaviour
     public int connectedPlayers;
     public int gameVersionNum = 1;
     public string currentSaveFileName = "LCSaveFile1";
+    public GameNetcodeStuff.PlayerControllerB localPlayerController => StartOfRound.Instance?.localPlayerController;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()

@@ -29,4 +29,24 @@ public class GrabbableObject : NetworkBehaviour
     {
         scrapValue = setValueTo;
     }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void GrabItem()
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void EquipItem()
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void PocketItem()
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public virtual void DiscardItem()
+    {
+    }
 }

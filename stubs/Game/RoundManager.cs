@@ -10,6 +10,12 @@ public class RoundManager : NetworkBehaviour
 
     public SelectableLevel currentLevel;
     public List<EnemyAI> SpawnedEnemies = new List<EnemyAI>();
+    public GameObject[] outsideAINodes = new GameObject[0];
+    public List<Animator> allPoweredLightsAnimators = new List<Animator>();
+    public UnityEngine.AI.NavMeshHit navHit;
+    public bool GotNavMeshPositionResult;
+    public bool hasInitializedLevelRandomSeed;
+    public System.Random LevelRandom;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -41,10 +47,38 @@ public class RoundManager : NetworkBehaviour
         enemyType.numberSpawned++;
         return netObject;
     }
-}
 
-public class EnemyAI : NetworkBehaviour
-{
-    public EnemyType enemyType;
-    public bool isEnemyDead;
+    public void InitializeRandomNumberGenerators()
+    {
+        LevelRandom = new System.Random(StartOfRound.Instance != null ? StartOfRound.Instance.randomMapSeed : 0);
+        hasInitializedLevelRandomSeed = true;
+    }
+
+    /// <summary>Every powered light of the level flickers.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FlickerLights(bool flickerFlashlights = false, bool disableFlashlights = false)
+    {
+        foreach (var light in allPoweredLightsAnimators) if (light != null) light.SetTrigger("Flicker");
+    }
+
+    /// <summary>The nearest point of the navigation mesh within the radius; GotNavMeshPositionResult tells whether one was found.</summary>
+    public Vector3 GetNavMeshPosition(Vector3 pos, UnityEngine.AI.NavMeshHit navMeshHit = default, float sampleRadius = 5f, int areaMask = -1)
+    {
+        GotNavMeshPositionResult = UnityEngine.AI.NavMesh.SamplePosition(pos, out navMeshHit, sampleRadius, areaMask);
+        return GotNavMeshPositionResult ? navMeshHit.position : pos;
+    }
+
+    public Vector3 GetRandomNavMeshPositionInRadiusSpherical(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default)
+    {
+        pos += Random.insideUnitSphere * radius;
+        return UnityEngine.AI.NavMesh.SamplePosition(pos, out navHit, radius, -1) ? navHit.position : pos;
+    }
+
+    /// <summary>The main entrance (id 0), outside or inside the facility.</summary>
+    public static EntranceTeleport FindMainEntranceScript(bool getOutsideEntrance = false)
+    {
+        foreach (var e in FindObjectsOfType<EntranceTeleport>())
+            if (e.entranceId == 0 && e.isEntranceToBuilding == getOutsideEntrance) return e;
+        return null;
+    }
 }

@@ -23,6 +23,14 @@ public class StartOfRound : NetworkBehaviour
     public Transform elevatorTransform;
     public AllItemsList allItemsList;
     public UnlockablesList unlockablesList;
+    public EndOfGameStats gameStats = new EndOfGameStats();
+    public Dissonance.DissonanceComms voiceChatModule;
+    public float averageVoiceAmplitude = 0.25f;
+    public float playerLookMagnitudeThisFrame;
+    public float timeAtMakingLastPersonalMovement;
+    public float fearLevel;
+    public int collidersAndRoomMask = 2816;
+    public int collidersAndRoomMaskAndDefault = 2817;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -30,6 +38,7 @@ public class StartOfRound : NetworkBehaviour
         Instance = this;
         allItemsList ??= ScriptableObject.CreateInstance<AllItemsList>();
         unlockablesList ??= ScriptableObject.CreateInstance<UnlockablesList>();
+        voiceChatModule ??= gameObject.AddComponent<Dissonance.DissonanceComms>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

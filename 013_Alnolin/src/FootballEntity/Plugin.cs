@@ -104,6 +104,10 @@ namespace Alnolin.FootballEntity
             RiskDefaults.Clear();
             RiskDefaults = null;
 
+            // Each Simon Says action gets its weight entry; the entity draws with these weights.
+            foreach (var action in EnemyDef.enemyPrefab.GetComponent<FootballAI>().ActionInfos)
+                action.BindConfig(Config);
+
             // The prefabs are registered with netcode before the patches are applied.
             NetcodeUtils.InitNetcode(harmony);
             NetcodeUtils.RegisterNetworkPrefab(EnemyDef);

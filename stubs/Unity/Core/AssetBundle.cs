@@ -100,6 +100,11 @@ namespace UnityEngine
                     bundle.assetNames.Add(assetName);
                 }
                 foreach (var fill in fills) fill();
+                foreach (var so in bundle.assetNames.Select(n => bundle.assets[n]).OfType<ScriptableObject>())
+                {
+                    LifeCycle.Call(so, "Awake");
+                    LifeCycle.Call(so, "OnEnable");
+                }
             }
 
             private GameObject BuildPrefab(JsonElement e, string name, GameObject root, Transform parent)

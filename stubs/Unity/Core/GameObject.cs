@@ -115,7 +115,7 @@ namespace UnityEngine
             var result = new List<Component>();
             void Walk(GameObject go)
             {
-                if (!includeInactive && !go.activeInHierarchy) return;
+                if (!includeInactive && !(go.InAsset ? go.activeSelf : go.activeInHierarchy)) return;
                 result.AddRange(go.components.Where(c => c && type.IsInstanceOfType(c)));
                 foreach (Transform child in go.transform.children) Walk(child.gameObject);
             }
@@ -209,12 +209,16 @@ namespace UnityEngine
         {
             if (destroyed) return;
             foreach (Transform child in transform.children.ToArray()) child.gameObject.OnDestroyObject();
+            bool wasActive = activeInHierarchy;
+            var ownTransform = transform;
             foreach (var c in components.ToArray())
             {
-                if (c is Behaviour b && b.enabled && activeInHierarchy) LifeCycle.Call(b, "OnDisable");
+                if (c is Transform) continue;
+                if (c is Behaviour b && b.enabled && wasActive) LifeCycle.Call(b, "OnDisable");
                 c.OnDestroyObject();
             }
-            transform.SetParent(null, false);
+            ownTransform.SetParent(null, false);
+            ownTransform.destroyed = true;
             destroyed = true;
             All.Remove(this);
         }

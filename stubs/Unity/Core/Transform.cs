@@ -69,7 +69,7 @@ namespace UnityEngine
             foreach (var part in path.Split('/'))
             {
                 if (part.Length == 0) continue;
-                t = t.children.FirstOrDefault(c => c.name == part);
+                t = t.children.FirstOrDefault(c => c.gameObject.name == part);
                 if (t == null) return null;
             }
             return t;

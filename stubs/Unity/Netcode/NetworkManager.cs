@@ -60,6 +60,7 @@ namespace Unity.Netcode
         public IReadOnlyList<NetworkClient> ConnectedClientsList => ConnectedClients.Values.ToList();
         public NetworkClient LocalClient => ConnectedClients.TryGetValue(LocalClientId, out var c) ? c : null;
         public ulong ServerClientId => 0;
+        public LogLevel LogLevel { get; set; } = LogLevel.Normal;
 
         public event Action<ulong> OnClientConnectedCallback;
         public event Action<ulong> OnClientDisconnectCallback;

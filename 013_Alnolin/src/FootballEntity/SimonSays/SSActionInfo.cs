@@ -35,7 +35,8 @@ namespace Alnolin.FootballEntity.SimonSays
         {
             // The config key is the asset name, so renaming the asset creates a new entry.
             var conf = LethalConfigUtils.Register(config.Bind("Simon Says Event Weights", name, Weight));
-            // Weight follows the entry only when SettingChanged fires. Negative values become 0.
+            // Weight takes the entry's value now and follows it on SettingChanged. Negative values become 0.
+            Weight = Mathf.Max(conf.Value, 0);
             conf.SettingChanged += (object s, EventArgs e) => Weight = Mathf.Max(conf.Value, 0);
         }
 

@@ -1,0 +1,18 @@
+// Stand-in for the game's EnemyAICollisionDetect: the enemy's trigger collider, telling its AI which player it touches.
+using GameNetcodeStuff;
+using UnityEngine;
+
+public class EnemyAICollisionDetect : MonoBehaviour
+{
+    public EnemyAI mainScript;
+
+    /// <summary>Each frame, as the engine's trigger stay: every player collider inside this object's collider is reported.</summary>
+    private void Update()
+    {
+        var own = GetComponent<Collider>();
+        if (own == null || !own.enabled || mainScript == null) return;
+        var b = own.bounds;
+        foreach (var other in Physics.OverlapBox(b.center, b.extents))
+            if (other.GetComponent<PlayerControllerB>() != null) mainScript.OnCollideWithPlayer(other);
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the game's PlayerStats: one player's round statistics.
+public class PlayerStats
+{
+    public int turnAmount;
+}
