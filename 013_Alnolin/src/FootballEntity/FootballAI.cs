@@ -194,8 +194,8 @@ namespace Alnolin.FootballEntity
 
         /// <summary>
         /// Weighted pick over the list. It returns -1 for an empty list. The draw is an integer in
-        /// [0, sum), and the running total is compared with &lt;=. With weights {2, 3}, a draw of
-        /// 0..2 picks index 0 and 3..4 picks index 1.
+        /// [0, sum), and the running total is compared with &lt;, so a weight of 0 is never picked.
+        /// With weights {2, 3}, a draw of 0..1 picks index 0 and 2..4 picks index 1.
         /// </summary>
         public int GetWeightIndex(List<WeightedInfo> weights)
         {
@@ -204,14 +204,13 @@ namespace Alnolin.FootballEntity
             
             var sum = weights.Sum(a => a.weight);
             
-            // If every weight is zero, sum is 0, Range(0,0) returns 0, and 0 <= 0 picks the first
-            // entry.
+            // If every weight is zero, sum is 0, Range(0,0) returns 0, and nothing is picked.
             var rand = UnityEngine.Random.Range(0, sum);
             var passed = 0;
             for (var i = 0; i < weights.Count; i++)
             {
                 passed += weights[i].weight;
-                if (rand <= passed)
+                if (rand < passed)
                     return i;
             }
 
@@ -345,7 +344,7 @@ namespace Alnolin.FootballEntity
                 var action = CurrentActions[actionIndex];
                 // Actions that became invalid since the round was built are skipped rather than
                 // failed.
-                if(!action.IsValid(this))
+                if(action == null || !action.IsValid(this))
                     continue;
                 
                 action.OnInit();
@@ -359,7 +358,7 @@ namespace Alnolin.FootballEntity
                 if (playedIntro)
                     yield return PlayLangAudioAndWait("SS_INTRO");
                 else if (UnityEngine.Random.Range(0, 100) < 40) yield return PlayLangAudioAndWait("SS_INTRO_FAKE");
-                else yield return new WaitForSeconds(UnityEngine.Random.Range(0, 1));
+                else yield return new WaitForSeconds(UnityEngine.Random.Range(0f, 1f));
 
                 // Actions that show a countdown start with an empty description. The loop below
                 // fills it with the formatted seconds.
@@ -918,7 +917,7 @@ namespace Alnolin.FootballEntity
             for (var i = 0; i < weights.Length; i++)
             {
                 passed += weights[i];
-                if (rand <= passed)
+                if (rand < passed)
                     return i;
             }
             return 0;
