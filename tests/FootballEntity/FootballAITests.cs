@@ -78,7 +78,7 @@ namespace Tests.FootballEntityPart
 
             h.Round.Players[1].KillPlayer(Vector3.zero);
             FrameClock.Run(10.5f);
-            Assert.Same(h.Round.Players.First(p => p.hauntingTarget(h.AI)), h.AI.hauntingPlayer);
+            Assert.True(h.AI.hauntingPlayer.isPlayerControlled && !h.AI.hauntingPlayer.isPlayerDead);
             Assert.NotSame(h.Round.Players[1], h.AI.hauntingPlayer);
             Assert.Equal(h.AI.hauntingPlayer.actualClientId, h.AI.OwnerClientId);
         }
@@ -152,6 +152,7 @@ namespace Tests.FootballEntityPart
             h.Call("SwitchState", 2, 0f);
             h.AI.agent.Warp(h.Center + new Vector3(0f, 0f, -80f));
             Assert.True(FrameClock.RunUntil(() => h.Distance < 30f, 6.5f));
+            Assert.True(h.AI.creatureAnimator.GetBool("Walk"));
             Assert.Equal(2, h.State);
 
             h.Player.transform.position = h.AI.transform.position + new Vector3(0f, 0f, 150f);
@@ -169,10 +170,5 @@ namespace Tests.FootballEntityPart
             Assert.True(h.Distance < 1.5f);
             Assert.NotNull(typeof(FootballAI).GetField("SimonSaysCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(h.AI));
         }
-    }
-
-    internal static class PlayerExtensions
-    {
-        public static bool hauntingTarget(this PlayerControllerB p, FootballAI ai) => p == ai.hauntingPlayer;
     }
 }

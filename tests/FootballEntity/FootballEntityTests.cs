@@ -182,8 +182,9 @@ namespace Tests.FootballEntityPart
 
             var patch = "Alnolin.FootballEntity.SimonSays.Actions.PlayerControllerBPatch";
             var victim = round.Players[2];
+            var before = Football.Static(patch, "lastHitPlayer");
             round.Players[1].DamagePlayerFromOtherClientServerRpc(5, Vector3.zero, 3);
-            Assert.NotSame(round.Players[1], Football.Static(patch, "lastHitPlayer"));
+            Assert.Same(before, Football.Static(patch, "lastHitPlayer"));
             FrameClock.Step();
             victim.DamagePlayerFromOtherClientServerRpc(5, Vector3.zero, 0);
             Assert.Same(victim, Football.Static(patch, "lastHitPlayer"));

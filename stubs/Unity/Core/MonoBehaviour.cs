@@ -18,6 +18,18 @@ namespace UnityEngine
             awoken = false;
             started = false;
             coroutines = new List<Coroutine>();
+            ResetUnserializedFields();
+        }
+
+        /// <summary>Like the engine, a copy gets only the serialized fields (public or [SerializeField], not readonly) of its
+        /// original; a script's other fields start as a new instance has them.</summary>
+        private void ResetUnserializedFields()
+        {
+            object fresh;
+            try { fresh = Activator.CreateInstance(GetType(), true); } catch (Exception) { return; }
+            for (var t = GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) f.SetValue(this, f.GetValue(fresh));
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
