@@ -21,6 +21,7 @@ namespace Tests.FootballEntityPart
         public readonly FootballAI AI;
         public readonly Vector3 Center = new Vector3(600f, 0f, 600f);
         private readonly List<GameObject> nodes = new List<GameObject>();
+        private readonly bool inShipPhase, landed;
 
         public Haunt(PlayerControllerB spawnedBy = null, params int[] alsoControlled)
         {
@@ -35,6 +36,7 @@ namespace Tests.FootballEntityPart
                 node.transform.position = Center + Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 25f);
                 nodes.Add(node);
             }
+            (inShipPhase, landed) = (Round.Ship.inShipPhase, Round.Ship.shipHasLanded);
             Round.Ship.inShipPhase = false;
             var reference = Round.Rounds.SpawnEnemyGameObject(Center + new Vector3(0f, 0f, -30f), 0f, -1, Plugin.EnemyDef);
             reference.TryGet(out var spawned);
@@ -54,6 +56,7 @@ namespace Tests.FootballEntityPart
         {
             Football.Clear();
             foreach (var n in nodes) UnityEngine.Object.Destroy(n);
+            (Round.Ship.inShipPhase, Round.Ship.shipHasLanded) = (inShipPhase, landed);
             foreach (var p in Round.Players)
             {
                 p.isPlayerDead = p.isCrouching = false;
@@ -135,7 +138,7 @@ namespace Tests.FootballEntityPart
                 Assert.Contains(h.AI.AudioSFX.played, c => c.name.StartsWith("Vanish"));
                 Assert.Contains("Flicker", light.triggers);
             }
-            finally { h.Round.Rounds.allPoweredLightsAnimators.Remove(light); }
+            finally { h.Round.Rounds.allPoweredLightsAnimators.Remove(light); UnityEngine.Object.Destroy(light.gameObject); }
         }
 
         [Fact]

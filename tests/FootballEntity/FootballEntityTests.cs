@@ -289,6 +289,8 @@ namespace Tests.FootballEntityPart
             Assert.True((bool)Football.Static(compat, "isEmoting"));
             local.PlayAnim("none");
             Assert.False((bool)Football.Static(compat, "isEmoting"));
+            UnityEngine.Object.Destroy(local.gameObject);
+            UnityEngine.Object.Destroy(remote.gameObject);
         }
 
         [Fact]
@@ -314,7 +316,7 @@ namespace Tests.FootballEntityPart
                 Assert.True(visual.transform.localScale.x < 1.1f);
                 Assert.Equal(0f, AudioSpectrum.spectrumValue);
             }
-            finally { SSDisplayUI.SetSong(null); SSDisplayUI.SetVisible(false); }
+            finally { SSDisplayUI.SetSong(null); SSDisplayUI.SetVisible(false); UnityEngine.Object.Destroy(song.gameObject); }
         }
     }
 }

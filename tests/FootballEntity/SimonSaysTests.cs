@@ -92,6 +92,7 @@ namespace Tests.FootballEntityPart
             lever.transform.position = h.Center + new Vector3(10f, 0f, 0f);
             h.Round.Ship.shipHasLanded = true;
             var voice = StartOfRound.Instance.voiceChatModule.FindPlayer(StartOfRound.Instance.voiceChatModule.LocalPlayerName);
+            p.playerBodyAnimator = new GameObject("Body").AddComponent<Animator>();
             try
             {
                 if (name.EndsWith("Player")) Assert.False(info.IsValid(h.AI));
@@ -101,7 +102,7 @@ namespace Tests.FootballEntityPart
                 {
                     p.isCrouching = p.isJumping = p.performingEmote = p.isSprinting = voice.IsSpeaking = false;
                     p.cameraUp = p.timeSinceStartingEmote = 0f;
-                    p.playerBodyAnimator = new GameObject("Body").AddComponent<Animator>();
+                    p.playerBodyAnimator.SetInteger("emoteNumber", 0);
                     h.Round.Players[1].health = 100;
                     h.Round.Players[1].isPlayerDead = false;
                     h.Round.Players[1].isPlayerControlled = true;
@@ -123,7 +124,8 @@ namespace Tests.FootballEntityPart
             {
                 p.ItemSlots[0] = null;
                 p.isSprinting = voice.IsSpeaking = false;
-                foreach (var o in new Component[] { weapon, lever }) UnityEngine.Object.Destroy(o.gameObject);
+                foreach (var o in new Component[] { weapon, lever, p.playerBodyAnimator }) UnityEngine.Object.Destroy(o.gameObject);
+                p.playerBodyAnimator = null;
             }
         }
 
