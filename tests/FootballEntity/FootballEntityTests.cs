@@ -101,7 +101,9 @@ namespace Tests.FootballEntityPart
             var d = Football.Moon("D", 10, 20, 33);
             var d2 = Football.Moon("D");
             var odd = Football.Moon("Q", 8);
-            var ship = Football.NewShip(safe, d, d2, odd);
+            var ship = Football.NewShip(safe, d, d2);
+            Assert.Single(d.Enemies);
+            ship.levels = ship.levels.Append(odd).ToArray();
             FrameClock.Run(0.2f);
 
             Assert.Empty(safe.Enemies);

@@ -130,12 +130,13 @@ namespace Tests.FootballEntityPart
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void ObeyingOnlySimonWinsAndAnythingElseKills(bool obedient)
+        [InlineData(true, "Crouch", 0)]
+        [InlineData(false, "Dance", 1)]
+        public void ObeyingOnlySimonWinsAndAnythingElseKills(bool obedient, string order, int emote)
         {
             GameFixture.Load();
-            using var only = OnlyAction("Crouch");
+            using var only = OnlyAction(order);
+            int maxEmote = 0;
             using var h = new Haunt(null, 1);
             var real = Lang.Get("SS_INTRO").Audio;
             var titles = new HashSet<string>();
@@ -152,6 +153,7 @@ namespace Tests.FootballEntityPart
                 }
                 h.Player.isCrouching = obedient && simonSaid;
                 if (SSDisplayUI.Instance.isActiveAndEnabled) titles.Add(SSDisplayUI.Instance.TitleLabel.text);
+                maxEmote = Math.Max(maxEmote, h.AI.creatureAnimator.GetInteger("Emote"));
             };
             int logged = GameFixture.Log.Lines.Count;
             FrameClock.OnFrame += brain;
@@ -164,9 +166,11 @@ namespace Tests.FootballEntityPart
 
             var voice = h.AI.creatureVoice.played.Select(c => c.name).ToList();
             Assert.Contains("VO_en_SS_Start", voice);
-            Assert.Contains("VO_en_SS_Crouch", voice);
+            Assert.Contains("VO_en_SS_" + order, voice);
             Assert.Contains("Simon Says", titles);
-            Assert.Contains("Crouch!", titles);
+            Assert.Contains(order + "!", titles);
+            Assert.Equal(emote, maxEmote);
+            Assert.Equal(0, h.AI.creatureAnimator.GetInteger("Emote"));
             Assert.Equal(!obedient, h.Player.isPlayerDead);
             Assert.Contains(obedient ? "VO_en_SS_Winner" : "VO_en_SS_Loser", voice);
             var lines = GameFixture.Log.Lines.Skip(logged).ToList();
