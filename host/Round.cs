@@ -78,6 +78,10 @@ namespace Host
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
             Terminal = new GameObject("Terminal").AddComponent<Terminal>();
+            var info = ScriptableObject.CreateInstance<TerminalKeyword>();
+            info.word = info.name = "info";
+            info.isVerb = true;
+            Terminal.terminalNodes.allKeywords = new[] { info };
             Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             Session.connectedPlayers = PlayerCount;
@@ -143,11 +147,12 @@ namespace Host
             Rounds.LoadNewLevel(Seed, moon);
             Ship.fullyLoadedPlayers.Clear();
             Ship.fullyLoadedPlayers.AddRange(Players.Select(p => p.playerClientId));
-            for (int i = 0; i < 8; i++) new GameObject($"AINode{i}") { tag = "AINode" }.transform.position = Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 40f);
             Rounds.SetPowerOffAtStart();
             Rounds.FinishGeneratingLevel();
             Ship.inShipPhase = false;
             Ship.shipHasLanded = true;
+            Rounds.outsideAINodes = AINodes("OutsideAINode", new Vector3(0f, 0f, 40f));
+            Rounds.insideAINodes = AINodes("AINode", new Vector3(0f, -100f, 0f));
         }
 
         /// <summary>Spawns one of each enemy, map object and scrap item on the current level's lists, near the first player.</summary>
@@ -197,6 +202,17 @@ namespace Host
             go.GetComponent<NetworkObject>().Spawn();
             FrameClock.Run(0.1f);
             return Cruiser;
+        }
+
+        /// <summary>The level's AI nodes: a ring of tagged points around the center, as the moon's scene places them.</summary>
+        private static GameObject[] AINodes(string tag, Vector3 center)
+        {
+            return Enumerable.Range(0, 8).Select(i =>
+            {
+                var node = new GameObject(tag) { tag = tag };
+                node.transform.position = center + Quaternion.Euler(0f, i * 45f, 0f) * new Vector3(0f, 0f, 25f);
+                return node;
+            }).ToArray();
         }
 
         public void Leave()

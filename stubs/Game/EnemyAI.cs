@@ -39,6 +39,7 @@ public class EnemyAI : NetworkBehaviour
     public int thisEnemyIndex;
     public bool isOutside;
     public float tempDist;
+    public bool isClientCalculatingAI;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void Start()
@@ -46,6 +47,7 @@ public class EnemyAI : NetworkBehaviour
         agent ??= GetComponentInChildren<NavMeshAgent>();
         thisEnemyIndex = RoundManager.Instance.numberOfEnemiesInScene++;
         destination = transform.position;
+        serverPosition = transform.position;
         isOutside = enemyType != null && enemyType.isOutsideEnemy;
         foreach (var hitBox in GetComponentsInChildren<EnemyAICollisionDetect>()) hitBox.mainScript ??= this;
         allAINodes = GameObject.FindGameObjectsWithTag("AINode");
@@ -86,11 +88,30 @@ public class EnemyAI : NetworkBehaviour
             }
         }
         if (moveTowardsDestination && agent != null) agent.SetDestination(destination);
+        SyncPositionToClients();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void OnCollideWithPlayer(Collider other)
     {
+    }
+
+    public virtual void EnableEnemyMesh(bool enable, bool overrideDoNotSet = false)
+    {
+        foreach (var r in skinnedMeshRenderers) r.enabled = enable;
+        foreach (var r in meshRenderers) r.enabled = enable;
+    }
+
+    /// <summary>Hands the enemy to another client, which then runs its AI.</summary>
+    public void ChangeOwnershipOfEnemy(ulong newOwnerClientId)
+    {
+        if (NetworkObject != null && NetworkObject.OwnerClientId != newOwnerClientId) NetworkObject.ChangeOwnership(newOwnerClientId);
+    }
+
+    public void SetClientCalculatingAI(bool enable)
+    {
+        isClientCalculatingAI = enable;
+        if (agent != null) agent.enabled = enable;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -201,7 +222,7 @@ public class EnemyAI : NetworkBehaviour
     {
         if (isEnemyDead || inKillAnimation || stunNormalizedTimer > 0f) return null;
         PlayerControllerB component = other.gameObject.GetComponent<PlayerControllerB>();
-        if (component == null) return null;
+        if (component == null || component != GameNetworkManager.Instance.localPlayerController) return null;
         if (!PlayerIsTargetable(component, false, overrideIsInsideFactoryCheck))
         {
             Debug.Log("Player is not targetable");

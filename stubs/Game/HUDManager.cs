@@ -9,6 +9,10 @@ public class HUDManager : MonoBehaviour
 
     /// <summary>Every tip shown, as "header: body".</summary>
     public readonly List<string> tips = new List<string>();
+    /// <summary>Every chat message sent, as "playerId: text".</summary>
+    public readonly List<string> chatMessages = new List<string>();
+    public TMPro.TextMeshProUGUI typingIndicator;
+    public GameNetcodeStuff.PlayerControllerB localPlayer => GameNetworkManager.Instance?.localPlayerController;
 
     /// <summary>Every camera shake asked for.</summary>
     public readonly List<ScreenShakeType> shakes = new List<ScreenShakeType>();
@@ -28,6 +32,13 @@ public class HUDManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+        if (typingIndicator == null)
+        {
+            var canvas = new GameObject("Canvas");
+            canvas.transform.SetParent(transform, false);
+            typingIndicator = new GameObject("TypingIndicator").AddComponent<TMPro.TextMeshProUGUI>();
+            typingIndicator.transform.SetParent(canvas.transform, false);
+        }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -64,5 +75,11 @@ public class HUDManager : MonoBehaviour
     public void SetPlayerLevel(bool isDead, bool mostProfitable, bool allPlayersDead)
     {
         StartCoroutine(SetPlayerLevelSmoothly(allPlayersDead ? -50 : isDead ? -3 : mostProfitable ? 15 : 10));
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddTextToChatOnServer(string chatMessage, int playerId = -1)
+    {
+        chatMessages.Add(playerId + ": " + chatMessage);
     }
 }

@@ -64,6 +64,15 @@ namespace GameNetcodeStuff
         public bool disableLookInput;
         public bool disableMoveInput;
 
+        public PlayerControllerB spectatedPlayerScript;
+        public bool hasBegunSpectating;
+        public bool isJumping;
+        public bool isFallingFromJump;
+        public float timeSinceStartingEmote;
+        public float timeSincePlayerMoving;
+        public float cameraUp;
+        public float insanityLevel;
+
         /// <summary>While something makes the player sink, the sinking value rises to 1; otherwise it falls back.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update()
@@ -120,9 +129,12 @@ namespace GameNetcodeStuff
             }
         }
 
+        /// <summary>Raises the player's fear, and the round's for the local player, to at least this level.</summary>
         public void JumpToFearLevel(float targetFearLevel, bool onlyGoUp = true)
         {
             if (!onlyGoUp || targetFearLevel > fearLevel) fearLevel = targetFearLevel;
+            if (StartOfRound.Instance == null || this != StartOfRound.Instance.localPlayerController) return;
+            if (!onlyGoUp || targetFearLevel > StartOfRound.Instance.fearLevel) StartOfRound.Instance.fearLevel = targetFearLevel;
         }
 
         /// <summary>A weapon hit hurts the player by its force.</summary>
@@ -225,5 +237,24 @@ namespace GameNetcodeStuff
         }
 
         public void SetHoverTipAndCurrentInteractTrigger() => hoveringOverTrigger = null;
+
+        /// <summary>Another player hits this one: the damage lowers health and kills at zero.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DamagePlayerFromOtherClientServerRpc(int damageAmount, Vector3 hitDirection, int playerWhoHit)
+        {
+            if (isPlayerDead) return;
+            health -= damageAmount;
+            if (health <= 0) KillPlayer(hitDirection, true, CauseOfDeath.Bludgeoning);
+        }
+
+        /// <summary>The point is within range and inside the camera's view cone (or within proximity), and nothing of the level is in between.</summary>
+        public bool HasLineOfSightToPosition(Vector3 pos, float width = 45f, int range = 60, float proximityAwareness = -1f)
+        {
+            var eye = gameplayCamera.position;
+            float distance = Vector3.Distance(eye, pos);
+            if (distance >= range) return false;
+            if (Vector3.Angle(gameplayCamera.forward, pos - eye) > width && distance >= proximityAwareness) return false;
+            return !Physics.Linecast(eye, pos, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore);
+        }
     }
 }

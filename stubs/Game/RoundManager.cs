@@ -18,6 +18,11 @@ public class RoundManager : NetworkBehaviour
     public Transform spawnedScrapContainer;
     public GameObject[] outsideAINodes = new GameObject[0];
     public int numberOfEnemiesInScene;
+    public List<Animator> allPoweredLightsAnimators = new List<Animator>();
+    public UnityEngine.AI.NavMeshHit navHit;
+    public bool GotNavMeshPositionResult;
+    public bool hasInitializedLevelRandomSeed;
+    public System.Random LevelRandom;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -103,9 +108,6 @@ public class RoundManager : NetworkBehaviour
         return pos + new Vector3(Offset(), 0f, Offset());
     }
 
-    public Vector3 GetNavMeshPosition(Vector3 pos, UnityEngine.AI.NavMeshHit navMeshHit = default, float sampleRadius = 5f, int areaMask = -1) =>
-        UnityEngine.AI.NavMesh.SamplePosition(pos, out navMeshHit, sampleRadius, areaMask) ? navMeshHit.position : pos;
-
     /// <summary>The yaw (degrees) of the direction with the most free room around the position.</summary>
     public float YRotationThatFacesTheFarthestFromPosition(Vector3 pos, float maxDistance = 25f, int resolution = 6)
     {
@@ -127,5 +129,39 @@ public class RoundManager : NetworkBehaviour
         foreach (var enemy in SpawnedEnemies.ToArray())
             if (enemy != null && enemy.NetworkObject != null && enemy.NetworkObject.IsSpawned) enemy.NetworkObject.Despawn();
         SpawnedEnemies.Clear();
+    }
+
+    public void InitializeRandomNumberGenerators()
+    {
+        LevelRandom = new System.Random(StartOfRound.Instance != null ? StartOfRound.Instance.randomMapSeed : 0);
+        hasInitializedLevelRandomSeed = true;
+    }
+
+    /// <summary>Every powered light of the level flickers.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void FlickerLights(bool flickerFlashlights = false, bool disableFlashlights = false)
+    {
+        foreach (var light in allPoweredLightsAnimators) if (light != null) light.SetTrigger("Flicker");
+    }
+
+    /// <summary>The nearest point of the navigation mesh within the radius; GotNavMeshPositionResult tells whether one was found.</summary>
+    public Vector3 GetNavMeshPosition(Vector3 pos, UnityEngine.AI.NavMeshHit navMeshHit = default, float sampleRadius = 5f, int areaMask = -1)
+    {
+        GotNavMeshPositionResult = UnityEngine.AI.NavMesh.SamplePosition(pos, out navMeshHit, sampleRadius, areaMask);
+        return GotNavMeshPositionResult ? navMeshHit.position : pos;
+    }
+
+    public Vector3 GetRandomNavMeshPositionInRadiusSpherical(Vector3 pos, float radius = 10f, UnityEngine.AI.NavMeshHit navHit = default)
+    {
+        pos += Random.insideUnitSphere * radius;
+        return UnityEngine.AI.NavMesh.SamplePosition(pos, out navHit, radius, -1) ? navHit.position : pos;
+    }
+
+    /// <summary>The main entrance (id 0), outside or inside the facility.</summary>
+    public static EntranceTeleport FindMainEntranceScript(bool getOutsideEntrance = false)
+    {
+        foreach (var e in FindObjectsOfType<EntranceTeleport>())
+            if (e.entranceId == 0 && e.isEntranceToBuilding == getOutsideEntrance) return e;
+        return null;
     }
 }

@@ -33,6 +33,12 @@ public class StartOfRound : NetworkBehaviour
     public GameObject magnetLever;
     public bool magnetOn;
     public System.Collections.Generic.List<ulong> fullyLoadedPlayers = new System.Collections.Generic.List<ulong>();
+    public EndOfGameStats gameStats = new EndOfGameStats();
+    public Dissonance.DissonanceComms voiceChatModule;
+    public float averageVoiceAmplitude = 0.25f;
+    public float playerLookMagnitudeThisFrame;
+    public float timeAtMakingLastPersonalMovement;
+    public float fearLevel;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Awake()
@@ -40,6 +46,7 @@ public class StartOfRound : NetworkBehaviour
         Instance = this;
         allItemsList ??= ScriptableObject.CreateInstance<AllItemsList>();
         unlockablesList ??= ScriptableObject.CreateInstance<UnlockablesList>();
+        voiceChatModule ??= gameObject.AddComponent<Dissonance.DissonanceComms>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
