@@ -29,6 +29,21 @@ namespace Tests.FootballEntityPart
             foreach (var ai in UnityEngine.Object.FindObjectsOfType<FootballAI>(true)) UnityEngine.Object.DestroyImmediate(ai.gameObject);
         }
 
+        /// <summary>Runs make with the other parts' content registrations set aside, so only the football's own passes add to what it builds.</summary>
+        public static T WithoutOtherRegistrations<T>(Func<T> make)
+        {
+            var enemies = LethalLib.Modules.Enemies.spawnableEnemies.ToList();
+            var scrap = LethalLib.Modules.Items.scrapItems.ToList();
+            LethalLib.Modules.Enemies.spawnableEnemies.Clear();
+            LethalLib.Modules.Items.scrapItems.Clear();
+            try { return make(); }
+            finally
+            {
+                LethalLib.Modules.Enemies.spawnableEnemies.AddRange(enemies);
+                LethalLib.Modules.Items.scrapItems.AddRange(scrap);
+            }
+        }
+
         public static StartOfRound NewShip(params SelectableLevel[] levels)
         {
             var old = StartOfRound.Instance;
@@ -101,7 +116,7 @@ namespace Tests.FootballEntityPart
             var d = Football.Moon("D", 10, 20, 33);
             var d2 = Football.Moon("D");
             var odd = Football.Moon("Q", 8);
-            var ship = Football.NewShip(safe, d, d2);
+            var ship = Football.WithoutOtherRegistrations(() => Football.NewShip(safe, d, d2));
             Assert.Single(d.Enemies);
             ship.levels = ship.levels.Append(odd).ToArray();
             FrameClock.Run(0.2f);
@@ -147,7 +162,7 @@ namespace Tests.FootballEntityPart
         public void BestiaryFileIsAddedOnceAndTheScanNodeTakesItsId()
         {
             GameFixture.Load();
-            var terminal = NewTerminal(2);
+            var terminal = Football.WithoutOtherRegistrations(() => NewTerminal(2));
             var info = terminal.terminalNodes.allKeywords[0];
             Assert.Same(Plugin.EnemyNode, terminal.enemyFiles[2]);
             Assert.Equal(2, Plugin.EnemyNode.creatureFileID);
