@@ -27,6 +27,11 @@ namespace Tests.FootballEntityPart
         {
             Football.Clear();
             Player = Round.Players[0];
+            // The haunted player must be a living, controlled target when the entity picks one, whatever an earlier test left.
+            Player.isPlayerDead = false;
+            Player.inAnimationWithEnemy = null;
+            Player.isPlayerControlled = true;
+            Player.health = 100;
             foreach (var i in alsoControlled) { Round.Players[i].isPlayerControlled = true; Round.Players[i].transform.position = Center + new Vector3(i * 2f, 0f, 0f); }
             Player.transform.position = Center;
             Player.transform.rotation = Quaternion.identity;
