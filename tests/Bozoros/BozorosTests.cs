@@ -202,21 +202,28 @@ namespace Tests.BozorosPart
             Assert.Equal(spots.OrderBy(s => s.x), new[] { swarm, secondSwarm }.Select(s => s.transform.position).OrderBy(s => s.x));
         }
 
+        private static Item[] gameItems;
+
+        /// <summary>The game's gift box and plastic cup, made once (the moon keeps their prefabs) and on the item list only during the test.</summary>
         private (GameObject gift, GameObject cup) GameItems()
         {
             var items = GameFixture.Round.Ship.allItemsList.itemsList;
-            var gift = items.FirstOrDefault(i => i.itemId == 152767)?.spawnPrefab;
-            var cup = items.FirstOrDefault(i => i.itemName == "Plastic cup")?.spawnPrefab;
-            if (gift != null) return (gift, cup);
-            gift = Prefab("GiftBox", typeof(NetworkObject), typeof(MeshRenderer), typeof(GiftBoxItem));
-            Make(gift, "ScanNode", typeof(ScanNodeProperties));
-            cup = Prefab("PlasticCup", typeof(NetworkObject), typeof(MeshFilter), typeof(MeshRenderer), typeof(GrabbableObject));
-            Make(cup, "ScanNode", typeof(ScanNodeProperties));
-            var cupItem = ItemOf("Plastic cup", cup);
-            cup.GetComponent<GrabbableObject>().itemProperties = cupItem;
-            items.Add(ItemOf("Gift", gift, id: 152767));
-            items.Add(cupItem);
-            return (gift, cup);
+            if (gameItems == null)
+            {
+                var gift = Prefab("GiftBox", typeof(NetworkObject), typeof(MeshRenderer), typeof(GiftBoxItem));
+                Make(gift, "ScanNode", typeof(ScanNodeProperties));
+                var cup = Prefab("PlasticCup", typeof(NetworkObject), typeof(MeshFilter), typeof(MeshRenderer), typeof(GrabbableObject));
+                Make(cup, "ScanNode", typeof(ScanNodeProperties));
+                var cupItem = ItemOf("Plastic cup", cup);
+                cup.GetComponent<GrabbableObject>().itemProperties = cupItem;
+                gameItems = new[] { ItemOf("Gift", gift, id: 152767), cupItem };
+            }
+            foreach (var item in gameItems.Where(i => !items.Contains(i)))
+            {
+                items.Add(item);
+                restore.Add(() => items.Remove(item));
+            }
+            return (gameItems[0].spawnPrefab, gameItems[1].spawnPrefab);
         }
 
         [Theory]

@@ -214,7 +214,15 @@ namespace Tests.NoConsoleSpam
                     sand.OnExit(feet);
                     return E( "Set local player to sinking!", "Quicksand is sinking local player!", "Quicksand is sinking local player! B", "Quicksand is sinking local player! C", "Quicksand is not sinking local player!");
                 }),
-                (20, 1, () => { enemy.MeetsStandardPlayerCollisionConditions(feet); return E( "Player is not targetable"); }),
+                (20, 1, () =>
+                {
+                    // The game checks only the local player's touches.
+                    var local = GameNetworkManager.Instance.localPlayerController;
+                    GameNetworkManager.Instance.localPlayerController = player;
+                    try { enemy.MeetsStandardPlayerCollisionConditions(feet); }
+                    finally { GameNetworkManager.Instance.localPlayerController = local; }
+                    return E( "Player is not targetable");
+                }),
                 (21, 3, () =>
                 {
                     foreach (float z in new[] { 0f, 2004f, 2010f }) masked.DetectNoise(new Vector3(0f, 0f, z), 1f);
