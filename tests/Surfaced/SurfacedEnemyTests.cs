@@ -156,7 +156,10 @@ namespace Tests.SurfacedPart
         {
             var player = Ready(new Vector3(21000f + scale * 100f, 0f, 0f));
             var urchin = Spawn<UrchinAI>("Urchin", player.transform.position + new Vector3(0f, 0f, 1f));
+            // Out of the hit box while the prick cooldown runs, so only the touch below pricks.
+            player.transform.position += new Vector3(50f, 0f, 0f);
             FrameClock.Run(1.1f);
+            player.transform.position -= new Vector3(50f, 0f, 0f);
             urchin.transform.localScale = Vector3.one * scale;
             urchin.OnCollideWithPlayer(player.thisController);
             urchin.OnCollideWithPlayer(player.thisController);

@@ -15,9 +15,7 @@ namespace Tests.SurfacedPart
         /// <summary>The local player alive, unhurt, empty-handed and facing +z at the position; the ship landed.</summary>
         public static PlayerControllerB Ready(Vector3 at)
         {
-            foreach (var o in Object.FindObjectsOfType<Component>().Where(c => c is NetworkObject && c.GetComponentsInChildren<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(Surfaced.Plugin).Assembly || b is Seamine || b is Bertha)))
-                Object.Destroy(o.gameObject);
-            FrameClock.Step();
+            Clear();
             var p = Round.Players[0];
             if (p.playerBodyAnimator == null)
             {
@@ -40,6 +38,15 @@ namespace Tests.SurfacedPart
             Round.Ship.shipHasLanded = true;
             Round.Ship.shipIsLeaving = false;
             return p;
+        }
+
+        /// <summary>Removes what the part's tests placed, and the horses' launch lists that outlive them (a horse still touching the player launches it again each frame).</summary>
+        public static void Clear()
+        {
+            foreach (var o in Object.FindObjectsOfType<Component>().Where(c => c is NetworkObject && c.GetComponentsInChildren<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(Surfaced.Plugin).Assembly || b is Seamine || b is Bertha)))
+                Object.Destroy(o.gameObject);
+            FrameClock.Step();
+            Surfaced.Patches.SurfacedPatches.playersBeingLaunched.Clear();
         }
 
         /// <summary>Spawns the enemy the part registered under that name, as the round does, and runs its first frame.</summary>

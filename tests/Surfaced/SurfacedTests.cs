@@ -124,6 +124,8 @@ namespace Tests.SurfacedPart
             Assert.True(GameFixture.Log.Has(line));
             player.PlayerHitGroundEffects();
             Assert.Equal(health, player.health);
+            Clear();
+            player.externalForces = Vector3.zero;
         }
 
         [Fact]
