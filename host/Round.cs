@@ -77,11 +77,15 @@ namespace Host
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
-            Terminal = new GameObject("Terminal").AddComponent<Terminal>();
+            var terminal = new GameObject("Terminal");
+            terminal.SetActive(false);
+            Terminal = terminal.AddComponent<Terminal>();
             var info = ScriptableObject.CreateInstance<TerminalKeyword>();
             info.word = info.name = "info";
             info.isVerb = true;
+            Terminal.terminalNodes = ScriptableObject.CreateInstance<TerminalNodesList>();
             Terminal.terminalNodes.allKeywords = new[] { info };
+            terminal.SetActive(true);
             Hud = new GameObject("HUDManager").AddComponent<HUDManager>();
             new GameObject("SoundManager").AddComponent<SoundManager>();
             Session.connectedPlayers = PlayerCount;
