@@ -105,8 +105,11 @@ namespace Tests.Menstalker
             round.Rounds.SpawnEnemyGameObject(at, 0f, -1, type).TryGet(out var netObject);
             created.Add(netObject.gameObject);
             FrameClock.Step();
-            netObject.GetComponent<EnemyAI>().allAINodes = new GameObject[0];
-            return netObject.GetComponent<EnemyAI>();
+            var ai = netObject.GetComponent<EnemyAI>();
+            // The test places its own nodes: the round's nodes, taken on the first frame, are forgotten.
+            ai.allAINodes = new GameObject[0];
+            ai.currentSearch?.unsearchedNodes.Clear();
+            return ai;
         }
 
         private GameObject Make(string name, Vector3 at)
