@@ -62,6 +62,9 @@ namespace Tests.SurfacedPart
         {
             var player = Ready(at);
             var mantis = Spawn<MantisshrimpAI>("Mantisshrimp", at + new Vector3(0f, 0f, 1.8f));
+            // Its group lands at random within 4 units, where its hit box may kill the player first: the group waits out of reach.
+            foreach (var other in Object.FindObjectsOfType<MantisshrimpAI>().Where(m => m != mantis))
+                other.transform.position = other.destination = at + new Vector3(0f, 0f, -60f);
             mantis.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
             FrameClock.Run(0.3f);
             return mantis;

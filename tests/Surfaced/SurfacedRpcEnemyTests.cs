@@ -18,9 +18,10 @@ namespace Tests.SurfacedPart
             return crab;
         }
 
-        private static BellCrabAI GrabbedCrab(out GrabbableObject item)
+        /// <summary>Each caller grabs at its own spot: a spot another grab used may still hold what it left (its holder's body).</summary>
+        private static BellCrabAI GrabbedCrab(float x, out GrabbableObject item)
         {
-            var player = Ready(new Vector3(30000f + Random.Range(0, 50) * 100f, 0f, 0f));
+            var player = Ready(new Vector3(x, 0f, 0f));
             var crab = IdleCrab(player.transform.position);
             item = Item<GrabbableObject>("Blahuce", player.transform.position);
             Hold(player, item);
@@ -60,7 +61,7 @@ namespace Tests.SurfacedPart
         [Fact]
         public void GrabbedBellCrabIsHeldTwoHandedAndSnips()
         {
-            var crab = GrabbedCrab(out var item);
+            var crab = GrabbedCrab(30000f, out var item);
             var player = Round.Players[0];
             Assert.Same(player, crab.playerHoldingCrab);
             Assert.Same(crab, player.inAnimationWithEnemy);
@@ -83,7 +84,7 @@ namespace Tests.SurfacedPart
         [InlineData("hit")]
         public void BellCrabDropsFromItsHolder(string cause)
         {
-            var crab = GrabbedCrab(out _);
+            var crab = GrabbedCrab(cause switch { "discard" => 31000f, "death" => 32000f, _ => 33000f }, out _);
             var player = Round.Players[0];
             if (cause == "discard") player.Discard_performed();
             if (cause == "death") player.KillPlayer(Vector3.zero);
