@@ -21,6 +21,7 @@ namespace Tests.FootballEntityPart
         public readonly FootballAI AI;
         public readonly Vector3 Center = new Vector3(600f, 0f, 600f);
         private readonly List<GameObject> nodes = new List<GameObject>();
+        private readonly List<GameObject> setAside = new List<GameObject>();
         private readonly bool inShipPhase, landed;
 
         public Haunt(PlayerControllerB spawnedBy = null, params int[] alsoControlled)
@@ -32,9 +33,16 @@ namespace Tests.FootballEntityPart
             Player.inAnimationWithEnemy = null;
             Player.isPlayerControlled = true;
             Player.health = 100;
+            Player.isInsideFactory = false;
+            Round.Ship.allPlayersDead = false;
+            // Other parts' enemies (which follow, touch or grab the player) and AI nodes left in the scene are set aside while the entity haunts.
+            foreach (var e in UnityEngine.Object.FindObjectsOfType<EnemyAI>()) setAside.Add(e.gameObject);
+            setAside.AddRange(GameObject.FindGameObjectsWithTag("OutsideAINode"));
+            foreach (var g in setAside) g.SetActive(false);
             foreach (var i in alsoControlled) { Round.Players[i].isPlayerControlled = true; Round.Players[i].transform.position = Center + new Vector3(i * 2f, 0f, 0f); }
             Player.transform.position = Center;
             Player.transform.rotation = Quaternion.identity;
+            Player.gameplayCamera.localRotation = Quaternion.identity;
             for (int i = 0; i < 8; i++)
             {
                 var node = new GameObject("OutsideAINode") { tag = "OutsideAINode" };
@@ -61,6 +69,7 @@ namespace Tests.FootballEntityPart
         {
             Football.Clear();
             foreach (var n in nodes) UnityEngine.Object.Destroy(n);
+            foreach (var g in setAside) if (g) g.SetActive(true);
             (Round.Ship.inShipPhase, Round.Ship.shipHasLanded) = (inShipPhase, landed);
             foreach (var p in Round.Players)
             {
