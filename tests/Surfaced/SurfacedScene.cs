@@ -17,9 +17,9 @@ namespace Tests.SurfacedPart
         {
             Clear();
             var p = Round.Players[0];
-            if (p.playerBodyAnimator == null)
+            if (p.playerBodyAnimator == null) p.playerBodyAnimator = p.gameObject.AddComponent<Animator>();
+            if (p.bodyParts.Length < 6)
             {
-                p.playerBodyAnimator = p.gameObject.AddComponent<Animator>();
                 p.bodyParts = Enumerable.Range(0, 6).Select(i => new GameObject($"BodyPart{i}").transform).ToArray();
                 foreach (var part in p.bodyParts) part.SetParent(p.transform, false);
             }
