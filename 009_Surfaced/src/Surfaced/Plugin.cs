@@ -12,7 +12,9 @@ using SolidLib;
 using Surfaced.Patches;
 using SolidLib.Registry;
 using UnityEngine.AI;
+using UnityEngine.Animations;
 using UnityEngine.Rendering;
+using UnityEngine.InputSystem;
 using Unity.Netcode;
 
 namespace Surfaced

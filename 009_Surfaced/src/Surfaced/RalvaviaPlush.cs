@@ -10,6 +10,7 @@ using static SolidLib.Registry.Registries;
 using Surfaced.Patches;
 using Unity.Netcode;
 using UnityEngine;
+using UnityEngine.Animations;
 using UnityEngine.AI;
 using UnityEngine.Rendering;
 using static UnityEngine.Object;
