@@ -20,6 +20,8 @@ namespace Tests
         {
             if (Log.Attached) return;
             Log.Attached = true;
+            // One seed for the engine's random, so a run repeats the same rolls.
+            UnityEngine.Random.InitState(1);
             BepInEx.Logging.Logger.Listeners.Add(Log);
             Loader.Start(GameDir, Path.Combine(Program.DefaultGameDir, "BepInEx", "plugins"), console: false);
         }
