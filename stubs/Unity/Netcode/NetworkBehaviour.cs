@@ -169,10 +169,9 @@ namespace Unity.Netcode
     public struct ServerRpcReceiveParams { public ulong SenderClientId; }
     public struct ServerRpcSendParams { }
     public struct ServerRpcParams { public ServerRpcSendParams Send; public ServerRpcReceiveParams Receive; }
-    public struct ClientRpcSendParams { public IReadOnlyList<ulong> TargetClientIds; public NativeArrayStub TargetClientIdsNativeArray; }
+    public struct ClientRpcSendParams { public IReadOnlyList<ulong> TargetClientIds; }
     public struct ClientRpcReceiveParams { }
     public struct ClientRpcParams { public ClientRpcSendParams Send; public ClientRpcReceiveParams Receive; }
-    public struct NativeArrayStub { }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class RpcAttribute : Attribute
