@@ -55,6 +55,14 @@ namespace Host
                 player.gameplayCamera = new GameObject("PlayerCamera").transform;
                 player.gameplayCamera.SetParent(go.transform, false);
                 player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
+                player.playerBodyAnimator = new GameObject("ScavengerModel").AddComponent<Animator>();
+                player.playerBodyAnimator.transform.SetParent(go.transform, false);
+                player.bodyParts = Enumerable.Range(0, 11).Select(b => new GameObject($"BodyPart{b}").transform).ToArray();
+                foreach (var (part, b) in player.bodyParts.Select((part, b) => (part, b)))
+                {
+                    part.SetParent(player.playerBodyAnimator.transform, false);
+                    part.localPosition = new Vector3(0f, 0.15f * b, 0f);
+                }
                 Players.Add(player);
                 go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
             }
@@ -73,7 +81,12 @@ namespace Host
             var gameItems = new GameObject("GameItems");
             gameItems.SetActive(false);
             Ship.allItemsList = ScriptableObject.CreateInstance<AllItemsList>();
-            Ship.allItemsList.itemsList.AddRange(new[] { GameItem("Hive", gameItems.transform), GameItem("Gift", gameItems.transform) });
+            Ship.allItemsList.itemsList.AddRange(new[]
+            {
+                GameItem("Hive", gameItems.transform, 0, typeof(GrabbableObject)),
+                GameItem("Gift", gameItems.transform, 152767, typeof(GiftBoxItem), typeof(MeshRenderer)),
+                GameItem("Plastic cup", gameItems.transform, 0, typeof(GrabbableObject), typeof(MeshFilter), typeof(MeshRenderer)),
+            });
             systems.AddComponent<NetworkObject>();
             systems.SetActive(true);
             systems.GetComponent<NetworkObject>().Spawn();
@@ -103,16 +116,18 @@ namespace Host
             return level;
         }
 
-        /// <summary>One of the game's own scrap items; its prefab stays under an inactive holder, as an asset does.</summary>
-        private static Item GameItem(string name, Transform holder)
+        /// <summary>One of the game's own scrap items with its id; its prefab, with its scan node, stays under an inactive holder, as an asset does.</summary>
+        private static Item GameItem(string name, Transform holder, int id, params Type[] components)
         {
             var item = ScriptableObject.CreateInstance<Item>();
             item.name = item.itemName = name;
+            item.itemId = id;
             item.isScrap = true;
-            item.spawnPrefab = new GameObject(name);
+            item.spawnPrefab = new GameObject(name, typeof(NetworkObject));
             item.spawnPrefab.transform.SetParent(holder);
-            item.spawnPrefab.AddComponent<NetworkObject>();
-            item.spawnPrefab.AddComponent<GrabbableObject>().itemProperties = item;
+            foreach (var type in components) item.spawnPrefab.AddComponent(type);
+            item.spawnPrefab.GetComponent<GrabbableObject>().itemProperties = item;
+            new GameObject("ScanNode", typeof(ScanNodeProperties)).transform.SetParent(item.spawnPrefab.transform, false);
             return item;
         }
 
@@ -121,6 +136,7 @@ namespace Host
         {
             var moon = Ship.levels[1];
             BuyFurniture();
+            FrameClock.Run(1f);
             Land(moon);
             SpawnLevelContent();
             DeliverCruiser();
@@ -157,6 +173,24 @@ namespace Host
             Ship.shipHasLanded = true;
             Rounds.outsideAINodes = AINodes("OutsideAINode", new Vector3(0f, 0f, 40f));
             Rounds.insideAINodes = AINodes("AINode", new Vector3(0f, -100f, 0f));
+            PlaceMainEntrance();
+        }
+
+        private EntranceTeleport[] mainEntrance = new EntranceTeleport[0];
+
+        /// <summary>The level's main entrance (id 0): the door outside and the one inside, each leading to the other.</summary>
+        private void PlaceMainEntrance()
+        {
+            foreach (var door in mainEntrance) UnityEngine.Object.Destroy(door.gameObject);
+            mainEntrance = new[] { (true, new Vector3(0f, 0f, 20f)), (false, new Vector3(0f, -100f, -30f)) }.Select(d =>
+            {
+                var door = new GameObject("EntranceTeleportA").AddComponent<EntranceTeleport>();
+                (door.isEntranceToBuilding, door.transform.position) = d;
+                door.entrancePoint = new GameObject("EntrancePoint").transform;
+                door.entrancePoint.SetParent(door.transform, false);
+                return door;
+            }).ToArray();
+            (mainEntrance[0].exitPoint, mainEntrance[1].exitPoint) = (mainEntrance[1].entrancePoint, mainEntrance[0].entrancePoint);
         }
 
         /// <summary>Spawns one of each enemy, map object and scrap item on the current level's lists, near the first player.</summary>

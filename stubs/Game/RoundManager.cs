@@ -78,8 +78,13 @@ public class RoundManager : NetworkBehaviour
         return netObject;
     }
 
-    /// <summary>The stand-in level's main entrance stands at the origin.</summary>
-    public static Vector3 FindMainEntrancePosition(bool getTeleportPosition = false, bool getOutsideEntrance = false) => Vector3.zero;
+    /// <summary>Where the level's main entrance stands, outside or inside as asked (its teleport point if asked); the origin when the level has none.</summary>
+    public static Vector3 FindMainEntrancePosition(bool getTeleportPosition = false, bool getOutsideEntrance = false)
+    {
+        var entrance = FindMainEntranceScript(getOutsideEntrance);
+        if (entrance == null) return Vector3.zero;
+        return getTeleportPosition && entrance.entrancePoint != null ? entrance.entrancePoint.position : entrance.transform.position;
+    }
 
     /// <summary>The level (its dungeon and props) has finished generating.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]

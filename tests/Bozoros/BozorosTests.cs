@@ -85,14 +85,13 @@ namespace Tests.BozorosPart
             return type;
         }
 
-        private static Item ItemOf(string name, GameObject prefab, int min = 0, int max = 0, int id = 0)
+        private static Item ItemOf(string name, GameObject prefab, int min = 0, int max = 0)
         {
             var item = ScriptableObject.CreateInstance<Item>();
             item.itemName = name;
             item.spawnPrefab = prefab;
             item.minValue = min;
             item.maxValue = max;
-            item.itemId = id;
             return item;
         }
 
@@ -202,28 +201,11 @@ namespace Tests.BozorosPart
             Assert.Equal(spots.OrderBy(s => s.x), new[] { swarm, secondSwarm }.Select(s => s.transform.position).OrderBy(s => s.x));
         }
 
-        private static Item[] gameItems;
-
-        /// <summary>The game's gift box and plastic cup, made once (the moon keeps their prefabs) and on the item list only during the test.</summary>
-        private (GameObject gift, GameObject cup) GameItems()
+        /// <summary>The game's gift box and plastic cup, from the game's item list.</summary>
+        private static (GameObject gift, GameObject cup) GameItems()
         {
             var items = GameFixture.Round.Ship.allItemsList.itemsList;
-            if (gameItems == null)
-            {
-                var gift = Prefab("GiftBox", typeof(NetworkObject), typeof(MeshRenderer), typeof(GiftBoxItem));
-                Make(gift, "ScanNode", typeof(ScanNodeProperties));
-                var cup = Prefab("PlasticCup", typeof(NetworkObject), typeof(MeshFilter), typeof(MeshRenderer), typeof(GrabbableObject));
-                Make(cup, "ScanNode", typeof(ScanNodeProperties));
-                var cupItem = ItemOf("Plastic cup", cup);
-                cup.GetComponent<GrabbableObject>().itemProperties = cupItem;
-                gameItems = new[] { ItemOf("Gift", gift, id: 152767), cupItem };
-            }
-            foreach (var item in gameItems.Where(i => !items.Contains(i)))
-            {
-                items.Add(item);
-                restore.Add(() => items.Remove(item));
-            }
-            return (gameItems[0].spawnPrefab, gameItems[1].spawnPrefab);
+            return (items.Single(i => i.itemId == 152767).spawnPrefab, items.Single(i => i.itemName == "Plastic cup").spawnPrefab);
         }
 
         [Theory]
@@ -241,7 +223,7 @@ namespace Tests.BozorosPart
             gift.OpenGiftBoxServerRpc();
             FrameClock.Run(0.1f);
 
-            var present = Place(UnityEngine.Object.FindObjectsOfType<GrabbableObject>().Last(g => g.name == "PlasticCup(Clone)").gameObject);
+            var present = Place(UnityEngine.Object.FindObjectsOfType<GrabbableObject>().Last(g => g.name == "Plastic cup(Clone)").gameObject);
             Assert.Equal(value, present.GetComponent<GrabbableObject>().scrapValue);
             Assert.Equal(coal ? "Coal" : "", Scan(present, 0).headerText);
             Assert.Equal(coal, present.GetComponent<MeshFilter>().sharedMesh?.name == "Coal");

@@ -92,7 +92,6 @@ namespace Tests.FootballEntityPart
             lever.transform.position = h.Center + new Vector3(10f, 0f, 0f);
             h.Round.Ship.shipHasLanded = true;
             var voice = StartOfRound.Instance.voiceChatModule.FindPlayer(StartOfRound.Instance.voiceChatModule.LocalPlayerName);
-            p.playerBodyAnimator = new GameObject("Body").AddComponent<Animator>();
             try
             {
                 if (name.EndsWith("Player")) Assert.False(info.IsValid(h.AI));
@@ -124,8 +123,7 @@ namespace Tests.FootballEntityPart
             {
                 p.ItemSlots[0] = null;
                 p.isSprinting = voice.IsSpeaking = false;
-                foreach (var o in new Component[] { weapon, lever, p.playerBodyAnimator }) UnityEngine.Object.Destroy(o.gameObject);
-                p.playerBodyAnimator = null;
+                foreach (var o in new Component[] { weapon, lever }) UnityEngine.Object.Destroy(o.gameObject);
             }
         }
 

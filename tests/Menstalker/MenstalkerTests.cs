@@ -182,10 +182,14 @@ namespace Tests.Menstalker
             Assert.Equal(100, player.health);
         }
 
-        [Fact]
-        public void WithNoPlayerLeftItGivesUpTheRushAndStopsFarFromTheEntrance()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void WithNoPlayerLeftItGivesUpTheRushAndStopsFarFromTheEntrance(bool nearEntrance)
         {
-            var o = new Vector3(-500f, 0f, -500f);
+            var round = GameFixture.Round;
+            round.Land(round.Ship.levels[1]);
+            var o = nearEntrance ? RoundManager.FindMainEntranceScript().transform.position + new Vector3(0f, 0f, 10f) : new Vector3(-500f, 0f, -500f);
             var player = Player(o);
             var ai = Spawn(o + new Vector3(0f, 0f, 5f));
             var near = Make("AINode", o + new Vector3(0f, 0f, 20f));
@@ -196,7 +200,7 @@ namespace Tests.Menstalker
             FrameClock.Run(0.3f);
 
             Assert.Equal(IDLE, ai.currentBehaviourStateIndex);
-            Assert.Equal(0f, ai.agent.speed);
+            Assert.Equal(nearEntrance ? 10f : 0f, ai.agent.speed);
             Assert.Equal(far.transform.position, ai.destination);
         }
 

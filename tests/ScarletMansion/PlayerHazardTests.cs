@@ -17,12 +17,6 @@ namespace Tests.ScarletMansionPart
         private static readonly List<CoronerDeathEnum> deaths = new List<CoronerDeathEnum>();
         static PlayerHazardTests() => Assets.onPlayerDeath.AddEvent("tests", c => deaths.Add(c.death));
 
-        public class Target : MonoBehaviour, IHittable
-        {
-            public int taken;
-            public bool Hit(int force, Vector3 hitDirection, PlayerControllerB playerWhoHit = null, bool playHitSFX = false, int hitID = -1) { taken += force; return true; }
-        }
-
         /// <summary>The local player, whole again and standing at the given spot.</summary>
         private static PlayerControllerB Player(int index, Vector3 at)
         {
@@ -98,7 +92,6 @@ namespace Tests.ScarletMansionPart
         {
             if (player.gameplayCamera == null) player.gameplayCamera = new GameObject("Camera").transform;
             player.gameplayCamera.SetPositionAndRotation(player.transform.position + Vector3.up, Quaternion.identity);
-            if (player.playerBodyAnimator == null) player.playerBodyAnimator = player.gameObject.AddComponent<Animator>();
             var go = new GameObject("ScarletKnife", typeof(NetworkObject));
             var knife = go.AddComponent<ScarletKnife>();
             knife.knifeAudio = go.AddComponent<AudioSource>();
@@ -124,24 +117,36 @@ namespace Tests.ScarletMansionPart
             return go;
         }
 
+        /// <summary>A stalker of the round's lists, spawned with its hit box right in front of the player.</summary>
+        private static EnemyAI EnemyInFront(PlayerControllerB player)
+        {
+            var type = GameFixture.Round.Ship.levels[0].Enemies.First(e => e.enemyType.enemyName == "Men stalker").enemyType;
+            GameFixture.Round.Rounds.SpawnEnemyGameObject(player.transform.position + Vector3.forward * 0.5f, 0f, -1, type).TryGet(out var spawned);
+            FrameClock.Step();
+            return spawned.GetComponent<EnemyAI>();
+        }
+
         [Fact]
         public void KnifeHitsStabsItsHolderBuffsAndFollowsTheMaid()
         {
             var player = Player(0, new Vector3(3000, 0, 0));
             var knife = HeldKnife(player);
-            var enemy = InFront(player, new GameObject("Enemy"), 19).AddComponent<Target>();
+            var enemy = EnemyInFront(player);
+            EnemyAI buffedTarget = null;
             try
             {
                 Assert.True(player.equippedUsableItemQE);
                 knife.ItemActivate(true);
-                Assert.Equal(1, enemy.taken);
+                Assert.Equal(5 - 1, enemy.enemyHP);
+                Object.Destroy(enemy.gameObject);
 
                 knife.ItemInteractLeftRight(false);
                 FrameClock.Run(0.5f);
                 Assert.Equal((5, true, true), (player.health, player.criticallyInjured, knife.buffed));
                 Assert.Equal(Color.red, knife.knifeRenderer.material.color);
+                buffedTarget = EnemyInFront(player);
                 knife.ItemActivate(true);
-                Assert.Equal((41, false), (enemy.taken, knife.buffed));
+                Assert.Equal((5 - 40, true, false), (buffedTarget.enemyHP, buffedTarget.isEnemyDead, knife.buffed));
                 Assert.Equal(Color.white, knife.knifeRenderer.material.color);
 
                 var maid = new GameObject("Maid", typeof(NetworkObject)).AddComponent<MaidVariant>();
@@ -156,6 +161,7 @@ namespace Tests.ScarletMansionPart
             finally
             {
                 Object.Destroy(enemy.gameObject);
+                if (buffedTarget != null) Object.Destroy(buffedTarget.gameObject);
                 Object.Destroy(knife.gameObject);
                 Player(0, Vector3.zero);
             }

@@ -17,12 +17,6 @@ namespace Tests.SurfacedPart
         {
             Clear();
             var p = Round.Players[0];
-            if (p.playerBodyAnimator == null) p.playerBodyAnimator = p.gameObject.AddComponent<Animator>();
-            if (p.bodyParts.Length < 6)
-            {
-                p.bodyParts = Enumerable.Range(0, 6).Select(i => new GameObject($"BodyPart{i}").transform).ToArray();
-                foreach (var part in p.bodyParts) part.SetParent(p.transform, false);
-            }
             p.transform.position = at;
             p.transform.rotation = Quaternion.identity;
             p.health = 100;
