@@ -1,7 +1,9 @@
 using System.Linq;
 using BepInEx;
 using BepInEx.Bootstrap;
+using DunGen;
 using HarmonyLib;
+using ScarletMansion.GamePatch.Components.TreasureRoom;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
@@ -11,10 +13,21 @@ namespace Tests.ScarletMansionSeichiPatchPart
 {
     public class SeichiPatchTests
     {
-        [Fact]
-        public void WithTheMansionActiveTheSeichiVolumeIsEnabled()
+        /// <summary>The mansion's dungeon as the generator places it: a tile holding a treasure room event, its receivers told on completion.</summary>
+        private static GameObject PlaceMansion()
         {
-            var rounds = GameFixture.Round.Rounds;
+            var dungeon = new GameObject("Dungeon").AddComponent<Dungeon>();
+            var tile = new GameObject("Library").AddComponent<Tile>();
+            tile.transform.SetParent(dungeon.transform);
+            new GameObject("Event").AddComponent<TreasureRoomBookPullEvent>().transform.SetParent(tile.transform);
+            foreach (var receiver in dungeon.GetComponentsInChildren<IDungeonCompleteReceiver>()) receiver.OnDungeonComplete(dungeon);
+            return dungeon.gameObject;
+        }
+
+        [Fact]
+        public void InAMansionRoundTheSeichiVolumeIsEnabled()
+        {
+            var round = GameFixture.Round;
             Assert.True(GameFixture.Log.Has("Plugin Scarlet Mansion Seichi Patch has been added!"));
             SceneManager.LoadScene("Seichi", LoadSceneMode.Additive);
             var environment = new GameObject("Environment");
@@ -23,21 +36,29 @@ namespace Tests.ScarletMansionSeichiPatchPart
             holder.transform.SetParent(environment.transform);
             var volume = holder.AddComponent<Volume>();
             volume.enabled = false;
+            var mansion = PlaceMansion();
             try
             {
-                rounds.SetPowerOffAtStart();
-                Assert.False(volume.enabled);
-                ScarletMansion.DunGenPatch.Patch.active = true;
-                rounds.SetPowerOffAtStart();
+                round.Land(round.Ship.levels[2]);
                 Assert.True(volume.enabled);
+                round.Leave();
+                Object.Destroy(mansion);
+
+                volume.enabled = false;
+                round.Land(round.Ship.levels[1]);
+                Assert.False(volume.enabled);
+                round.Leave();
 
                 SceneManager.UnloadScene("Seichi");
-                rounds.SetPowerOffAtStart();
-                Assert.True(GameFixture.Log.Has("Couldn't setup SDM/Seichi compatibility feature"));
+                int warned = GameFixture.Log.Lines.Count(l => l.Contains("Couldn't setup SDM/Seichi compatibility feature"));
+                mansion = PlaceMansion();
+                round.Land(round.Ship.levels[2]);
+                Assert.Equal(warned + 1, GameFixture.Log.Lines.Count(l => l.Contains("Couldn't setup SDM/Seichi compatibility feature")));
+                round.Leave();
             }
             finally
             {
-                ScarletMansion.DunGenPatch.Patch.active = false;
+                Object.Destroy(mansion);
                 if (SceneManager.GetSceneByName("Seichi").name == "Seichi") SceneManager.UnloadScene("Seichi");
             }
         }

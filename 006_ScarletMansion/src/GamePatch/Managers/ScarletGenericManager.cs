@@ -39,5 +39,10 @@ namespace ScarletMansion.GamePatch.Managers
             managers.AddComponent<ScarletNetworkManager>();
             managers.GetComponent<NetworkObject>().Spawn();
         }
+
+        /// <summary>When the ship leaves, the round and its dungeon are over.</summary>
+        [HarmonyPatch(typeof(StartOfRound), "ShipLeave")]
+        [HarmonyPostfix]
+        public static void ShipLeavePatch() => DunGenPatch.Patch.active = false;
     }
 }

@@ -114,6 +114,7 @@ public abstract class TreasureRoom : MonoBehaviour, IDungeonCompleteReceiver
 
     public virtual void OnDungeonComplete(Dungeon dungeon)
     {
+        Patch.active = true;
         ScarletGenericManager.Instance.AddRoomOfInterest(transform);
         
         var currentTile = GetComponentInParent<Tile>();
