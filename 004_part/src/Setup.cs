@@ -631,6 +631,8 @@ public class Setup : MonoBehaviour
 		try
 		{
 			Transform a = GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh").transform;
+			// The ship stays from moon to moon, so its navmesh is swapped only once.
+			if (a.parent.Find("ShipNav(Clone)") != null || a.parent.Find("ShipWiderNav(Clone)") != null) return;
 			GameObject navmesh;
 			if (HarmonyPatches.enabledWiderShip)
 			{

@@ -170,11 +170,12 @@ namespace Tests.TwoStoryShip
             var (current, seed) = (round.Rounds.currentLevel, round.Ship.randomMapSeed);
             restore.Add(() => { round.Rounds.currentLevel = round.Ship.currentLevel = current; round.Ship.randomMapSeed = seed; });
             round.Rounds.LoadNewLevel(round.Seed, level);
+            round.Rounds.LoadNewLevel(round.Seed, UnityEngine.Object.Instantiate(level));
 
-            var swapped = GameObject.Find("Environment/NavMeshColliders/ShipNav(Clone)").transform;
+            var swapped = made["Environment/NavMeshColliders"].transform.Cast<Transform>().Single(t => t.name.StartsWith("ShipNav"));
             Assert.Equal(new[] { "Cube (11)", "Cube (12)", "Cube (6)", "Cube (7)", "Cube (8)" }, swapped.Cast<Transform>().Select(t => t.name).Where(n => n.StartsWith("Cube")).OrderBy(n => n));
             Assert.All(made[stock].transform.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
-            Assert.Equal(rebuilt ? 1 : 0, surface.buildCount);
+            Assert.Equal(rebuilt ? 2 : 0, surface.buildCount);
         }
     }
 }
