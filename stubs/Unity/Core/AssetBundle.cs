@@ -8,6 +8,8 @@
 //
 // A field of an object type names another asset of the bundle, or, inside a prefab, a path from the prefab's root ("" is the root);
 // a name that is neither becomes a blank object of the field's type with that name.
+// An event field lists the listeners saved with it, each a target (named as above), its type, and the method called on it:
+//   "onInteract": [ { "target": "Pot", "type": "PlaceableObjectsSurface", "method": "PlaceObject" } ]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -177,6 +179,17 @@ namespace UnityEngine
                     var list = (IList)Activator.CreateInstance(type);
                     foreach (var item in e.EnumerateArray()) list.Add(Value(type.GetGenericArguments()[0], item, root));
                     return list;
+                }
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(type))
+                {
+                    var events = (Events.UnityEventBase)Activator.CreateInstance(type);
+                    foreach (var call in e.EnumerateArray())
+                    {
+                        var typeName = call.GetProperty("type").GetString();
+                        var targetType = TypeByName(typeName) ?? throw new InvalidDataException($"Unknown listener type '{typeName}' in bundle {bundle.name}");
+                        events.persistentCalls.Add((Reference(targetType, call.GetProperty("target").GetString(), root), call.GetProperty("method").GetString()));
+                    }
+                    return events;
                 }
                 var obj = type.GetConstructor(Type.EmptyTypes) != null || type.IsValueType ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
                 Fill(obj, e, root);

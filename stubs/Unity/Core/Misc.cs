@@ -75,35 +75,53 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>What the events share: the listeners saved with the object (a target and its method's name), run before those added at run time.</summary>
     [Serializable]
-    public class UnityEvent
+    public abstract class UnityEventBase
+    {
+        internal readonly List<(Object target, string method)> persistentCalls = new List<(Object target, string method)>();
+        public int GetPersistentEventCount() => persistentCalls.Count;
+
+        /// <summary>A saved listener's method taking the event's arguments gets them; one taking none is called bare.</summary>
+        protected void InvokePersistent(Type[] types, params object[] args)
+        {
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            foreach (var (target, name) in persistentCalls.ToArray())
+            {
+                if (!target) continue;
+                var method = target.GetType().GetMethod(name, flags, null, types, null) ?? target.GetType().GetMethod(name, flags, null, Type.EmptyTypes, null);
+                method?.Invoke(target, System.Reflection.BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-        public int GetPersistentEventCount() => 0;
+        public void Invoke() { InvokePersistent(Type.EmptyTypes); foreach (var l in listeners.ToArray()) l(); }
     }
 
     [Serializable]
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0) { foreach (var l in listeners.ToArray()) l(arg0); }
-        public int GetPersistentEventCount() => 0;
+        public void Invoke(T0 arg0) { InvokePersistent(new[] { typeof(T0) }, arg0); foreach (var l in listeners.ToArray()) l(arg0); }
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1>
+    public class UnityEvent<T0, T1> : UnityEventBase
     {
         private readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
         public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var l in listeners.ToArray()) l(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(new[] { typeof(T0), typeof(T1) }, arg0, arg1); foreach (var l in listeners.ToArray()) l(arg0, arg1); }
     }
 }

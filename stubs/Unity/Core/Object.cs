@@ -159,9 +159,14 @@ namespace UnityEngine
                         foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
                         field.SetValue(target, copy);
                     }
-                    // An event's listeners added at run time are not serialized: the copy starts with none of its own.
-                    else if (value != null && (value.GetType().Namespace == "UnityEngine.Events" || value.GetType().BaseType?.Namespace == "UnityEngine.Events"))
-                        field.SetValue(target, Activator.CreateInstance(value.GetType()));
+                    // An event's listeners added at run time are not serialized: the copy starts with none of its own,
+                    // and with the saved ones pointed at the copy's objects.
+                    else if (value is Events.UnityEventBase events)
+                    {
+                        var copy = (Events.UnityEventBase)Activator.CreateInstance(value.GetType());
+                        copy.persistentCalls.AddRange(events.persistentCalls.Select(c => (c.target is Object t && map.TryGetValue(t, out var m) ? m : c.target, c.method)));
+                        field.SetValue(target, copy);
+                    }
                     // Serialized plain classes (alone or in a list) are copied with the object, their references remapped like its own.
                     else if (value is IList items && field.FieldType.IsGenericType && IsSerializedClass(field.FieldType.GetGenericArguments()[0]))
                     {
