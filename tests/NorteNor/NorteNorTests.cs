@@ -93,14 +93,13 @@ namespace Tests.NorteNorPart
         [InlineData("Carrot0(Clone)", null)]
         public void TheGrinderTurnsCarcassesAndWheatIntoTheirProducts(string held, string product)
         {
-            _ = GameFixture.Round;
+            var player = GameFixture.Round.Players[0];
             var grinder = Place("Meat Grinder", new Vector3(300f, 0f, 0f));
-            var player = new GameObject("Cook").AddComponent<PlayerControllerB>();
             var item = Ingredient(held, 20);
-            player.currentlyHeldObjectServer = item;
+            player.BeginGrabObject(item);
             try
             {
-                grinder.GetComponent<ItemManager>().Parent(player);
+                grinder.GetComponent<InteractTrigger>().Interact(player.transform);
                 FrameClock.Step();
                 var made = Spawned("Meat0").Concat(Spawned("Flour0")).ToList();
                 Assert.Equal(product == null ? 0 : 1, made.Count);
@@ -111,7 +110,8 @@ namespace Tests.NorteNorPart
             }
             finally
             {
-                Clear(new[] { grinder, player.gameObject, item.gameObject }.Concat(Spawned("Meat0").Concat(Spawned("Flour0")).Select(g => g.gameObject)));
+                player.DiscardHeldObject();
+                Clear(new[] { grinder, item.gameObject }.Concat(Spawned("Meat0").Concat(Spawned("Flour0")).Select(g => g.gameObject)));
             }
         }
 
@@ -128,14 +128,18 @@ namespace Tests.NorteNorPart
         [InlineData("Crockpot", "CrawlerSample", "Meat1", 1, 25, 25)]
         public void CookingByIngredientNamesGivesTheDish(string appliance, string ingredients, string dish, int count, int min, int max)
         {
-            _ = GameFixture.Round;
+            var player = GameFixture.Round.Players[0];
             var cooker = Place(appliance, new Vector3(400f, 0f, 0f));
             var manager = cooker.GetComponent<ItemManager>();
             var names = ingredients.Split(',');
-            foreach (var name in names) Ingredient(name + "(Clone)", 20, manager.oldParent);
+            foreach (var name in names)
+            {
+                player.BeginGrabObject(Ingredient(name + "(Clone)", 20));
+                cooker.transform.Find("Pot").GetComponent<InteractTrigger>().Interact(player.transform);
+            }
             try
             {
-                manager.Cook();
+                cooker.GetComponent<InteractTrigger>().Interact(player.transform);
                 FrameClock.Step();
                 var dishes = Spawned(dish ?? "-").Where(d => d.transform.parent == null).ToList();
                 Assert.Equal(count, dishes.Count);
@@ -162,7 +166,7 @@ namespace Tests.NorteNorPart
             hurt.transform.position = manager.oldParent.position + new Vector3(3f, 0f, 0f);
             try
             {
-                manager.Cook();
+                cooker.GetComponent<InteractTrigger>().Interact(near.transform);
                 FrameClock.Run(1.8f);
                 Assert.Equal(100, hurt.health);
                 Assert.False(near.isPlayerDead);
