@@ -108,6 +108,7 @@ namespace Tests.BozorosPart
             spawner.coalMaterial = new Material((Shader)null) { name = "CoalMat" };
             go.SetActive(true);
             Place(go);
+            restore.Add(() => { foreach (var gift in GameFixture.Round.Rounds.mapPropsContainer.GetComponentsInChildren<GiftBoxItem>()) UnityEngine.Object.DestroyImmediate(gift.gameObject); });
             return spawner;
         }
 
