@@ -35,13 +35,14 @@ namespace Tests.StatueThingyPart
             round.Ship.randomMapSeed = 77;
             var triggers = new[] { "PoseA", "PoseB", "PoseC", "PoseD" };
             var (first, animator1) = PlaceStatue(triggers);
-            var (second, animator2) = PlaceStatue(triggers);
+            FrameClock.Run(0.1f);
+            round.Ship.randomMapSeed = 5;
+            var animator2 = Object.Instantiate(first.gameObject).GetComponent<Animator>();
             FrameClock.Run(0.1f);
 
-            string expected = triggers[new System.Random(77).Next(0, triggers.Length)];
             Assert.True(first.GetComponent<NetworkObject>().IsSpawned);
-            Assert.Equal(new[] { expected }, animator1.triggers);
-            Assert.Equal(new[] { expected }, animator2.triggers);
+            Assert.Equal(new[] { triggers[new System.Random(77).Next(0, triggers.Length)] }, animator1.triggers);
+            Assert.Equal(new[] { triggers[new System.Random(5).Next(0, triggers.Length)] }, animator2.triggers);
         }
 
         [Fact]

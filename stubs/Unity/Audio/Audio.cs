@@ -37,7 +37,7 @@ namespace UnityEngine
         public int timeSamples { get; set; }
 
         /// <summary>Every clip this source was told to play, in order (PlayOneShot included).</summary>
-        public readonly List<AudioClip> played = new List<AudioClip>();
+        public List<AudioClip> played = new List<AudioClip>();
 
         public bool isPlaying => startedAt >= 0f && clip != null && (loop || Time.time - startedAt < clip.length / Math.Max(Math.Abs(pitch), 0.01f));
         public void Play() { startedAt = Time.time; played.Add(clip); }
@@ -52,6 +52,7 @@ namespace UnityEngine
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { for (int i = 0; i < samples.Length; i++) samples[i] = isPlaying ? volume / (i + 1) : 0f; }
         public void GetOutputData(float[] samples, int channel) { for (int i = 0; i < samples.Length; i++) samples[i] = isPlaying ? volume : 0f; }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
+        internal override void OnCloned() => played = new List<AudioClip>();
     }
 
     public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
@@ -97,11 +98,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private static readonly Dictionary<int, string> names = new Dictionary<int, string>();
-        private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        private Dictionary<int, object> parameters = new Dictionary<int, object>();
         private string currentState = "";
 
         /// <summary>Every trigger set, by name, in order; a run or a test reads what the animator was told.</summary>
-        public readonly List<string> triggers = new List<string>();
+        public List<string> triggers = new List<string>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
@@ -153,6 +154,7 @@ namespace UnityEngine
         public void Rebind() { parameters.Clear(); }
         public void Update(float deltaTime) { }
         public void WriteDefaultValues() { }
+        internal override void OnCloned() { parameters = new Dictionary<int, object>(); triggers = new List<string>(); }
     }
 
     public class Animation : Behaviour
