@@ -187,5 +187,20 @@ namespace Tests.FootballEntityPart
             Assert.True(h.Distance < 1.5f);
             Assert.NotNull(typeof(FootballAI).GetField("SimonSaysCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(h.AI));
         }
+
+        [Fact]
+        public void MouthTalksWhileTheVoiceClipIsLoud()
+        {
+            using var h = new Haunt();
+            var voice = AudioClip.Create("Voice", 44100, 1, 44100, false);
+            voice.SetData(Enumerable.Repeat(0.5f, 22050).ToArray(), 0);
+            h.Call("SwitchState", 3, 0f);
+            h.Call("PlayAudioAndWait", voice, 0f, null);
+            FrameClock.Run(0.2f);
+            Assert.Same(h.AI.TalkMaterial, h.AI.MainRenderer.sharedMaterial);
+            FrameClock.Run(0.5f);
+            Assert.True(h.AI.creatureVoice.isPlaying);
+            Assert.Same(h.AI.IdleMaterial, h.AI.MainRenderer.sharedMaterial);
+        }
     }
 }

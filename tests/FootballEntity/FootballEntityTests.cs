@@ -317,15 +317,16 @@ namespace Tests.FootballEntityPart
             var ui = SSDisplayUI.Instance;
             var visual = ui.GetComponentInChildren<AudioSyncScale>(true);
             var song = new GameObject("Song").AddComponent<AudioSource>();
-            song.clip = new AudioClip { name = "Song", length = 10f };
+            song.clip = AudioClip.Create("Song", 44100 * 10, 1, 44100, false);
+            song.clip.SetData(Enumerable.Range(0, 44100 * 10).Select(i => i % 22050 >= 11025 && i % 22050 < 15435 ? 0.8f : 0f).ToArray(), 0);
             try
             {
                 SSDisplayUI.SetVisible(true);
+                song.Play();
                 SSDisplayUI.SetSong("Song", song);
                 Assert.Equal("Song", ui.SongLabel.text);
                 FrameClock.Run(0.2f);
                 Assert.Equal(1f, visual.transform.localScale.x, 2);
-                song.Play();
                 FrameClock.Run(0.1f);
                 Assert.True(visual.transform.localScale.x > 1.2f);
                 song.Stop();

@@ -1,4 +1,4 @@
-// Stand-in for the engine's audio and animation: sources that remember what they play, clips, an animator that remembers its parameters and triggers, particle systems.
+// Stand-in for the engine's audio and animation: sources that remember what they play and output the playing clip, clips that hold their samples, an animator that remembers its parameters and triggers, particle systems.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,10 @@ namespace UnityEngine
         public int samples { get; set; } = 44100;
         public int frequency { get; set; } = 44100;
         public int channels { get; set; } = 1;
-        public bool GetData(float[] data, int offsetSamples) => true;
+        private float[] data;
+        public bool GetData(float[] data, int offsetSamples) { for (int i = 0; i < data.Length; i++) data[i] = Sample(offsetSamples * channels + i); return true; }
+        public bool SetData(float[] data, int offsetSamples) { this.data ??= new float[samples * channels]; for (int i = 0; i < data.Length; i++) this.data[(offsetSamples * channels + i) % this.data.Length] = data[i]; return true; }
+        internal float Sample(int i) => data == null ? 0f : data[i % data.Length];
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
     }
 
@@ -34,7 +37,7 @@ namespace UnityEngine
         public AudioRolloffMode rolloffMode { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float time { get => isPlaying ? Time.time - startedAt : 0f; set => startedAt = Time.time - value; }
-        public int timeSamples { get; set; }
+        public int timeSamples => clip == null ? 0 : (int)(time * clip.frequency) % clip.samples;
 
         /// <summary>Every clip this source was told to play, in order (PlayOneShot included).</summary>
         public List<AudioClip> played = new List<AudioClip>();
@@ -49,8 +52,20 @@ namespace UnityEngine
         public void Stop() => startedAt = -1f;
         public void Pause() => startedAt = -1f;
         public void UnPause() => startedAt = Time.time;
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { for (int i = 0; i < samples.Length; i++) samples[i] = isPlaying ? volume / (i + 1) : 0f; }
-        public void GetOutputData(float[] samples, int channel) { for (int i = 0; i < samples.Length; i++) samples[i] = isPlaying ? volume : 0f; }
+        public void GetOutputData(float[] samples, int channel) { for (int i = 0; i < samples.Length; i++) samples[i] = isPlaying ? clip.Sample((timeSamples + i) * clip.channels + channel) * volume : 0f; }
+
+        /// <summary>Magnitudes of a plain DFT of the next 2 * samples.Length output samples (the window shape is not applied).</summary>
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
+        {
+            var x = new float[samples.Length * 2];
+            GetOutputData(x, channel);
+            for (int k = 0; k < samples.Length; k++)
+            {
+                double re = 0, im = 0;
+                for (int n = 0; n < x.Length; n++) { re += x[n] * Math.Cos(2 * Math.PI * k * n / x.Length); im -= x[n] * Math.Sin(2 * Math.PI * k * n / x.Length); }
+                samples[k] = (float)(Math.Sqrt(re * re + im * im) / x.Length);
+            }
+        }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
         internal override void OnCloned() => played = new List<AudioClip>();
     }
