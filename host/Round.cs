@@ -57,11 +57,12 @@ namespace Host
                 player.gameplayCamera.localPosition = new Vector3(0f, 1.6f, 0f);
                 player.playerBodyAnimator = new GameObject("ScavengerModel").AddComponent<Animator>();
                 player.playerBodyAnimator.transform.SetParent(go.transform, false);
-                player.bodyParts = Enumerable.Range(0, 11).Select(b => new GameObject($"BodyPart{b}").transform).ToArray();
-                foreach (var (part, b) in player.bodyParts.Select((part, b) => (part, b)))
+                player.bodyParts = new Transform[11];
+                for (int b = 0; b < player.bodyParts.Length; b++)
                 {
-                    part.SetParent(player.playerBodyAnimator.transform, false);
-                    part.localPosition = new Vector3(0f, 0.15f * b, 0f);
+                    player.bodyParts[b] = new GameObject($"BodyPart{b}").transform;
+                    player.bodyParts[b].SetParent(player.playerBodyAnimator.transform, false);
+                    player.bodyParts[b].localPosition = new Vector3(0f, 0.15f * b, 0f);
                 }
                 Players.Add(player);
                 go.GetComponent<NetworkObject>().SpawnWithOwnership((ulong)i);
