@@ -109,10 +109,10 @@ public class HarmonyPatches
                 // or more always passes.
                 if(Random.Range(0, 99) < ornament)
                 {
-                    GameObject spawnedScrap = UnityEngine.Object.Instantiate(StartOfRound.Instance.allItemsList.itemsList[itemIndex[1]].spawnPrefab, GameObject.Find("TreeXMAS0Spawn").transform.position, new Quaternion(0, 0, 0, 0));
+                    GameObject spawnedScrap = UnityEngine.Object.Instantiate(StartOfRound.Instance.allItemsList.itemsList[itemIndex[1]].spawnPrefab, GameObject.Find("TreeXMAS0Spawn").transform.position, Quaternion.identity);
                     // Scatters the gift around the spawn point so repeated gifts do not stack
                     // exactly.
-                    spawnedScrap.transform.localPosition += new Vector3(Random.Range(-2, 2), 0, Random.Range(-2f, 2f));
+                    spawnedScrap.transform.localPosition += new Vector3(Random.Range(-2f, 2f), 0, Random.Range(-2f, 2f));
                     spawnedScrap.GetComponent<NetworkObject>().Spawn(destroyWithScene: false);
                     spawnedScrap.GetComponent<GrabbableObject>().SetScrapValue(Random.Range(10, 30));
                 }

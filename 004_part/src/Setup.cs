@@ -404,14 +404,15 @@ public class Setup : MonoBehaviour
 					Create("MelWinFrame0", "MelWinFrame5", new Vector3(0, 0, 5));
 					Create("MelWinFrame2", "MelWinFrame6", GameObject.Find("MelWinFrame2").transform.localPosition + new Vector3(0, 0, 5));
 					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { e[5], e[5] };
-					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[2], r[0], e[2] };
-					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[2], r[0], e[2] };
+					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
+					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
 					GameObject.Find("LorrolorShipFloor2/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4] };
 					GameObject.Find("LorrolorShipFloor2/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4] };
 					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshRenderer>().materials = new Material[] { e[5], e[4], e[1] };
 					GameObject.Find("LorrolorShipFloor2/Detail").tag = "Wood";
 					GameObject.Find("LorrolorShipFloor2/Floor0").tag = "Wood";
-					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshFilter>().mesh = Plugin.bundle.LoadAsset<Mesh>("Assets/WelroTro/Mesh/ShipFancyWider0NoClip1.mesh");
+					if (HarmonyPatches.enabledWiderShip)
+						GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshFilter>().mesh = Plugin.bundle.LoadAsset<Mesh>("Assets/WelroTro/Mesh/ShipFancyWider0NoClip1.mesh");
 				}
 				else
 				{
@@ -438,15 +439,13 @@ public class Setup : MonoBehaviour
 			}
 			catch { }
 		}
-		// "#ffffff" means no tint. An unparseable value leaves p at its default, which is
-		// transparent black, and that colour is still applied. Color temperature is turned off so
-		// the chosen colour is not altered by it.
-		if (TwoStoryShipConfig.colorLights.Value != "#ffffff")
+		// "#ffffff" means no tint, and so does a value that does not parse. Color temperature is
+		// turned off so the chosen colour is not altered by it.
+		if (TwoStoryShipConfig.colorLights.Value != "#ffffff" && ColorUtility.TryParseHtmlString(TwoStoryShipConfig.colorLights.Value, out Color p))
 		{
 			foreach (Transform child in GameObject.Find("Environment/HangarShip/ShipElectricLights").transform)
 			{
 				Light m = child.GetComponent<Light>();
-				ColorUtility.TryParseHtmlString(TwoStoryShipConfig.colorLights.Value, out Color p);
 				if (m != null)
 				{
 					m.useColorTemperature = false;
@@ -575,7 +574,7 @@ public class Setup : MonoBehaviour
 			GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { matRef[0], matRef[1], invis, invis };
 			Parent("Window2", "LorrolorShip");
 			Rotate("Window2", new Vector3(0, 0, 0));
-			Create("Window2", "2StoryWindow2", new Vector3(5.9f, -4.15f, 6.4f));
+			Create("Window2", "2StoryWindow2", new Vector3(5.9f, HarmonyPatches.enabledWiderShip ? -7.15f : -4.15f, 6.4f));
 			if (HarmonyPatches.enabledWiderShip)
 			{
 				Move("Window2", new Vector3(5.9f, -7.15f, 1.4f));
@@ -725,9 +724,7 @@ public class Setup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Clones obj under the same parent and places the clone at pos in local space. Move is called
-	/// with the new name, so if another object already has that name, Find may return that object
-	/// and move it instead of the clone.
+	/// Clones obj under the same parent and places the clone at pos in local space.
 	/// </summary>
 	private static void Create(string obj, string name, Vector3 pos)
 	{
@@ -735,7 +732,7 @@ public class Setup : MonoBehaviour
 		{
 			GameObject a = Instantiate(GameObject.Find(obj), GameObject.Find(obj).transform.parent);
 			a.name = name;
-			Move(a.name, pos);
+			a.transform.localPosition = pos;
 		}
 		catch { }
 	}

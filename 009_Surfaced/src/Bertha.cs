@@ -24,6 +24,7 @@ public class Bertha : NetworkBehaviour, IHittable
     public AudioClip mineBeep;
     public AudioClip BerthaBoom;
     private System.Random random;
+    private bool fuseLit;
 
     void Start()
     {
@@ -70,16 +71,16 @@ public class Bertha : NetworkBehaviour, IHittable
         }
         else if (other.tag.StartsWith("PlayerRagdoll") || other.CompareTag("PhysicsProp"))
         {
-            // A ragdoll or prop has to pass both checks, a dead body of the local player and an
-            // owned grabbable. An object that lacks either component is ignored.
-            if (other.GetComponent<DeadBodyInfo>() == null ||
-                other.GetComponent<DeadBodyInfo>().playerScript != GameNetworkManager.Instance.localPlayerController)
+            // A ragdoll has to be a dead body of the local player, a prop an owned grabbable. One
+            // that lacks its component is ignored.
+            if (other.tag.StartsWith("PlayerRagdoll") && (other.GetComponent<DeadBodyInfo>() == null ||
+                other.GetComponent<DeadBodyInfo>().playerScript != GameNetworkManager.Instance.localPlayerController))
             {
                 return;
             }
 
-            if (other.GetComponent<GrabbableObject>() == null ||
-                !other.GetComponent<GrabbableObject>().NetworkObject.IsOwner)
+            if (other.CompareTag("PhysicsProp") && (other.GetComponent<GrabbableObject>() == null ||
+                !other.GetComponent<GrabbableObject>().NetworkObject.IsOwner))
             {
                 return;
             }
@@ -111,6 +112,9 @@ public class Bertha : NetworkBehaviour, IHittable
     [ClientRpc]
     public void ExplodeMineClientRpc(int playerIndex)
     {
+        // A second trigger from another client in the same moment lights no second fuse.
+        if (fuseLit) return;
+        fuseLit = true;
         // Set again on each client, because only the client that triggered the mine set it
         // earlier.
         hasExploded = true;
@@ -334,8 +338,8 @@ public class Bertha : NetworkBehaviour, IHittable
             return false;
         }
 
-        // This path does not set hasExploded first, so repeated hits can send repeated RPCs.
-        ExplodeMineServerRpc(playerWhoHit != null ? Array.IndexOf(StartOfRound.Instance.allPlayerScripts, playerWhoHit) : -1);
+        // Goes through the trigger path, so repeated hits send one RPC.
+        TriggerMineOnLocalClientByExiting(playerWhoHit != null ? Array.IndexOf(StartOfRound.Instance.allPlayerScripts, playerWhoHit) : -1);
         return true;
     }
 }

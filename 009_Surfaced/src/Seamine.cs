@@ -118,6 +118,9 @@ public class Seamine : NetworkBehaviour, IHittable
 
     public void SetOffMineAnimation()
     {
+        // A mine whose fuse already runs lights no second one, whether from another hit or
+        // another client's RPC.
+        if (hasExploded) return;
         // Set here, not in the trigger path, so the RPC that starts the fuse also marks the mine
         // as exploded on every client.
         hasExploded = true;

@@ -13,7 +13,7 @@ public class HarmonyPatches
         {
             try
             {
-                if (Random.Range(0, 99) < LorrolorCookedConfig.carrotGrow.Value)
+                if (Random.Range(0, 100) < LorrolorCookedConfig.carrotGrow.Value)
                 {
                     GameObject carrotObject = UnityEngine.Object.Instantiate(NorteNor.Plugin.itemList.itemsList[1].spawnPrefab, GameObject.Find("PlotCarrot0Spawn").transform.position, new Quaternion(0, 0, 0, 0));
                     carrotObject.transform.localPosition += new Vector3(Random.Range(-0.3f, 0.3f), 0f, Random.Range(-0.3f, 0.3f));
@@ -27,7 +27,7 @@ public class HarmonyPatches
 
             try
             {
-                if (Random.Range(0, 99) < LorrolorCookedConfig.potatoGrow.Value)
+                if (Random.Range(0, 100) < LorrolorCookedConfig.potatoGrow.Value)
                 {
                     GameObject potatoObject = UnityEngine.Object.Instantiate(NorteNor.Plugin.itemList.itemsList[5].spawnPrefab, GameObject.Find("PlotPotato0Spawn").transform.position, new Quaternion(0, 0, 0, 0));
                     potatoObject.transform.localPosition += new Vector3(Random.Range(-0.3f, 0.3f), 0f, Random.Range(-0.3f, 0.3f));
@@ -41,7 +41,7 @@ public class HarmonyPatches
 
             try
             {
-                if (Random.Range(0, 99) < LorrolorCookedConfig.wheatGrow.Value)
+                if (Random.Range(0, 100) < LorrolorCookedConfig.wheatGrow.Value)
                 {
                     GameObject wheatObject = UnityEngine.Object.Instantiate(NorteNor.Plugin.itemList.itemsList[6].spawnPrefab, GameObject.Find("PlotWheat0Spawn").transform.position, new Quaternion(0, 0, 0, 0));
                     wheatObject.transform.localPosition += new Vector3(Random.Range(-0.3f, 0.3f), 0f, Random.Range(-0.3f, 0.3f));

@@ -106,6 +106,7 @@ namespace Tests.BozorosPart
             spawner.giftMaterials.AddRange(new[] { new Material((Shader)null) { name = "Red" }, new Material((Shader)null) { name = "Green" } });
             spawner.coalMesh = new Mesh { name = "Coal" };
             spawner.coalMaterial = new Material((Shader)null) { name = "CoalMat" };
+            spawner.chanceForCoal = 0.2f;
             go.SetActive(true);
             Place(go);
             restore.Add(() => { foreach (var gift in GameFixture.Round.Rounds.mapPropsContainer.GetComponentsInChildren<GiftBoxItem>()) UnityEngine.Object.DestroyImmediate(gift.gameObject); });

@@ -282,6 +282,14 @@ namespace Tests.FootballEntityPart
                 Assert.InRange(giggle.GetRandomAudioIndex(), 0, 2);
                 Assert.Null(ScriptableObject.CreateInstance<LanguageToken>().GetAudio());
 
+                // A pack with an empty slot still holds the tokens after it.
+                var pack = ScriptableObject.CreateInstance<LanguagePack>();
+                var token = ScriptableObject.CreateInstance<LanguageToken>();
+                token.name = "SS_EXTRA";
+                pack.Tokens = new System.Collections.Generic.List<LanguageToken> { null, token };
+                typeof(LanguagePack).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(pack, null);
+                Assert.Same(token, pack.Get("SS_EXTRA"));
+
                 var button = LethalConfigManager.Items.OfType<GenericButtonConfigItem>().Single(b => b.ButtonText == "Preview Language Audio");
                 button.ButtonHandler();
                 var source = GameObject.Find("Football_Audio_Test").GetComponent<AudioSource>();

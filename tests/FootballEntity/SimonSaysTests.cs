@@ -177,6 +177,30 @@ namespace Tests.FootballEntityPart
         }
 
         [Fact]
+        public void AnOrderThatMayNotRepeatLeavesEmptySlotsThatAreSkipped()
+        {
+            GameFixture.Load();
+            using var only = OnlyAction("HitPlayer");
+            using var h = new Haunt(null, 1);
+            var weapon = new GameObject("Shovel").AddComponent<GrabbableObject>();
+            weapon.itemProperties = ScriptableObject.CreateInstance<Item>();
+            weapon.itemProperties.name = "Shovel";
+            weapon.itemProperties.isDefensiveWeapon = true;
+            h.Player.ItemSlots[0] = weapon;
+            // The haunted player strikes the teammate while an order's window is open.
+            Action brain = () => { if (h.AI && h.Get<SSActionInfo>("currentAction") != null) h.Round.Players[1].DamagePlayerFromOtherClientServerRpc(1, Vector3.zero, 0); };
+            FrameClock.OnFrame += brain;
+            try
+            {
+                h.Call("StartPlaying");
+                Assert.Null(h.Get<SSActionInfo[]>("CurrentActions")[1]);
+                Assert.True(FrameClock.RunUntil(() => h.State != 3, 120f));
+            }
+            finally { FrameClock.OnFrame -= brain; h.Player.ItemSlots[0] = null; UnityEngine.Object.Destroy(weapon.gameObject); }
+            Assert.False(h.Player.isPlayerDead);
+        }
+
+        [Fact]
         public void StreamerModePlaysTheEightBitSong()
         {
             using var h = new Haunt();

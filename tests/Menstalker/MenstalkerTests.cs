@@ -180,6 +180,15 @@ namespace Tests.Menstalker
             Assert.Equal(10f, ai.agent.speed);
             Assert.True(FrameClock.RunUntil(() => ai.currentBehaviourStateIndex == IDLE, 11f, 0.05f));
             Assert.Equal(100, player.health);
+
+            // The roam's time does not carry over: a second roam lasts its ten seconds again.
+            player.transform.position = ai.transform.position - new Vector3(0f, 0f, 10f);
+            Assert.True(FrameClock.RunUntil(() => ai.currentBehaviourStateIndex == RUSH, 5f, 0.05f));
+            FrameClock.Run(1f);
+            player.transform.position = o - new Vector3(0f, 0f, 800f);
+            Wall(o - new Vector3(0f, 0f, 790f), 200f);
+            Assert.True(FrameClock.RunUntil(() => ai.currentBehaviourStateIndex == ROAM, 31f, 0.05f));
+            Assert.False(FrameClock.RunUntil(() => ai.currentBehaviourStateIndex == IDLE, 9f, 0.05f));
         }
 
         [Theory]

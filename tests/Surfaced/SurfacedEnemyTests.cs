@@ -141,7 +141,18 @@ namespace Tests.SurfacedPart
 
             int count = UrchinCount, enemies = Round.Rounds.SpawnedEnemies.Count;
             urchin.transform.localScale = Vector3.one * 7.5f;
-            FrameClock.Run(1.1f);
+            // At the cap it waits, and splits once one more urchin fits.
+            var max = Plugin.BoundConfig.MaxUrchinCount;
+            int old = max.Value;
+            try
+            {
+                max.Value = count;
+                FrameClock.Run(1.1f);
+                Assert.Equal(count, UrchinCount);
+                max.Value = count + 1;
+                FrameClock.Run(1.1f);
+            }
+            finally { max.Value = old; }
             Assert.Equal(count + 1, UrchinCount);
             Assert.IsType<UrchinAI>(Round.Rounds.SpawnedEnemies[enemies]);
             Assert.InRange(urchin.transform.localScale.x, 2f, 3.5f);
@@ -198,8 +209,11 @@ namespace Tests.SurfacedPart
             var node = new GameObject("AINode");
             node.transform.position = player.transform.position + new Vector3(0f, 0f, 60f);
             Round.Rounds.insideAINodes = new[] { node };
+            var spare = Round.Players[1].transform.position;
             try
             {
+                // An unused player slot beside it is no target.
+                Round.Players[1].transform.position = player.transform.position + new Vector3(0f, 0f, 16f);
                 var scary = Spawn<ScaryAI>("Scary", player.transform.position + new Vector3(0f, 0f, 15f));
                 FrameClock.Run(1f);
                 Assert.InRange(Vector3.Distance(scary.transform.position, player.transform.position), 0f, 12f);
@@ -221,7 +235,7 @@ namespace Tests.SurfacedPart
                 Assert.Equal(1, Count(scary.creatureSFX, "ScaryPoof"));
                 Assert.Equal(100, player.health);
             }
-            finally { Round.Rounds.insideAINodes = nodes; Object.Destroy(node); player.gameplayCamera.localRotation = Quaternion.identity; }
+            finally { Round.Rounds.insideAINodes = nodes; Object.Destroy(node); player.gameplayCamera.localRotation = Quaternion.identity; Round.Players[1].transform.position = spare; }
         }
 
         [Fact]

@@ -42,7 +42,9 @@ namespace Tests.SurfacedPart
             var player = Ready(new Vector3(1400f, 0f, 0f));
             var mine = MapObject<Seamine>("SeaMine", player.transform.position + new Vector3(0f, 0f, 5.85f));
             Assert.True(((IHittable)mine).Hit(1, Vector3.forward, player));
-            FrameClock.Run(0.55f);
+            FrameClock.Run(0.05f);
+            ((IHittable)mine).Hit(1, Vector3.forward, player);
+            FrameClock.Run(0.53f);
             Assert.Equal(1, Count(mine.mineAudio, "MineTrigger"));
             Assert.Equal(1, Count(mine.mineAudio, "MineDetonate"));
             Assert.InRange(player.health, 1, 99);
@@ -86,9 +88,13 @@ namespace Tests.SurfacedPart
             try
             {
                 ((IHittable)bertha).Hit(1, Vector3.zero, player);
+                FrameClock.Run(0.1f);
+                ((IHittable)bertha).Hit(1, Vector3.zero, player);
                 FrameClock.Run(5.2f, 0.1f);
             }
             finally { Plugin.BoundConfig.KillEnemies.Value = true; }
+            Assert.Equal(1, Count(bertha.mineAudio, "MineTrigger"));
+            Assert.Equal(1, Count(bertha.mineAudio, "MineDetonate"));
             Assert.Equal(100, player.health);
             Assert.True(near.hasExploded);
             Assert.False(far.hasExploded);

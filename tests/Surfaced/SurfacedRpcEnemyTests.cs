@@ -94,7 +94,8 @@ namespace Tests.SurfacedPart
             Assert.Null(player.inAnimationWithEnemy);
             Assert.False(player.twoHanded);
             Assert.Equal(1, crab.currentBehaviourStateIndex);
-            Assert.Contains(crab.creatureSFX.played, c => c.name == "CrabBellLand");
+            FrameClock.Run(0.3f);
+            Assert.Equal(1, Count(crab.creatureSFX, "CrabBellLand"));
         }
 
         [Fact]

@@ -94,6 +94,7 @@ namespace Tests.TwoStoryShip
         [Theory]
         [InlineData(false, false, false)]
         [InlineData(true, true, true)]
+        [InlineData(false, false, true)]
         public void ShipInteriorIsRebuiltWhenTheRoundStarts(bool wider, bool porch, bool fancyThirdFloor)
         {
             BuildShip();
@@ -119,7 +120,9 @@ namespace Tests.TwoStoryShip
             Assert.Equal(fancyThirdFloor, GameObject.Find(Ship + "LorrolorShipFloor2") != null);
             Assert.Equal(fancyThirdFloor ? "Wood" : "Untagged", GameObject.Find("LorrolorShip/Detail").tag);
             if (!fancyThirdFloor) return;
-            Assert.Equal("ShipFancyWider0NoClip", GameObject.Find("LorrolorShip/Detail").GetComponent<MeshFilter>().sharedMesh.name);
+            Assert.Equal(wider ? "ShipFancyWider0NoClip" : "ShipFancy0NoClip", GameObject.Find("LorrolorShip/Detail").GetComponent<MeshFilter>().sharedMesh.name);
+            // The wide third floor's detail mesh is not put on the narrow one.
+            Assert.Equal(wider, GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshFilter>().sharedMesh?.name == "ShipFancyWider0NoClip1");
             Assert.Equal(new[] { "Base", "FancyWall", "Glass", "Glass" }, Materials("LorrolorShipFloor2/Wall0"));
         }
 

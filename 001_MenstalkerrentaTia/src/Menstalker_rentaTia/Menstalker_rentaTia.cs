@@ -581,6 +581,7 @@ namespace Menstalker_rentaTia
                             // than 28 units away and unseen.
                             if (dist > longDistance * 2 && closestPlayerLOS == null && this.TimeTick > roamTimeout)
                             {
+                                TimeTick = 0f;
                                 base.SwitchToBehaviourClientRpc((int)State.IDLE);
                             }
                             break;

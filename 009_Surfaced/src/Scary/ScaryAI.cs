@@ -256,15 +256,14 @@ namespace Scary
 
         private bool TargetClosestPlayerInAnyCase()
         {
-            // Every player script is measured with no check for dead or disconnected players.
-            // Anyone within 2000 units becomes the target, so false only comes back when no player
-            // is that close.
+            // Only living, controlled players are measured. Anyone of them within 2000 units becomes
+            // the target, so false only comes back when no such player is that close.
             mostOptimalDistance = 2000f;
             targetPlayer = null;
             for (int i = 0; i < StartOfRound.Instance.allPlayerScripts.Length; i++)
             {
                 tempDist = Vector3.Distance(transform.position, StartOfRound.Instance.allPlayerScripts[i].transform.position);
-                if (tempDist < mostOptimalDistance)
+                if (tempDist < mostOptimalDistance && StartOfRound.Instance.allPlayerScripts[i].isPlayerControlled && !StartOfRound.Instance.allPlayerScripts[i].isPlayerDead)
                 {
                     mostOptimalDistance = tempDist;
                     targetPlayer = StartOfRound.Instance.allPlayerScripts[i];

@@ -57,6 +57,7 @@ internal class BellCrabAI : EnemyAI
     private Coroutine recentlyDamagedCoroutine;
 
     private bool recentlyDamaged;
+    private bool dropSent;
     private bool testBuild = false;
     private LineRenderer line;
 
@@ -296,6 +297,7 @@ internal class BellCrabAI : EnemyAI
 
         Interact_Script.interactable = false;
         playerHoldingCrab = null;
+        dropSent = false;
         // A drop with no health left ends in death and not a run; this is how a kill while held
         // finishes after DropCrabDelay.
         if (enemyHP > 0)
@@ -548,9 +550,13 @@ internal class BellCrabAI : EnemyAI
         {
             SwitchToBehaviourStateOnLocalClient((int)State.Grabbed);
             creatureAnimator.SetInteger("State", (int)State.Grabbed);
-            // Only the host sends the drop when the holder dies, so it goes out once.
-            if (playerHoldingCrab.isPlayerDead && IsHost)
+            // Only the host sends the drop when the holder dies, and only once until the drop
+            // clears the holder.
+            if (playerHoldingCrab.isPlayerDead && IsHost && !dropSent)
+            {
+                dropSent = true;
                 DropCrabServerRpc(Array.IndexOf(StartOfRound.Instance.allPlayerScripts, playerHoldingCrab));
+            }
         }
 
         // A running crab turns to face away from the closest player within 20 units.

@@ -542,8 +542,7 @@ namespace Surfaced
         {
             if (IsOwner)
             {
-                // Mathf.Clamp with min 12 and max 0.
-                agent.speed = Mathf.Clamp(agent.speed, 12, 0);
+                agent.speed = Mathf.Clamp(agent.speed, 0, 12);
             }
             creatureVoice.pitch = UnityEngine.Random.Range(0.96f, 1.04f);
             PlayerControllerB killPlayer = StartOfRound.Instance.allPlayerScripts[playerId];
@@ -585,7 +584,7 @@ namespace Surfaced
                 yield return null;
                 if (IsOwner)
                 {
-                    transform.rotation = Quaternion.RotateTowards(rotateFrom, rotateTo, 60 * Time.deltaTime);
+                    transform.rotation = Quaternion.RotateTowards(transform.rotation, rotateTo, 60 * Time.deltaTime);
                 }
             }
 

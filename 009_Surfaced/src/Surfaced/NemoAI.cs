@@ -291,7 +291,7 @@ namespace Surfaced
             ConfettiPS.gameObject.transform.position = transform.position;
             ConfettiPS.Play();
 
-            PlayCreatureSFXServerRpc("Death");
+            PlayCreatureSFX("Death");
             Interact_Script.interactable = false;
 
             foreach (var player in StartOfRound.Instance.allPlayerScripts)

@@ -588,11 +588,11 @@ namespace Surfaced
         //Full Lifetime Ienumerater
         IEnumerator CheckScaleToSpawnBabies()
         {
-            // Runs on the host only. Loops once a second while one more urchin still fits under
-            // the configured cap, and ends once the cap is reached.
-            while (!isEnemyDead && (currentUrchinCount + 1 < Plugin.BoundConfig.MaxUrchinCount.Value))
+            // Runs on the host only. Loops once a second while the urchin lives, and splits only
+            // while one more urchin still fits under the configured cap.
+            while (!isEnemyDead)
             {
-                if (transform.localScale.x >= MaxGrowthSize)
+                if (transform.localScale.x >= MaxGrowthSize && currentUrchinCount < Plugin.BoundConfig.MaxUrchinCount.Value)
                 {
                     //Reset Scale
                     transform.localScale = initialSpawnScale;
@@ -604,9 +604,8 @@ namespace Surfaced
                     System.Random random = new System.Random();
                     Vector3 spawnLocation = roundManager.GetRandomNavMeshPositionInBoxPredictable(startOfSearch, randomRadius, default(NavMeshHit), random);
 
-                    // Uses one sampled spawn point; if it is inside the padded ship bounds on the
-                    // first three passes, the fourth pass spawns there anyway. The point is never
-                    // resampled between passes.
+                    // A spawn point inside the padded ship bounds is sampled again; if the first
+                    // three are all inside, the fourth pass spawns there anyway.
                     for (var i = 0; i < 4; i++)
                     {
                         if (!PaddedShipBounds.Contains(spawnLocation) || i == 3)
@@ -624,6 +623,7 @@ namespace Surfaced
                             creatureSFX.pitch = UnityEngine.Random.Range(0.9f, 1.1f);
                             break;
                         }
+                        spawnLocation = roundManager.GetRandomNavMeshPositionInBoxPredictable(startOfSearch, randomRadius, default(NavMeshHit), random);
                     }
                 }
 

@@ -114,9 +114,8 @@ public class GiftSpawner : NetworkBehaviour
             // Only the host decides the contents; clients just reskin the box and its scan node.
             if (!IsHost || Random is null) yield break;
 
-            // One draw in five, a 20% chance, fills the box with coal worth 1, regardless of
-            // chanceForCoal.
-            if (Random.Next(0, 5) == 0) {
+            // The prefab's chanceForCoal (0.2 is one box in five) fills the box with coal worth 1.
+            if (Random.NextDouble() < chanceForCoal) {
                 gift.objectInPresent = CoalPrefab;
                 gift.objectInPresentItem = CoalPrefab?.GetComponent<GrabbableObject>()?.itemProperties;
                 gift.objectInPresentValue = 1;

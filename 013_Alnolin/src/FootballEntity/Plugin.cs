@@ -163,7 +163,7 @@ namespace Alnolin.FootballEntity
                     // Average below from throwing on an empty list.
                     if (moon.spawnableScrap != null && moon.spawnableScrap.Count > 0)
                     {
-                        if (!moon.spawnableScrap.Any(x => x.spawnableItem == ItemDef))
+                        if (!moon.spawnableScrap.Any(x => x?.spawnableItem == ItemDef))
                         {
                             // The toy's rarity is a quarter of the moon's average scrap rarity,
                             // with null entries counted as 0. For example, rarities 10, 20 and 33

@@ -86,9 +86,9 @@ namespace VacuityTorsanor.Patches
                 boomboxAnimator.SetBool("play", false);
                 boomboxAudio.PlayOneShot(boomboxDisableSound);
                 boomboxAudio.Stop();
-                // Disabling always schedules a re-enable, so the boombox turns itself back on
-                // after about 6.4 seconds.
-                EnableBackBoombox();
+                // Disabling a playing boombox schedules a re-enable, so it turns itself back on
+                // after about 6.4 seconds; one already waiting for that schedules no second one.
+                if (boomboxEnabled) EnableBackBoombox();
                 boomboxEnabled = false;
             }
         }
@@ -107,9 +107,9 @@ namespace VacuityTorsanor.Patches
             yield return new WaitForSeconds(4.4f);
             boomboxUser.SetTrigger("useBoombox");
             yield return new WaitForSeconds(1f);
-            // Every client runs this coroutine, so each one sends its own enable request to the
-            // server.
-            EnableBoomboxServerRpc();
+            // Every client runs this coroutine, but only the server sends the enable, so it goes
+            // out once.
+            if (IsServer) EnableBoomboxServerRpc();
             yield return new WaitForSeconds(1f);
             boomboxUser.SetBool("vibing", true);
             alreadyShuttingDown = false;

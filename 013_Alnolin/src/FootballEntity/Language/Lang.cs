@@ -31,8 +31,13 @@ public static class Lang
 
         // Picks the real intro eight times in ten, the fake one otherwise.
         var token = Get(Random.Range(0, 10) < 8 ? "SS_INTRO" : "SS_INTRO_FAKE");
-        var clip = token.GetAudio();
-        // Throws if the token is missing or has no audio.
+        var clip = token ? token.GetAudio() : null;
+        // A missing token or one with no audio is reported, and nothing plays.
+        if (!clip)
+        {
+            Log.Warning("No audio to test for the intro line.");
+            return;
+        }
         Log.Info($"Testing Lang Audio: {clip.name}");
 
         // Stops a previous test so clips never overlap.

@@ -26,10 +26,11 @@ public class LanguagePack : ScriptableObject
         m_Table = new Dictionary<string, LanguageToken>();
         foreach (var item in Tokens)
         {
-            // Parent is set before the null check, so a null entry throws here.
+            // Empty slots are skipped.
+            if (!item)
+                continue;
             item.Parent = this;
-            if (item)
-                m_Table.Add(item.name, item);
+            m_Table.Add(item.name, item);
         }
     }
 

@@ -17,8 +17,8 @@ public class HitPlayer : ActionListenerBase
     public override void OnStart(SSActionInfo info, FootballAI entity)
     {
         // Any hit recorded before OnStart, or within info.Delay after it, is ignored. Example:
-        // last hit at 10.0, Delay 2 means only hits after 12.0 count.
-        hitTimestamp = PlayerControllerBPatch.lastHitTimestamp + info.Delay;
+        // start at 10.0, Delay 2 means only hits after 12.0 count.
+        hitTimestamp = Time.time + info.Delay;
     }
 
     public override bool OnUpdate(SSActionInfo info, FootballAI entity)
