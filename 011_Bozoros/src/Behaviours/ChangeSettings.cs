@@ -80,14 +80,15 @@ public class ChangeSettings : MonoBehaviour
             if (!firework) continue;
 
             // Fireworks spawn their sparks through child systems, so caps and bursts there must be
-            // scaled too. GetComponentsInChildren includes the parent itself, whose rate was
-            // already multiplied above.
+            // scaled too. GetComponentsInChildren includes the parent itself, which was handled
+            // above and is skipped.
             foreach (ParticleSystem childParticle in particle.transform.GetComponentsInChildren<ParticleSystem>()) {
+                if (childParticle == particle) continue;
                 ParticleSystem.MainModule main = childParticle.main;
                 main.maxParticles = (int)(main.maxParticles * multiplier);
 
                 ParticleSystem.EmissionModule childEmission = childParticle.emission;
-                if (childParticle != particle) childEmission.rateOverTimeMultiplier *= multiplier;
+                childEmission.rateOverTimeMultiplier *= multiplier;
 
                 // Get the number of bursts
                 int burstCount = childEmission.burstCount;
