@@ -67,6 +67,16 @@ namespace Tests.FootballEntityPart
             ["DontSpeak"] = (h, p) => { var v = StartOfRound.Instance.voiceChatModule; var s = v.FindPlayer(v.LocalPlayerName); s.IsSpeaking = true; s.Amplitude = 1f; },
         };
 
+        /// <summary>A shovel, the defensive weapon the strike orders ask for.</summary>
+        private static GrabbableObject Shovel()
+        {
+            var weapon = new GameObject("Shovel").AddComponent<GrabbableObject>();
+            weapon.itemProperties = ScriptableObject.CreateInstance<Item>();
+            weapon.itemProperties.name = "Shovel";
+            weapon.itemProperties.isDefensiveWeapon = true;
+            return weapon;
+        }
+
         private static void Emote(PlayerControllerB p, int index)
         {
             p.performingEmote = true;
@@ -83,10 +93,7 @@ namespace Tests.FootballEntityPart
             using var h = new Haunt(null, 1);
             var p = h.Player;
             var info = h.AI.ActionInfos.Single(a => a.name == name);
-            var weapon = new GameObject("Shovel").AddComponent<GrabbableObject>();
-            weapon.itemProperties = ScriptableObject.CreateInstance<Item>();
-            weapon.itemProperties.name = "Shovel";
-            weapon.itemProperties.isDefensiveWeapon = true;
+            var weapon = Shovel();
             var lever = new GameObject("Lever").AddComponent<StartMatchLever>();
             lever.playersManager = h.Round.Ship;
             lever.transform.position = h.Center + new Vector3(10f, 0f, 0f);
@@ -182,10 +189,7 @@ namespace Tests.FootballEntityPart
             GameFixture.Load();
             using var only = OnlyAction("HitPlayer");
             using var h = new Haunt(null, 1);
-            var weapon = new GameObject("Shovel").AddComponent<GrabbableObject>();
-            weapon.itemProperties = ScriptableObject.CreateInstance<Item>();
-            weapon.itemProperties.name = "Shovel";
-            weapon.itemProperties.isDefensiveWeapon = true;
+            var weapon = Shovel();
             h.Player.ItemSlots[0] = weapon;
             // The haunted player strikes the teammate while an order's window is open.
             Action brain = () => { if (h.AI && h.Get<SSActionInfo>("currentAction") != null) h.Round.Players[1].DamagePlayerFromOtherClientServerRpc(1, Vector3.zero, 0); };
