@@ -29,7 +29,7 @@ internal class Config
         // Reads BepInEx's non-public OrphanedEntries by reflection, so clearing it drops keys no
         // longer bound from the file on the next save.
         PropertyInfo property = AccessTools.Property(typeof(ConfigFile), "OrphanedEntries");
-        Dictionary<ConfigDefinition, string> orphanedEntries = (Dictionary<ConfigDefinition, string>)property.GetValue((object)cfg);
+        Dictionary<ConfigDefinition, string> orphanedEntries = (Dictionary<ConfigDefinition, string>)property.GetValue(cfg);
         orphanedEntries.Clear();
     }
 

@@ -130,9 +130,9 @@ public List<GameObject> snowyObjects = new List<GameObject>();
         //we're gonna enable winter mode
         if (winter == 1)
         {
-            foreach(VCCactus cc in cactuses)
+            foreach(VCCactus cactus in cactuses)
             {
-                cc.SetCactusMaterial(true);
+                cactus.SetCactusMaterial(true);
             }
 
             //disable the desert objects
@@ -165,9 +165,9 @@ public List<GameObject> snowyObjects = new List<GameObject>();
         //we're gonna do the default behaviour
         else
         {
-            foreach (VCCactus cc in cactuses)
+            foreach (VCCactus cactus in cactuses)
             {
-                cc.SetCactusMaterial(false);
+                cactus.SetCactusMaterial(false);
             }
 
             //enable the desert objects
@@ -320,9 +320,9 @@ public List<GameObject> snowyObjects = new List<GameObject>();
                 //send RPC with the server season value
                 SetupSeason_ServerRpc(SERVER_SEASON);
 
-                VacuityBoombox bx = FindObjectOfType<VacuityBoombox>();
-                if (bx != null)
-                    bx.CallLaterOnceBoombox();
+                VacuityBoombox boombox = FindObjectOfType<VacuityBoombox>();
+                if (boombox != null)
+                    boombox.CallLaterOnceBoombox();
             }
 
             VacuityTorsanor.Logger.LogInfo("Selected season value: " + SERVER_SEASON);
