@@ -47,9 +47,8 @@ namespace Bozoros.Patches
             if (!Plugin.OnBozoros || !__instance.IsHost || Random == null || AvailableLocations.Count == 0) return;
 
             var locationIndex = Random.Next(0, AvailableLocations.Count);
-            var relocatedPosition = AvailableLocations[locationIndex];
             
-            __instance.transform.position = relocatedPosition.position;
+            __instance.transform.position = AvailableLocations[locationIndex].position;
             __instance.SyncPositionToClients();
             // The spot is removed once used, so two swarms never share a location. When the list
             // empties, later swarms keep their original position.

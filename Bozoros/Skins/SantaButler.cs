@@ -55,12 +55,12 @@ namespace Bozoros.Skins
             var knife = meshContainer?.Find("Rig 1/Arms/RightArm/upperRightArmContainer/upper_arm.R_target/Knife");
             
             if (knife?.TryGetComponent(out MeshFilter meshFilter) == true
-                && knife.TryGetComponent(out MeshRenderer meshRenderer2))
+                && knife.TryGetComponent(out MeshRenderer knifeRenderer))
             {
                 // This uses the same mesh and material that KnifeReplacePatch puts on dropped
                 // kitchen knives.
                 meshFilter.mesh = CandyCaneMesh;
-                meshRenderer2.material = CandyCaneMaterial;
+                knifeRenderer.material = CandyCaneMaterial;
             }
         
             var hatParent = meshContainer?.Find("metarig/spine/spine.001/NeckContainer/spine.004/face");
