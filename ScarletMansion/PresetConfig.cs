@@ -479,8 +479,7 @@ namespace ScarletMansion
         {
             if (value >= 0 && value < changeList.Count)
             {
-                ChangeList preset = changeList[value];
-                preset.UpdateChanges();
+                changeList[value].UpdateChanges();
             }
         }
     }

@@ -40,9 +40,9 @@ public class ScarletRadio : NetworkBehaviour
     private float volumeSwitchTransformX = 0.0f;
     private float volumeDialTransformX = 0.0f;
     /// <summary>
-    /// Smoothed angle for the tune switch, despite its name.
+    /// Smoothed angle for the tune switch.
     /// </summary>
-    private float onOffSwitchTransforX = 0.0f;
+    private float tuneSwitchTransformX = 0.0f;
 
     [Header("Switch Values")]
     public Vector2 onOffSwitchRotation;
@@ -54,7 +54,7 @@ public class ScarletRadio : NetworkBehaviour
     {
         // Applies the inspector volume before any RPC arrives, so the source does not start at
         // full level.
-        audioSource.volume = maxVolume * ((float) volume * 0.1f);
+        audioSource.volume = maxVolume * (volume * 0.1f);
     }
 
     public override void OnNetworkSpawn()
@@ -98,7 +98,7 @@ public class ScarletRadio : NetworkBehaviour
         RotateTransformTo(volumeDialTransform, ref volumeDialTransformX, volumeDialRotation, volume * 0.1f);
         // Spreads the song indices evenly across the tune range, so the first clip is at x and the
         // last at y. With four clips, index 2 gives 2/3. A single clip divides 0 by 0.
-        RotateTransformTo(tuneSwitchTransform, ref onOffSwitchTransforX, tuneSwitchRotation, ((float) audioIndex) / ((float) audioClips.Length - 1));
+        RotateTransformTo(tuneSwitchTransform, ref tuneSwitchTransformX, tuneSwitchRotation, ((float) audioIndex) / ((float) audioClips.Length - 1));
     }
 
     public void ToggleOnOffSwitch()
@@ -135,7 +135,7 @@ public class ScarletRadio : NetworkBehaviour
         if(__rpc_exec_stage != __RpcExecStage.Server && (networkManager.IsClient || networkManager.IsHost))
         {
             ServerRpcParams serverRpcParams = default;
-            FastBufferWriter __buffer = __beginSendServerRpc(1325951680u, serverRpcParams, RpcDelivery.Reliable);;
+            FastBufferWriter __buffer = __beginSendServerRpc(1325951680u, serverRpcParams, RpcDelivery.Reliable);
             __endSendServerRpc(ref __buffer, 1325951680u, serverRpcParams, RpcDelivery.Reliable);
         }
         // Only the server flips the state and broadcasts it. The treasure room door status is
@@ -160,7 +160,7 @@ public class ScarletRadio : NetworkBehaviour
             ClientRpcParams clientRpcParams = default;
             FastBufferWriter __buffer = __beginSendClientRpc(3079188317u, clientRpcParams, RpcDelivery.Reliable);
             __buffer.WriteValueSafe(in playing, default);
-            __endSendClientRpc(ref __buffer, 3079188317u, clientRpcParams, RpcDelivery.Reliable);;
+            __endSendClientRpc(ref __buffer, 3079188317u, clientRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Client && (networkManager.IsClient || networkManager.IsHost))
         {
@@ -215,12 +215,12 @@ public class ScarletRadio : NetworkBehaviour
             ClientRpcParams clientRpcParams = default;
             FastBufferWriter __buffer = __beginSendClientRpc(4259306787u, clientRpcParams, RpcDelivery.Reliable);
             BytePacker.WriteValueBitPacked(__buffer, volume);
-            __endSendClientRpc(ref __buffer, 4259306787u, clientRpcParams, RpcDelivery.Reliable);;
+            __endSendClientRpc(ref __buffer, 4259306787u, clientRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Client && (networkManager.IsClient || networkManager.IsHost))
         {
             this.volume = volume;
-            audioSource.volume = this.maxVolume * ((float) this.volume * 0.1f);
+            audioSource.volume = this.maxVolume * (this.volume * 0.1f);
         }
     }
 
@@ -235,7 +235,7 @@ public class ScarletRadio : NetworkBehaviour
         if(__rpc_exec_stage != __RpcExecStage.Server && (networkManager.IsClient || networkManager.IsHost))
         {
             ServerRpcParams serverRpcParams = default;
-            FastBufferWriter __buffer = __beginSendServerRpc(331036147u, serverRpcParams, RpcDelivery.Reliable);;
+            FastBufferWriter __buffer = __beginSendServerRpc(331036147u, serverRpcParams, RpcDelivery.Reliable);
             __endSendServerRpc(ref __buffer, 331036147u, serverRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Server && (networkManager.IsServer || networkManager.IsHost))
@@ -259,7 +259,7 @@ public class ScarletRadio : NetworkBehaviour
             ClientRpcParams clientRpcParams = default;
             FastBufferWriter __buffer = __beginSendClientRpc(1872931415u, clientRpcParams, RpcDelivery.Reliable);
             BytePacker.WriteValueBitPacked(__buffer, audioIndex);
-            __endSendClientRpc(ref __buffer, 1872931415u, clientRpcParams, RpcDelivery.Reliable);;
+            __endSendClientRpc(ref __buffer, 1872931415u, clientRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Client && (networkManager.IsClient || networkManager.IsHost))
         {
@@ -337,9 +337,9 @@ public class ScarletRadio : NetworkBehaviour
         {
             return;
         }
-        reader.ReadValueSafe(out bool voidParam, default);
+        reader.ReadValueSafe(out bool playing, default);
         target.__rpc_exec_stage = __RpcExecStage.Client;
-        ((ScarletRadio) target).ToggleOnOffSwitchClientRpc(voidParam);
+        ((ScarletRadio) target).ToggleOnOffSwitchClientRpc(playing);
         target.__rpc_exec_stage = __RpcExecStage.None;
     }
 

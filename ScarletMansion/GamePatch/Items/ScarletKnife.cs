@@ -157,7 +157,7 @@ public class ScarletKnife : GrabbableObject
                 else
                 {
                     // we hit a hit-able object
-                    bool findObjectHittingShovel = objectsHitByKnifeList[i].transform.TryGetComponent<IHittable>(out var component2) 
+                    bool findObjectHittingShovel = objectsHitByKnifeList[i].transform.TryGetComponent<IHittable>(out var hittable) 
                                                    && objectsHitByKnifeList[i].transform != previousPlayerHeldBy.transform 
                                                    && (objectsHitByKnifeList[i].point == Vector3.zero || !Physics.Linecast(previousPlayerHeldBy.gameplayCamera.transform.position, objectsHitByKnifeList[i].point, out _, StartOfRound.Instance.collidersAndRoomMaskAndDefault));
                     
@@ -177,14 +177,14 @@ public class ScarletKnife : GrabbableObject
                             {
                                 IHittable target;
                                 int damage;
-                                if (component2 is PlayerControllerB)
+                                if (hittable is PlayerControllerB)
                                 {
                                     target = previousPlayerHeldBy;
                                     damage = GetDamageToPlayer(previousPlayerHeldBy);
                                 }
                                 else
                                 {
-                                    target = component2;
+                                    target = hittable;
                                     damage = 40;
                                 }
                                 target.Hit(
@@ -200,13 +200,13 @@ public class ScarletKnife : GrabbableObject
                             }
                             else
                             {
-                                component2.Hit(
+                                hittable.Hit(
                                     knifeHitForce,
                                     hitDirection,
                                     previousPlayerHeldBy,
                                     playHitSFX: true);
 
-                                if (component2 is PlayerControllerB playerControllerB && playerControllerB.isPlayerDead)
+                                if (hittable is PlayerControllerB playerControllerB && playerControllerB.isPlayerDead)
                                 {
                                     Assets.onPlayerDeath.Call(new CoronerParameters(playerControllerB, CoronerDeathEnum.Knife));
                                 }

@@ -102,9 +102,9 @@ public abstract class TreasureRoom : MonoBehaviour, IDungeonCompleteReceiver
         GameObject propsContainer = GetMapPropsContainer();
         foreach (var doorway in doorways)
         {
-            var radio = Object.Instantiate(doorStatusPrefab, doorway.transform.position, doorway.transform.rotation, propsContainer.transform);
-            var networkObj = radio.GetComponent<NetworkObject>();
-            var status = radio.GetComponentInChildren<TreasureRoomDoorStatus>();
+            var doorStatusObject = Object.Instantiate(doorStatusPrefab, doorway.transform.position, doorway.transform.rotation, propsContainer.transform);
+            var networkObj = doorStatusObject.GetComponent<NetworkObject>();
+            var status = doorStatusObject.GetComponentInChildren<TreasureRoomDoorStatus>();
             
             treasureDoorStatuses.Add(status);
             networkObj.Spawn(true);
@@ -126,9 +126,9 @@ public abstract class TreasureRoom : MonoBehaviour, IDungeonCompleteReceiver
         {
             var otherDoorway = doorway.ConnectedDoorway;
             var otherTile = otherDoorway.Tile;
-            string name = otherTile.gameObject.name.ToLowerInvariant();
+            string tileName = otherTile.gameObject.name.ToLowerInvariant();
 
-            if (name.Contains("treasure"))
+            if (tileName.Contains("treasure"))
             {
                 targetDoorways.Add(doorway);
             }

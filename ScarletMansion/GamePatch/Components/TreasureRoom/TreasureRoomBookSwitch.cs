@@ -27,7 +27,7 @@ public class TreasureRoomBookSwitch : NetworkBehaviour
         if(__rpc_exec_stage != __RpcExecStage.Server && (networkManager.IsClient || networkManager.IsHost))
         {
             ServerRpcParams serverRpcParams = default;
-            FastBufferWriter __buffer = __beginSendServerRpc(3722458542u, serverRpcParams, RpcDelivery.Reliable);;
+            FastBufferWriter __buffer = __beginSendServerRpc(3722458542u, serverRpcParams, RpcDelivery.Reliable);
             __endSendServerRpc(ref __buffer, 3722458542u, serverRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Server && (networkManager.IsServer || networkManager.IsHost))
@@ -49,7 +49,7 @@ public class TreasureRoomBookSwitch : NetworkBehaviour
         if(__rpc_exec_stage != __RpcExecStage.Client && (networkManager.IsServer || networkManager.IsHost))
         {
             ClientRpcParams clientRpcParams = default;
-            FastBufferWriter __buffer = __beginSendClientRpc(1091786184u, clientRpcParams, RpcDelivery.Reliable);;
+            FastBufferWriter __buffer = __beginSendClientRpc(1091786184u, clientRpcParams, RpcDelivery.Reliable);
             __endSendClientRpc(ref __buffer, 1091786184u, clientRpcParams, RpcDelivery.Reliable);
         }
         if (__rpc_exec_stage == __RpcExecStage.Client && (networkManager.IsClient || networkManager.IsHost))
@@ -72,19 +72,19 @@ public class TreasureRoomBookSwitch : NetworkBehaviour
     /// </summary>
     private IEnumerator PullCoroutine()
     {
-        var r1 = UnityEngine.Vector3.zero;
-        var r2 = new UnityEngine.Vector3(0, 0, 0.1f);
+        var startPosition = UnityEngine.Vector3.zero;
+        var endPosition = new UnityEngine.Vector3(0, 0, 0.1f);
 
-        var q1 = UnityEngine.Quaternion.identity;
-        var q2 = UnityEngine.Quaternion.Euler(10, 0, 0);
+        var startRotation = UnityEngine.Quaternion.identity;
+        var endRotation = UnityEngine.Quaternion.Euler(10, 0, 0);
         
         float time = 0f;
         while (time < 0.5f)
         {
             time += UnityEngine.Time.deltaTime;
 
-            modelTransform.localPosition = UnityEngine.Vector3.Lerp(r1, r2, time/0.5f);
-            modelTransform.localRotation = UnityEngine.Quaternion.Slerp(q1, q2, time/0.5f);
+            modelTransform.localPosition = UnityEngine.Vector3.Lerp(startPosition, endPosition, time/0.5f);
+            modelTransform.localRotation = UnityEngine.Quaternion.Slerp(startRotation, endRotation, time/0.5f);
             
             yield return null;
         }
