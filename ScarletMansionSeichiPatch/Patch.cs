@@ -39,12 +39,12 @@ public class Patch
       {
         if (gameObject.name.ToLowerInvariant() == "environment")
         {
-          var volume = gameObject.transform.Find("RaphtaliaVolume");
-          if (volume != null)
+          var volumeTransform = gameObject.transform.Find("RaphtaliaVolume");
+          if (volumeTransform != null)
           {
             // Passing true includes inactive children, since the volume ships disabled and would
             // otherwise be skipped.
-            return volume.GetComponentInChildren<Volume>(true);
+            return volumeTransform.GetComponentInChildren<Volume>(true);
           }
         }
       }

@@ -5,7 +5,7 @@ using HarmonyLib;
 
 namespace ScarletMansionSeichiPatch;
 
-[BepInPlugin(modGUID, "Scarlet Mansion Seichi Patch", "1.0.0")]
+[BepInPlugin(modGUID, modName, modVersion)]
 [BepInDependency(targetModGUID, BepInDependency.DependencyFlags.SoftDependency)]
 public class Plugin : BaseUnityPlugin
 {
@@ -25,8 +25,7 @@ public class Plugin : BaseUnityPlugin
     logger = BepInEx.Logging.Logger.CreateLogSource(modGUID);
     // The dependency is soft, so this plugin still loads without the dungeon mod and simply
     // returns here with no patches applied.
-    bool targetFound = Chainloader.PluginInfos.ContainsKey(targetModGUID);
-    if (!targetFound) return;
+    if (!Chainloader.PluginInfos.ContainsKey(targetModGUID)) return;
 
     var targetInfo = Chainloader.PluginInfos[targetModGUID];
     var targetVersion = targetInfo.Metadata.Version;
