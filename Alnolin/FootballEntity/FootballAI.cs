@@ -68,12 +68,12 @@ namespace Alnolin.FootballEntity
         private float sampleTime;
 
         private bool isDistanced;
-        private bool isNextTarget;
+        private bool hasPickedTarget;
 
         private int lastTargetIndex = -1;
 
         private readonly List<WeightedInfo> m_Infos = new List<WeightedInfo>();
-        private readonly List<WeightedInfo> m_Temp = new List<WeightedInfo>();
+        private readonly List<WeightedInfo> m_Candidates = new List<WeightedInfo>();
 
         private SSActionInfo currentAction;
 
@@ -81,13 +81,13 @@ namespace Alnolin.FootballEntity
 
         public AudioClip GetRandomGiggle()
         {
-            var lang = Lang.Get("SS_GIGGLE");
-            var clip = lang.Audio;
-            var index = UnityEngine.Random.Range(0, clip.Length);
+            var token = Lang.Get("SS_GIGGLE");
+            var clips = token.Audio;
+            var index = UnityEngine.Random.Range(0, clips.Length);
             if (index == lastGiggle)
-                index = (index + 1) % clip.Length;
+                index = (index + 1) % clips.Length;
             lastGiggle = index;
-            return clip[index];
+            return clips[index];
         }
 
         private static AudioClip GetRandomClip(AudioClip[] clips)
@@ -101,12 +101,12 @@ namespace Alnolin.FootballEntity
         /// </summary>
         public void PlayRandomMusicSync(bool start = true)
         {
-            var sloop = MusicClips.Length - 1;
+            var rareSong = MusicClips.Length - 1;
             // In streamer mode the range collapses to Range(0, 0), so song 0 is always chosen.
-            var songId = !start ? -1 : UnityEngine.Random.Range(0, Plugin.StreamerMode.Value ? 0 : sloop);
+            var songId = !start ? -1 : UnityEngine.Random.Range(0, Plugin.StreamerMode.Value ? 0 : rareSong);
             // About a 2% chance (a draw of 0 or 1 out of 100) swaps in the last clip instead.
             if (songId > -1 && UnityEngine.Random.Range(0, 100) < 2)
-                songId = sloop;
+                songId = rareSong;
             PlayMusicLocal(songId);
         }
 
@@ -223,23 +223,23 @@ namespace Alnolin.FootballEntity
         /// </summary>
         public SSActionInfo GetWeightedAction()
         {
-            m_Temp.Clear();
-            m_Temp.AddRange(m_Infos);
+            m_Candidates.Clear();
+            m_Candidates.AddRange(m_Infos);
         
             SSActionInfo action;
             while (true)
             {
-                var index = GetWeightIndex(m_Temp);
+                var index = GetWeightIndex(m_Candidates);
                 if (index < 0)
                     return null;
 
-                action = ActionInfos[m_Temp[index].index];
+                action = ActionInfos[m_Candidates[index].index];
 
                 // Invalid actions are removed and the draw is repeated, so the loop ends after at
                 // most m_Infos.Count rejections.
                 if (!action.IsValid(this))
                 {
-                    m_Temp.RemoveAt(index);
+                    m_Candidates.RemoveAt(index);
                     continue;
                 }
                 
@@ -247,7 +247,7 @@ namespace Alnolin.FootballEntity
                 // including slots not yet filled. Those slots are still null and match nothing.
                 if (!action.AllowDuplicate && CurrentActions.Contains(action))
                 {
-                    m_Temp.RemoveAt(index);
+                    m_Candidates.RemoveAt(index);
                     continue;
                 }
                 break;
@@ -270,8 +270,8 @@ namespace Alnolin.FootballEntity
                 UpdateBodyRotation();
             // Clips with no cached samples (those played on another source, or through
             // PlayOneShot) fall back to plain isPlaying for the mouth state.
-            var flag = creatureVoice.isPlaying;
-            if(flag && AudioClipSampleData.ContainsKey(creatureVoice.clip))
+            var voiceActive = creatureVoice.isPlaying;
+            if(voiceActive && AudioClipSampleData.ContainsKey(creatureVoice.clip))
             {
                 // Between samples this returns early, so the talk/idle material keeps its last
                 // value until the next sample.
@@ -280,12 +280,12 @@ namespace Alnolin.FootballEntity
                 // position (interleaved, so the index is multiplied by the channel count). The
                 // amplitude is scaled by 100, so a raw sample above 0.001 counts as speech. The
                 // check runs at most every 0.1 seconds.
-                flag = Mathf.Abs(AudioClipSampleData[creatureVoice.clip][creatureVoice.timeSamples * creatureVoice.clip.channels] * 100f) > 0.1f;
+                voiceActive = Mathf.Abs(AudioClipSampleData[creatureVoice.clip][creatureVoice.timeSamples * creatureVoice.clip.channels] * 100f) > 0.1f;
                 sampleTime = Time.time + 0.1f;
             }
-            if (isSpeaking != flag)
+            if (isSpeaking != voiceActive)
             {
-                isSpeaking = flag;
+                isSpeaking = voiceActive;
                 MainRenderer.sharedMaterial = isSpeaking ? TalkMaterial : IdleMaterial;
             }
         }
@@ -376,8 +376,8 @@ namespace Alnolin.FootballEntity
                 // only if it is interrupted mid-window.
                 currentAction = action;
                 action.OnStart(this);
-                // Despite its name, startTime is the deadline: now plus the action's duration.
-                var startTime = Time.time + action.Duration;
+                // endTime is the deadline: now plus the action's duration.
+                var endTime = Time.time + action.Duration;
                 var seconds = -1;
                 do
                 {
@@ -387,16 +387,16 @@ namespace Alnolin.FootballEntity
                         // The display and ping update only when the whole-second count changes.
                         // The ping pitch clamps at 4 s: 4 or more seconds gives 1.25, 0 gives
                         // 0.25.
-                        var notSeconds = Mathf.FloorToInt(startTime - Time.time);
-                        if (seconds != notSeconds)
+                        var secondsLeft = Mathf.FloorToInt(endTime - Time.time);
+                        if (seconds != secondsLeft)
                         {
-                            seconds = notSeconds;
+                            seconds = secondsLeft;
                             SSDisplayUI.SetDesc(string.Format(action.Help, seconds));
-                            SSDisplayUI.Ping((Mathf.Min(notSeconds,4)/4f)+0.25f);
+                            SSDisplayUI.Ping((Mathf.Min(secondsLeft,4)/4f)+0.25f);
                         }
                     }
                     
-                } while (!(Time.time > startTime) && !action.OnUpdate(this) && hauntingPlayer.isPlayerControlled && !hauntingPlayer.isPlayerDead) ;
+                } while (!(Time.time > endTime) && !action.OnUpdate(this) && hauntingPlayer.isPlayerControlled && !hauntingPlayer.isPlayerDead) ;
                 
                 var followedOrders = action.OnEnd(this);
                 currentAction = null;
@@ -519,12 +519,12 @@ namespace Alnolin.FootballEntity
         /// </summary>
         private WaitForSeconds PlayLangAudioAndWait(string key, int audioInd = -1, float add = 0f, AudioSource source = null)
         {
-            var lang = Lang.Get(key);
-            var language = lang.Parent.Key;
+            var token = Lang.Get(key);
+            var language = token.Parent.Key;
             // A negative index means "pick at random". The chosen index is what gets sent, so
             // every listener hears the same variant.
-            if (audioInd < 0) audioInd = lang.GetRandomAudioIndex();
-            var clip = lang.GetAudio(audioInd);
+            if (audioInd < 0) audioInd = token.GetRandomAudioIndex();
+            var clip = token.GetAudio(audioInd);
             // The relay is only sent when a clip exists, so clients never get asked to play a line
             // the owner could not resolve.
             if (clip)
@@ -719,23 +719,23 @@ namespace Alnolin.FootballEntity
                 entityRandom = new System.Random(StartOfRound.Instance.randomMapSeed + 304);
 
             // Only the per-player highest values are computed. The weights below do not use them.
-            var AddedInsanity = 0f;
-            var AddedDepartment = 0;
+            var highestInsanity = 0f;
+            var highestTurnAmount = 0;
             var allPlayerStats = StartOfRound.Instance.gameStats.allPlayerStats;
             var allPlayerScripts = StartOfRound.Instance.allPlayerScripts;
 
             // The loop bound is the shorter of the two arrays, so every index is valid in both.
-            var players = Mathf.Min(allPlayerStats.Length, allPlayerScripts.Length);
-            for (var i = 0; i < players; i++)
+            var playerCount = Mathf.Min(allPlayerStats.Length, allPlayerScripts.Length);
+            for (var i = 0; i < playerCount; i++)
             {
-                if (allPlayerStats[i].turnAmount > AddedDepartment)
-                    AddedDepartment = allPlayerStats[i].turnAmount;
-                if (allPlayerScripts[i].insanityLevel > AddedInsanity)
-                    AddedInsanity = allPlayerScripts[i].insanityLevel;
+                if (allPlayerStats[i].turnAmount > highestTurnAmount)
+                    highestTurnAmount = allPlayerStats[i].turnAmount;
+                if (allPlayerScripts[i].insanityLevel > highestInsanity)
+                    highestInsanity = allPlayerScripts[i].insanityLevel;
             }
 
-            var weights = new int[players];
-            for (var i = 0; i < players; i++)
+            var weights = new int[playerCount];
+            for (var i = 0; i < playerCount; i++)
             {
                 var playerController = allPlayerScripts[i];
 
@@ -798,12 +798,12 @@ namespace Alnolin.FootballEntity
             {
                 lastTargetIndex = index;
                 SyncNewTargetClientRpc((int)hauntingPlayer.playerClientId, requested);
-                if(!isNextTarget)
+                if(!hasPickedTarget)
                 {
                     // LastHauntedID is set only on the first pick of this instance. It stores the
                     // slot index but is compared against playerClientId above.
                     LastHauntedID = index;
-                    isNextTarget = true;
+                    hasPickedTarget = true;
                 }
             }
             PlayerSpawnedBy = null;
@@ -1134,7 +1134,7 @@ namespace Alnolin.FootballEntity
                 var realDistance = Vector3.Distance(hauntingPlayer.transform.position, transform.position);
                 // The threshold differs by state, so movement does not flicker at one distance.
                 // Walking starts past 8.6 m and stops inside 5 m.
-                var dist = realDistance > (isDistanced ? 5f : 8.6f);
+                var farAway = realDistance > (isDistanced ? 5f : 8.6f);
                 // More than 32 m away, the creature tries relocating behind the player at most
                 // once per second. The forced true then resumes walking towards the player.
                 if (realDistance > 32f && relocateTimer < Time.time)
@@ -1142,12 +1142,12 @@ namespace Alnolin.FootballEntity
                     relocateTimer = Time.time + 1f;
                     TryFindingHauntPosition(true, false, true, 6, false);
                     isDistanced = false;
-                    dist = true;
+                    farAway = true;
                 }
 
-                if (isDistanced != dist)
+                if (isDistanced != farAway)
                 {
-                    isDistanced = dist; 
+                    isDistanced = farAway; 
                     if (isDistanced)
                     {
                         SetMovingTowardsTargetPlayer(hauntingPlayer);
@@ -1332,11 +1332,11 @@ namespace Alnolin.FootballEntity
                 agent.SetDestination(destination);
                 // Navigation counts as stuck when the path is incomplete or ends more than 1 m
                 // from the destination. Any change of that state restarts the 10 s timeout.
-                var flag = agent.pathStatus != NavMeshPathStatus.PathComplete ||
+                var isStuck = agent.pathStatus != NavMeshPathStatus.PathComplete ||
                            Vector3.Distance(destination, agent.pathEndPosition) > 1f;
-                if (isNavStuck != flag)
+                if (isNavStuck != isStuck)
                 {
-                    isNavStuck = flag;
+                    isNavStuck = isStuck;
                     navTimeout = Time.time + 10f;
                 }
 
@@ -1427,13 +1427,13 @@ namespace Alnolin.FootballEntity
         private static float GetPathDistance(NavMeshPath path)
         {
             Vector3[] corners = path.corners;
-            float num = 0f;
+            float distance = 0f;
             for (int i = 1; i < corners.Length; i++)
             {
-                num += Vector3.Distance(corners[i - 1], corners[i]);
+                distance += Vector3.Distance(corners[i - 1], corners[i]);
             }
 
-            return num;
+            return distance;
         }
 
         /// <summary>
@@ -1443,10 +1443,10 @@ namespace Alnolin.FootballEntity
         /// </summary>
         private Vector3 TryFindingHauntPosition(bool staringMode = true, bool mustBeInLOS = true, bool behindPlayer = false, int randomDirectionSamples = 0, bool findNodes = true)
         {
-            var getNodes = hauntingPlayer.isInsideFactory ? allAINodes : outsideNodes;
+            var nodes = hauntingPlayer.isInsideFactory ? allAINodes : outsideNodes;
             
             // With no usable AI nodes on the player's side, the creature destroys itself.
-            if (getNodes == null || getNodes.Length == 0 || getNodes[0] == null)
+            if (nodes == null || nodes.Length == 0 || nodes[0] == null)
             {
                 Destroy(gameObject);
                 return Vector3.zero;
@@ -1454,17 +1454,17 @@ namespace Alnolin.FootballEntity
             
             if (behindPlayer)
             {
-                var playerTransform = hauntingPlayer.transform.position + Vector3.up;
-                var ray = -hauntingPlayer.transform.forward;
+                var spot = hauntingPlayer.transform.position + Vector3.up;
+                var backward = -hauntingPlayer.transform.forward;
                 // If the ray hits nothing within 8 m, the full 8 m is used. The spot is only tried
                 // when there is more than 3 m of room behind the player.
-                if (!Physics.Raycast(playerTransform, ray, out RaycastHit hit, 8f, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))
+                if (!Physics.Raycast(spot, backward, out RaycastHit hit, 8f, StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))
                     hit.distance = 8f;
                 if (hit.distance > 3)
                 {
                     var raylen = UnityEngine.Random.Range(3f, hit.distance);
-                    playerTransform += ray * raylen;
-                    var pos = RoundManager.Instance.GetNavMeshPosition(playerTransform, RoundManager.Instance.navHit, 2f);
+                    spot += backward * raylen;
+                    var pos = RoundManager.Instance.GetNavMeshPosition(spot, RoundManager.Instance.navHit, 2f);
                     if (!RoundManager.Instance.GotNavMeshPositionResult)
                         pos = RoundManager.Instance.GetNavMeshPosition(pos, RoundManager.Instance.navHit, -1f);
                     if (RoundManager.Instance.GotNavMeshPositionResult)
@@ -1501,31 +1501,30 @@ namespace Alnolin.FootballEntity
             if (findNodes)
             {
                 var playerEyePos = hauntingPlayer.gameplayCamera.transform.position;
-                var num = 999999f;
-                Vector3 vector = Vector3.zero;
+                var closestDistance = 999999f;
+                Vector3 closestNode = Vector3.zero;
 
-                for (var i = 0; i < getNodes.Length; i++)
+                for (var i = 0; i < nodes.Length; i++)
                 {
-                    var transform = getNodes[i].transform;
-                    var transformPos = GetEyeLevelPos(transform.position);
-                    var distToPlayer = Vector3.Distance(playerEyePos, transformPos);
-                    if (distToPlayer >= num || distToPlayer >= 90)
+                    var nodePos = GetEyeLevelPos(nodes[i].transform.position);
+                    var distToPlayer = Vector3.Distance(playerEyePos, nodePos);
+                    if (distToPlayer >= closestDistance || distToPlayer >= 90)
                         continue;
-                    if (mustBeInLOS && Physics.Linecast(hauntingPlayer.gameplayCamera.transform.position, transformPos, StartOfRound.Instance.collidersAndRoomMaskAndDefault))
+                    if (mustBeInLOS && Physics.Linecast(hauntingPlayer.gameplayCamera.transform.position, nodePos, StartOfRound.Instance.collidersAndRoomMaskAndDefault))
                         continue;
-                    if (PlayerCanSeePoint(transformPos, proximity: 5f, field: 76f))
+                    if (PlayerCanSeePoint(nodePos, proximity: 5f, field: 76f))
                         continue;
-                    num = distToPlayer;
-                    vector = transformPos;
+                    closestDistance = distToPlayer;
+                    closestNode = nodePos;
                 }
                 
                 // A chosen node exactly at the world origin would count as a failure, because zero
                 // is also the "not found" marker.
-                stareFailed = vector == Vector3.zero;
+                stareFailed = closestNode == Vector3.zero;
                 if (!stareFailed)
                 {
-                    if(staringMode) SetHauntStarePosition(vector);
-                    return vector;
+                    if(staringMode) SetHauntStarePosition(closestNode);
+                    return closestNode;
                 }
             }
 
