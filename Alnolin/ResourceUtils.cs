@@ -32,8 +32,7 @@ namespace Alnolin
 			}
 
 			// The caller owns the returned stream and must dispose it.
-			Stream returnedStream = assembly.GetManifestResourceStream(streamName);
-			return returnedStream;
+			return assembly.GetManifestResourceStream(streamName);
 		}
 
 		internal static string GetString(string name)

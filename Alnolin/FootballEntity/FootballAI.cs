@@ -125,7 +125,7 @@ namespace Alnolin.FootballEntity
                     if (OwnerClientId != networkManager.LocalClientId)
                     {
                         if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                            Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                            Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
                         return;
                     }
                     ServerRpcParams rpcParams = default;
@@ -547,7 +547,7 @@ namespace Alnolin.FootballEntity
                     if (OwnerClientId != networkManager.LocalClientId)
                     {
                         if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                            Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                            Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
                         return;
                     }
                     ServerRpcParams rpcParams = default;
@@ -680,7 +680,7 @@ namespace Alnolin.FootballEntity
                     if (OwnerClientId != networkManager.LocalClientId)
                     {
                         if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                            Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                            Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
                         return;
                     }
                     ServerRpcParams rpcParams = default;
@@ -1415,8 +1415,7 @@ namespace Alnolin.FootballEntity
         private void SetHauntStarePosition(Vector3 newPosition)
         {
             stareFailed = false;
-            var navPos = RoundManager.Instance.GetRandomNavMeshPositionInRadiusSpherical(newPosition, 1f, navHit);
-            agent.Warp(navPos);
+            agent.Warp(RoundManager.Instance.GetRandomNavMeshPositionInRadiusSpherical(newPosition, 1f, navHit));
             moveTowardsDestination = false;
             destination = transform.position;
             agent.SetDestination(destination);
@@ -1563,7 +1562,7 @@ namespace Alnolin.FootballEntity
                     if (OwnerClientId != networkManager.LocalClientId)
                     {
                         if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                            Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                            Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
                         return;
                     }
                     ServerRpcParams rpcParams = default;
@@ -1623,7 +1622,7 @@ namespace Alnolin.FootballEntity
                     if (OwnerClientId != networkManager.LocalClientId)
                     {
                         if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                            Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                            Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
                         return;
                     }
                     ServerRpcParams rpcParams = default;
@@ -1719,7 +1718,7 @@ namespace Alnolin.FootballEntity
             if (__rpcParams.Server.Receive.SenderClientId != __obj.OwnerClientId)
             {
                 if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                    Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                    Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
             }
             else
             {
@@ -1753,7 +1752,7 @@ namespace Alnolin.FootballEntity
             if (__rpcParams.Server.Receive.SenderClientId != __obj.OwnerClientId)
             {
                 if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                    Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                    Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
             }
             else
             {
@@ -1811,7 +1810,7 @@ namespace Alnolin.FootballEntity
             if (__rpcParams.Server.Receive.SenderClientId != __obj.OwnerClientId)
             {
                 if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                    Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                    Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
             }
             else
             {
@@ -1852,7 +1851,7 @@ namespace Alnolin.FootballEntity
             if (__rpcParams.Server.Receive.SenderClientId != __obj.OwnerClientId)
             {
                 if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                    Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                    Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
             }
             else
             {
@@ -1891,7 +1890,7 @@ namespace Alnolin.FootballEntity
             if (__rpcParams.Server.Receive.SenderClientId != __obj.OwnerClientId)
             {
                 if (networkManager.LogLevel <= Unity.Netcode.LogLevel.Normal)
-                    Debug.LogError((object) "Only the owner can invoke a ServerRpc that requires ownership!");
+                    Debug.LogError("Only the owner can invoke a ServerRpc that requires ownership!");
             }
             else
             {

@@ -44,19 +44,18 @@ namespace Alnolin.FootballEntity
         {
             // An empty array plays nothing.
             if (clips.Length == 0) return;
-            var i = UnityEngine.Random.Range(0, clips.Length);
-            var c = clips[i];
+            var clip = clips[UnityEngine.Random.Range(0, clips.Length)];
             if (world)
             {
                 // Plays at the source's position on a separate temporary source. The given
                 // source's own playback is left untouched.
-                AudioSource.PlayClipAtPoint(c, source.transform.position, source.volume);
+                AudioSource.PlayClipAtPoint(clip, source.transform.position, source.volume);
             }
             else
             {
                 if (oneShot)
                 {
-                    source.PlayOneShot(c);
+                    source.PlayOneShot(clip);
                 }
                 else
                 {
@@ -64,7 +63,7 @@ namespace Alnolin.FootballEntity
                     if (source.isPlaying)
                         source.Stop();
 
-                    source.clip = c;
+                    source.clip = clip;
                     source.Play();
                 }
             }

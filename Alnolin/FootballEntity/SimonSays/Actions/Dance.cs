@@ -11,8 +11,7 @@ public class Dance : ActionListenerBase
 
     public override bool OnUpdate(SSActionInfo info, FootballAI entity)
     {
-        var player = entity.hauntingPlayer;
-        return completed = EmoteHandler.IsEmoting(player, EmoteID);
+        return completed = EmoteHandler.IsEmoting(entity.hauntingPlayer, EmoteID);
     }
 }
 

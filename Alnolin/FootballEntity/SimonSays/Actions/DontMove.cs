@@ -28,8 +28,7 @@ namespace Alnolin.FootballEntity.SimonSays.Actions
         }
         public override bool OnEnd(SSActionInfo info, FootballAI entity)
         {
-            var success = base.OnEnd(info, entity);
-            return !success;
+            return !base.OnEnd(info, entity);
         }
         public override bool OnUpdate(SSActionInfo info, FootballAI entity)
         {

@@ -78,8 +78,7 @@ public class DontStopRunning : ActionListenerBase
 
         // Meter grows 35 per second plus turning (degrees/7.5 sprinting, /15 walking) and drains 5
         // per unit moved. Example: 60 fps standing still fills in about 2.9 s.
-        float d = Time.deltaTime * 35 + Mathf.Abs(angle) / (player.isSprinting ? 7.5f : 15f) - distanceThisFrame * 5f;
-        runMeter += d;
+        runMeter += Time.deltaTime * 35 + Mathf.Abs(angle) / (player.isSprinting ? 7.5f : 15f) - distanceThisFrame * 5f;
 
         if (runMeter < 0)
         {
