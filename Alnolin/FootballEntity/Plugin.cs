@@ -65,7 +65,7 @@ namespace Alnolin.FootballEntity
             LangDatabase = assets.LoadByName<LanguageDatabase>("LanguageDatabase.asset");
             // The config only accepts keys of packs that exist in the language database.
             string[] langKeys = LangDatabase.Packs.Select(v => v.Key).ToArray();
-            var keys = new AcceptableValueList<string>(langKeys);
+            var acceptableKeys = new AcceptableValueList<string>(langKeys);
 
             // The system culture's two-letter code is the default when a pack has that key (for
             // example "fr" on a French system). Otherwise the database default is used.
@@ -73,11 +73,11 @@ namespace Alnolin.FootballEntity
             if (Array.IndexOf(langKeys, defaultKey) < 0)
                 defaultKey = LangDatabase.Default.Key;
 
-            var key = Config.Bind("General", "Language Key", defaultKey, new ConfigDescription(
+            var languageEntry = Config.Bind("General", "Language Key", defaultKey, new ConfigDescription(
                 "Changes the language for the displayed messages.",
-                keys));
+                acceptableKeys));
 
-            LanguageKey = LethalConfigUtils.Register(key);
+            LanguageKey = LethalConfigUtils.Register(languageEntry);
 
             // The preview button is added only when LethalConfig is present.
             if (LethalConfigUtils.Enabled)
@@ -89,14 +89,14 @@ namespace Alnolin.FootballEntity
                 "Disables the playable music in this mod with an 8Bit version of the Drop Ship store song."));
 
             // Assign custom spawn rarity per risk level
-            foreach (var rLevel in RiskDefaults.Keys.ToArray())
+            foreach (var riskLevel in RiskDefaults.Keys.ToArray())
             {
-                var pair = RiskDefaults[rLevel];
+                var pair = RiskDefaults[riskLevel];
                 // One config entry per risk level. Item1 is the default rarity and Item2 is the
                 // description.
-                var configE = LethalConfigUtils.Register(Config.Bind("Spawn Rarity Per Risk Level", "Risk Level " + rLevel, pair.Item1, pair.Item2));
+                var rarityEntry = LethalConfigUtils.Register(Config.Bind("Spawn Rarity Per Risk Level", "Risk Level " + riskLevel, pair.Item1, pair.Item2));
                 // RegisterSpawnables reads these entries by the moon's risk level.
-                RiskToRarity[rLevel] = DynamicEnemyWithRarity.From(configE, EnemyDef);
+                RiskToRarity[riskLevel] = DynamicEnemyWithRarity.From(rarityEntry, EnemyDef);
             }
 
             // RiskDefaults is needed only for binding. From here on it is null, so running this
@@ -239,39 +239,39 @@ namespace Alnolin.FootballEntity
             [HarmonyPrefix]
             static void StartPatch(ref Terminal __instance)
             {
-                TerminalNode Event_EnemyFileNode = EnemyNode;
+                TerminalNode enemyFileNode = EnemyNode;
                 // First throws if no keyword with the word "info" exists.
                 TerminalKeyword infoKeyword = __instance.terminalNodes.allKeywords.First(k => k.word == "info");
 
-                bool alreadyExists = __instance.enemyFiles.Any(x => x.creatureName == Event_EnemyFileNode.creatureName);
+                bool alreadyExists = __instance.enemyFiles.Any(x => x.creatureName == enemyFileNode.creatureName);
                 // If the entry is already present, nothing is added again.
                 if (alreadyExists) { return; }
 
-                TerminalKeyword Event_EnemyInfoKeyword = EnemyKeyword;
+                TerminalKeyword enemyKeyword = EnemyKeyword;
                 // Typing the bare keyword acts as "info <keyword>".
-                Event_EnemyInfoKeyword.defaultVerb = infoKeyword;
+                enemyKeyword.defaultVerb = infoKeyword;
 
                 List<TerminalKeyword> keywordsList = __instance.terminalNodes.allKeywords.ToList();
-                if (!keywordsList.Any((TerminalKeyword x) => x.word == Event_EnemyInfoKeyword.word))
+                if (!keywordsList.Any((TerminalKeyword x) => x.word == enemyKeyword.word))
                 {
-                    keywordsList.Add(Event_EnemyInfoKeyword);
+                    keywordsList.Add(enemyKeyword);
                     __instance.terminalNodes.allKeywords = keywordsList.ToArray();
                 }
 
                 List<CompatibleNoun> nounsList = infoKeyword.compatibleNouns.ToList();
-                if (!nounsList.Any(x => x.noun.word == Event_EnemyInfoKeyword.word))
+                if (!nounsList.Any(x => x.noun.word == enemyKeyword.word))
                 {
-                    nounsList.Add(new CompatibleNoun { noun = Event_EnemyInfoKeyword, result = Event_EnemyFileNode });
+                    nounsList.Add(new CompatibleNoun { noun = enemyKeyword, result = enemyFileNode });
                 }
                 infoKeyword.compatibleNouns = nounsList.ToArray();
 
                 // The file ID equals the entry's index in enemyFiles, because it is read before
                 // the Add.
-                Event_EnemyFileNode.creatureFileID = __instance.enemyFiles.Count;
-                __instance.enemyFiles.Add(Event_EnemyFileNode);
+                enemyFileNode.creatureFileID = __instance.enemyFiles.Count;
+                __instance.enemyFiles.Add(enemyFileNode);
 
                 // Gives the scan node the same ID, so scanning the enemy links to this file.
-                EnemyDef.enemyPrefab.GetComponentInChildren<ScanNodeProperties>().creatureScanID = Event_EnemyFileNode.creatureFileID;
+                EnemyDef.enemyPrefab.GetComponentInChildren<ScanNodeProperties>().creatureScanID = enemyFileNode.creatureFileID;
             }
         }
     }

@@ -52,10 +52,10 @@ namespace Alnolin.FootballEntity
                 var position = points != null && points.Length > 0 ? points[UnityEngine.Random.Range(0, points.Length)].transform.position : playerHeldBy.transform.position;
 
                 var enemyObjRef = RoundManager.Instance.SpawnEnemyGameObject(position, 0, -1, Plugin.EnemyDef);
-                if (enemyObjRef.TryGet(out var ndo))
+                if (enemyObjRef.TryGet(out var networkObject))
                 {
                     // If TryGet fails, the spawned enemy gets no PlayerSpawnedBy.
-                    ndo.GetComponent<FootballAI>().PlayerSpawnedBy = playerHeldBy;
+                    networkObject.GetComponent<FootballAI>().PlayerSpawnedBy = playerHeldBy;
                 }
             }
         }

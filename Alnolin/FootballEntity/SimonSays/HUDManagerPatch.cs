@@ -21,7 +21,7 @@ namespace Alnolin.FootballEntity.SimonSays
         }
         [HarmonyPatch("AddTextToChatOnServer")]
         [HarmonyPostfix, HarmonyWrapSafe]
-        static void AwakePatch(HUDManager __instance, int playerId)
+        static void AddTextToChatOnServerPatch(HUDManager __instance, int playerId)
         {
             // A chat message from the local player counts as speaking for DontSpeak.
             if (__instance.localPlayer && (int)__instance.localPlayer.playerClientId == playerId)

@@ -20,10 +20,10 @@ namespace Alnolin.FootballEntity.SimonSays.Actions
         }
         public override bool OnUpdate(SSActionInfo info, FootballAI entity)
         {
-            completed = AudioAmplitude() || hasTexted;
+            completed = IsSpeakingAloud() || hasTexted;
             return base.OnUpdate(info, entity);
         }
-        bool AudioAmplitude()
+        bool IsSpeakingAloud()
         {
             // Spectator Kidnapped bug fix
             if (StartOfRound.Instance == null || GameNetworkManager.Instance == null
