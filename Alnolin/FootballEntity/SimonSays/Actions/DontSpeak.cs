@@ -16,15 +16,14 @@ namespace Alnolin.FootballEntity.SimonSays.Actions
         }
         public override bool OnEnd(SSActionInfo info, FootballAI entity)
         {
-            var success = base.OnEnd(info, entity);
-            return !success;
+            return !base.OnEnd(info, entity);
         }
         public override bool OnUpdate(SSActionInfo info, FootballAI entity)
         {
-            completed = AudioAmplitude() || hasTexted;
+            completed = IsSpeakingAloud() || hasTexted;
             return base.OnUpdate(info, entity);
         }
-        bool AudioAmplitude()
+        bool IsSpeakingAloud()
         {
             // Spectator Kidnapped bug fix
             if (StartOfRound.Instance == null || GameNetworkManager.Instance == null
