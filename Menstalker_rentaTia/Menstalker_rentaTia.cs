@@ -13,8 +13,8 @@ namespace Menstalker_rentaTia
     class Menstalker_rentaTia : EnemyAI
     {
         /// <summary>
-        /// Behaviour state indices; the order matters because OnCollideWithPlayer compares against
-        /// the raw value 3, which is RUSH.
+        /// Behaviour state indices; the order matters because they are the indices of the
+        /// enemyBehaviourStates set on the prefab.
         /// </summary>
         private enum State
         {
@@ -64,7 +64,7 @@ namespace Menstalker_rentaTia
         /// Set once a player has been seen during RUSH; until then the chase timer is held at zero
         /// so the chase cannot time out unseen.
         /// </summary>
-        private bool flag = false;
+        private bool playerSeenInRush = false;
         private float TimeTick = 0f;
         public float timeSinceHittingLocalPlayer;
         private const int preRushTimeout = 15;
@@ -290,7 +290,7 @@ namespace Menstalker_rentaTia
                 // can be judged apart.
                 PlayerControllerB closestPlayer = base.GetClosestPlayer(false, false, false);
                 PlayerControllerB closestPlayerLOS = base.GetClosestPlayer(true, false, false);
-                float dist2 = 0f;
+                float distLOS = 0f;
                 float dist;
 
                 // STALK is excluded so it can handle a null closest player itself through its own
@@ -299,7 +299,7 @@ namespace Menstalker_rentaTia
                 {
                     this.creatureAnimator.ResetTrigger("slash");
                     this.creatureVoice.Stop();
-                    this.flag = false;
+                    this.playerSeenInRush = false;
                     currentChase = 0f;
                     this.agent.speed = 10f;
                     targetLost = true;
@@ -323,7 +323,7 @@ namespace Menstalker_rentaTia
                         dist = Vector3.Distance(closestPlayer.transform.position, base.transform.position);
                     if (closestPlayerLOS != null)
                     {
-                        dist2 = Vector3.Distance(closestPlayerLOS.transform.position, base.transform.position);
+                        distLOS = Vector3.Distance(closestPlayerLOS.transform.position, base.transform.position);
                     }
 
 
@@ -480,7 +480,7 @@ namespace Menstalker_rentaTia
                                 }
                                 // Seen within 28 units, it flees at speed to a node hidden from
                                 // the player at least 28 units away.
-                                if (closestPlayerLOS != null && dist2 < 28f)
+                                if (closestPlayerLOS != null && distLOS < 28f)
                                 {
                                     stalkLOS_timer += 0.2f;
                                     this.agent.speed = 12f;
@@ -548,20 +548,20 @@ namespace Menstalker_rentaTia
                                 }
                             }
 
-                            if (!flag && closestPlayerLOS == null)
+                            if (!playerSeenInRush && closestPlayerLOS == null)
                             {
                                 currentChase = 0f;
                                 break;
                             }
                             else
                             {
-                                flag = true;
+                                playerSeenInRush = true;
                                 // The chase ends only after chaseDuration seconds, with the player
                                 // out of sight and more than 14 units away.
                                 if (currentChase > chaseDuration && closestPlayerLOS == null && dist > longDistance)
                                 {
                                     base.SwitchToBehaviourClientRpc((int)State.ROAM);
-                                    flag = false;
+                                    playerSeenInRush = false;
                                     currentChase = 0f;
                                 }
                             }
@@ -600,12 +600,12 @@ namespace Menstalker_rentaTia
         public void AvoidClosestPlayer(float optimalDistance, bool avoidLOS, PlayerControllerB closestPlayer)
         {
             if (closestPlayer == null) return;
-            Transform transform = base.ChooseFarthestNodeFromPosition(closestPlayer.transform.position, avoidLOS, 0, false, 50, false);
-            if (transform != null && this.mostOptimalDistance > optimalDistance
-                && Physics.Linecast(transform.transform.position, closestPlayer.gameplayCamera.transform.position,
+            Transform farthestNode = base.ChooseFarthestNodeFromPosition(closestPlayer.transform.position, avoidLOS, 0, false, 50, false);
+            if (farthestNode != null && this.mostOptimalDistance > optimalDistance
+                && Physics.Linecast(farthestNode.position, closestPlayer.gameplayCamera.transform.position,
                     StartOfRound.Instance.collidersAndRoomMaskAndDefault, QueryTriggerInteraction.Ignore))
             {
-                this.targetNode = transform;
+                this.targetNode = farthestNode;
                 SetDestinationToPosition(this.targetNode.position);
             }
         }
@@ -629,7 +629,7 @@ namespace Menstalker_rentaTia
             }
 
             // Contact damage only happens in RUSH, index 3.
-            if (currentBehaviourStateIndex != 3) return;
+            if (currentBehaviourStateIndex != (int)State.RUSH) return;
 
             if (this.timeSinceHittingLocalPlayer < 0.75f || stunCooldown > 0f)
             {
@@ -694,9 +694,9 @@ namespace Menstalker_rentaTia
                     // This id must match the one registered in InitializeRPCS and the handler
                     // name.
                     FastBufferWriter bufferWriter = __beginSendClientRpc(3719444039u, rpcParams, RpcDelivery.Reliable);
-                    bool value = animationName != null;
-                    bufferWriter.WriteValueSafe(in value, default);
-                    if (value)
+                    bool hasAnimationName = animationName != null;
+                    bufferWriter.WriteValueSafe(in hasAnimationName, default);
+                    if (hasAnimationName)
                         bufferWriter.WriteValueSafe(animationName, false);
                     __endSendClientRpc(ref bufferWriter, 3719444039u, rpcParams, RpcDelivery.Reliable);
                 }
@@ -729,10 +729,10 @@ namespace Menstalker_rentaTia
                     int localPlayerMask = 8;
                     // attackArea's local scale is used as the box half extents and rotation is
                     // ignored.
-                    Collider[] array = Physics.OverlapBox(this.attackArea.position, this.attackArea.localScale, Quaternion.identity, localPlayerMask); // Player mask 8
-                    if (array.Length != 0)
+                    Collider[] hitColliders = Physics.OverlapBox(this.attackArea.position, this.attackArea.localScale, Quaternion.identity, localPlayerMask); // Player mask 8
+                    if (hitColliders.Length != 0)
                     {
-                        foreach (Collider collider in array)
+                        foreach (Collider collider in hitColliders)
                         {
                             PlayerControllerB playerControllerB = base.MeetsStandardPlayerCollisionConditions(collider, false, false);
                             if (playerControllerB != null)
@@ -765,14 +765,14 @@ namespace Menstalker_rentaTia
             NetworkManager networkManager = target.NetworkManager;
             if (networkManager != null && networkManager.IsListening)
             {
-                reader.ReadValueSafe(out bool value, default);
-                string text = null;
-                if (value)
-                    reader.ReadValueSafe(out text, false);
+                reader.ReadValueSafe(out bool hasAnimationName, default);
+                string animationName = null;
+                if (hasAnimationName)
+                    reader.ReadValueSafe(out animationName, false);
                 // The stage is set to Client so that the call below runs its receiving branch,
                 // then reset so later local calls send again.
                 target.__rpc_exec_stage = __RpcExecStage.Client;
-                ((Menstalker_rentaTia)target).DoAnimationClientRpc(text);
+                ((Menstalker_rentaTia)target).DoAnimationClientRpc(animationName);
                 target.__rpc_exec_stage = __RpcExecStage.None;
             }
         }

@@ -75,16 +75,16 @@ namespace Menstalker_rentaTia
                 return;
             }
 
-            EnemyType FireTornado = ModAssets.LoadAsset<EnemyType>("Menstalker_type");
-            TerminalNode FireTornadoTerminalNode = ModAssets.LoadAsset<TerminalNode>("duskStalkerTN");
-            TerminalKeyword FireTornadoTerminalKeyword = ModAssets.LoadAsset<TerminalKeyword>("duskStalkerTK");
+            EnemyType stalkerType = ModAssets.LoadAsset<EnemyType>("Menstalker_type");
+            TerminalNode stalkerTerminalNode = ModAssets.LoadAsset<TerminalNode>("duskStalkerTN");
+            TerminalKeyword stalkerTerminalKeyword = ModAssets.LoadAsset<TerminalKeyword>("duskStalkerTK");
 
             // Network Prefabs need to be registered. See https://lethal.wiki/dev/apparatus/network-prefabs
             // LethalLib registers prefabs on GameNetworkManager.Start.
-            NetworkPrefabs.RegisterNetworkPrefab(FireTornado.enemyPrefab);
+            NetworkPrefabs.RegisterNetworkPrefab(stalkerType.enemyPrefab);
 
             // For different ways of registering your enemy, see https://github.com/EvaisaDev/LethalLib/blob/main/LethalLib/Modules/Enemies.cs
-            Enemies.RegisterEnemy(FireTornado, BoundConfig.SpawnWeight.Value, LethalLib.Modules.Levels.LevelTypes.All, Enemies.SpawnType.Default, FireTornadoTerminalNode, FireTornadoTerminalKeyword);
+            Enemies.RegisterEnemy(stalkerType, BoundConfig.SpawnWeight.Value, LethalLib.Modules.Levels.LevelTypes.All, Enemies.SpawnType.Default, stalkerTerminalNode, stalkerTerminalKeyword);
 
             Logger.LogInfo($"Plugin {PluginInfo.PLUGIN_NAME} is loaded!");
         }
