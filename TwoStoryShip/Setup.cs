@@ -17,14 +17,14 @@ public class Setup : MonoBehaviour
 	/// </summary>
 	public static void ShipSetup()
 	{
-		// Materials taken from the stock interior before it is hidden. Index 0, 1 and 2 of r are
+		// Materials taken from the stock interior before it is hidden. Its index 0, 1 and 2 are
 		// reused as the base, wall and floor slots of the new meshes, so the stock renderer needs
 		// at least three materials or the later array builds throw inside their try blocks.
-		Material[] r = GameObject.Find("Environment/HangarShip/ShipInside").GetComponent<MeshRenderer>().materials;
+		Material[] stockMaterials = GameObject.Find("Environment/HangarShip/ShipInside").GetComponent<MeshRenderer>().materials;
 		// Shared palette referenced by index below: 0 catwalk, 1 rail posts, 2 black rubber, 3
 		// glass, 4 fancy wall, 5 fancy wood. Reordering this array changes every material
 		// assignment that indexes it.
-		Material[] e = {
+		Material[] palette = {
 			GameObject.Find("Environment/HangarShip/CatwalkShip").GetComponent<MeshRenderer>().materials[0],
 			GameObject.Find("Environment/HangarShip/ShipRailPosts").GetComponent<MeshRenderer>().materials[0],
 			Plugin.bundle.LoadAsset<Material>("Assets/WelroTro/Material/BlackRubber.mat"),
@@ -97,10 +97,10 @@ public class Setup : MonoBehaviour
 				Create("HangingLamp (3)", "2StoryLamp2", new Vector3(850, -720, 0));
 				Create("HangingLamp (3)", "2StoryLamp3", new Vector3(-600, -720, 0));
 			}
-			// The clone is taken from OutsideShipRoom before line 109 moves it, so the copy keeps
+			// The clone is taken from OutsideShipRoom before a later Move shifts it, so the copy keeps
 			// the original's transform and is then placed at (0, 5, 2).
 			Create("OutsideShipRoom", "OutsideShipRoom0", new Vector3(0, 5, 2));
-			// This turns off the clone made at line 28, together with several stock parts.
+			// This turns off the clone made above, together with several stock parts.
 			Active("ShipInsideBoth", false);
 			Active("Right wall", false);
 			Active("FloorBoth", false);
@@ -169,7 +169,7 @@ public class Setup : MonoBehaviour
 				Size("OutsideShip (3)", new Vector3(5, 1, 16));
 				// The porch prefab is expected to contain a child named Catwalk. If it does not,
 				// this throws outside any try and the rest of ShipSetup does not run.
-				GameObject.Find("LorrolorShip/Catwalk1/Catwalk").GetComponent<MeshRenderer>().materials = new Material[] { e[0] };
+				GameObject.Find("LorrolorShip/Catwalk1/Catwalk").GetComponent<MeshRenderer>().materials = new Material[] { palette[0] };
 			}
 			else
 			{
@@ -232,7 +232,7 @@ public class Setup : MonoBehaviour
 				Size("OutsideShip (1)", new Vector3(23, 10, 1));
 				Size("OutsideShip (2)", new Vector3(23, 10, 1));
 				Size("OutsideShip (3)", new Vector3(5, 1, 8));
-				GameObject.Find("LorrolorShip/Catwalk1/Catwalk").GetComponent<MeshRenderer>().materials = new Material[] { e[0] };
+				GameObject.Find("LorrolorShip/Catwalk1/Catwalk").GetComponent<MeshRenderer>().materials = new Material[] { palette[0] };
 			}
 			else
 			{
@@ -302,20 +302,20 @@ public class Setup : MonoBehaviour
 		// materials.
 		try
 		{
-			GameObject.Find("LorrolorShip/Catwalk0").GetComponent<MeshRenderer>().materials = new Material[] { e[0] };
-			GameObject.Find("LorrolorShip/Catwalk1/Detail").GetComponent<MeshRenderer>().materials = new Material[] { e[1] };
+			GameObject.Find("LorrolorShip/Catwalk0").GetComponent<MeshRenderer>().materials = new Material[] { palette[0] };
+			GameObject.Find("LorrolorShip/Catwalk1/Detail").GetComponent<MeshRenderer>().materials = new Material[] { palette[1] };
 			if (TwoStoryShipConfig.fancyShip.Value)
 			{
 				// Slot order has to match the submesh order of each mesh. Fancy mode puts wood in
 				// place of floor and roof slots and fancy wall in place of wall slots.
-				GameObject.Find("LorrolorShip/Detail").GetComponent<MeshRenderer>().materials = new Material[] { e[5], e[4], e[2], e[1], r[1] };
-				GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[5], r[0], e[5] };
-				GameObject.Find("LorrolorShip/Roof0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[5], r[0], e[5] };
-				GameObject.Find("LorrolorShip/Roof1").GetComponent<MeshRenderer>().materials = new Material[] { e[5] };
-				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
-				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
-				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
-				GameObject.Find("LorrolorShip/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4] };
+				GameObject.Find("LorrolorShip/Detail").GetComponent<MeshRenderer>().materials = new Material[] { palette[5], palette[4], palette[2], palette[1], stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[5], stockMaterials[0], palette[5] };
+				GameObject.Find("LorrolorShip/Roof0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[5], stockMaterials[0], palette[5] };
+				GameObject.Find("LorrolorShip/Roof1").GetComponent<MeshRenderer>().materials = new Material[] { palette[5] };
+				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4], stockMaterials[0], palette[4] };
+				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4], stockMaterials[0], palette[4] };
+				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4], stockMaterials[0], palette[4] };
+				GameObject.Find("LorrolorShip/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4] };
 				GameObject.Find("LorrolorShip/Detail").tag = "Wood";
 				GameObject.Find("LorrolorShip/Floor0").tag = "Wood";
 				if (HarmonyPatches.enabledWiderShip)
@@ -324,7 +324,7 @@ public class Setup : MonoBehaviour
 					Window.name = "Windows";
 					foreach (Transform child in Window.transform)
 					{
-						child.gameObject.GetComponent<MeshRenderer>().materials = new Material[] { e[1] };
+						child.gameObject.GetComponent<MeshRenderer>().materials = new Material[] { palette[1] };
 					}
 					// Swaps to a mesh variant for fancy detail. That mesh must keep the
 					// five-submesh layout the materials above assume.
@@ -336,7 +336,7 @@ public class Setup : MonoBehaviour
 					Window.name = "Windows";
 					foreach (Transform child in Window.transform)
 					{
-						child.gameObject.GetComponent<MeshRenderer>().materials = new Material[] { e[1] };
+						child.gameObject.GetComponent<MeshRenderer>().materials = new Material[] { palette[1] };
 					}
 					GameObject.Find("LorrolorShip/Detail").GetComponent<MeshFilter>().mesh = Plugin.bundle.LoadAsset<Mesh>("Assets/WelroTro/Mesh/ShipFancy0NoClip.mesh");
 					// In the narrow fancy layout the door panel is moved again, which overrides
@@ -346,14 +346,14 @@ public class Setup : MonoBehaviour
 			}
 			else
 			{
-				GameObject.Find("LorrolorShip/Detail").GetComponent<MeshRenderer>().materials = new Material[] { e[1], r[1], r[2], e[2], r[2] };
-				GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[2], r[0], r[2] };
-				GameObject.Find("LorrolorShip/Roof0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-				GameObject.Find("LorrolorShip/Roof1").GetComponent<MeshRenderer>().materials = new Material[] { r[1] };
-				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-				GameObject.Find("LorrolorShip/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1] };
+				GameObject.Find("LorrolorShip/Detail").GetComponent<MeshRenderer>().materials = new Material[] { palette[1], stockMaterials[1], stockMaterials[2], palette[2], stockMaterials[2] };
+				GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[2], stockMaterials[0], stockMaterials[2] };
+				GameObject.Find("LorrolorShip/Roof0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Roof1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+				GameObject.Find("LorrolorShip/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1] };
 			}
 		}
 		catch { }
@@ -403,12 +403,12 @@ public class Setup : MonoBehaviour
 					// skips this when they are missing.
 					Create("MelWinFrame0", "MelWinFrame5", new Vector3(0, 0, 5));
 					Create("MelWinFrame2", "MelWinFrame6", GameObject.Find("MelWinFrame2").transform.localPosition + new Vector3(0, 0, 5));
-					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { e[5], e[5] };
-					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
-					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4], r[0], e[4] };
-					GameObject.Find("LorrolorShipFloor2/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4] };
-					GameObject.Find("LorrolorShipFloor2/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { r[0], e[4] };
-					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshRenderer>().materials = new Material[] { e[5], e[4], e[1] };
+					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { palette[5], palette[5] };
+					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4], stockMaterials[0], palette[4] };
+					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4], stockMaterials[0], palette[4] };
+					GameObject.Find("LorrolorShipFloor2/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4] };
+					GameObject.Find("LorrolorShipFloor2/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], palette[4] };
+					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshRenderer>().materials = new Material[] { palette[5], palette[4], palette[1] };
 					GameObject.Find("LorrolorShipFloor2/Detail").tag = "Wood";
 					GameObject.Find("LorrolorShipFloor2/Floor0").tag = "Wood";
 					if (HarmonyPatches.enabledWiderShip)
@@ -416,12 +416,12 @@ public class Setup : MonoBehaviour
 				}
 				else
 				{
-					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { r[2], r[2] };
-					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1], r[0], r[1] };
-					GameObject.Find("LorrolorShipFloor2/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1] };
-					GameObject.Find("LorrolorShipFloor2/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { r[0], r[1] };
-					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshRenderer>().materials = new Material[] { r[2], r[1], e[1] };
+					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[2], stockMaterials[2] };
+					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1], stockMaterials[0], stockMaterials[1] };
+					GameObject.Find("LorrolorShipFloor2/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1] };
+					GameObject.Find("LorrolorShipFloor2/Wall3").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], stockMaterials[1] };
+					GameObject.Find("LorrolorShipFloor2/Detail").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[2], stockMaterials[1], palette[1] };
 				}
 			}
 			catch { }
@@ -429,27 +429,27 @@ public class Setup : MonoBehaviour
 			{
 				// Material[] getters return copies. Index 1 is read from the already-assigned
 				// second-floor materials, so this must run after the block above.
-				Material[] a = { GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials[1], GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials[1] };
+				Material[] lowerMaterials = { GameObject.Find("LorrolorShip/Floor0").GetComponent<MeshRenderer>().materials[1], GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials[1] };
 				if (TwoStoryShipConfig.floorWindow3FloorOn.Value)
-					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { a[0], e[3] };
+					GameObject.Find("LorrolorShipFloor2/Floor0").GetComponent<MeshRenderer>().materials = new Material[] { lowerMaterials[0], palette[3] };
 				if (TwoStoryShipConfig.frontWindow3FloorOn.Value)
-					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { r[0], a[1], e[3], e[3] };
+					GameObject.Find("LorrolorShipFloor2/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], lowerMaterials[1], palette[3], palette[3] };
 				if (TwoStoryShipConfig.leftWindow3FloorOn.Value)
-					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { r[0], a[1], e[3], e[3] };
+					GameObject.Find("LorrolorShipFloor2/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { stockMaterials[0], lowerMaterials[1], palette[3], palette[3] };
 			}
 			catch { }
 		}
 		// "#ffffff" means no tint, and so does a value that does not parse. Color temperature is
 		// turned off so the chosen colour is not altered by it.
-		if (TwoStoryShipConfig.colorLights.Value != "#ffffff" && ColorUtility.TryParseHtmlString(TwoStoryShipConfig.colorLights.Value, out Color p))
+		if (TwoStoryShipConfig.colorLights.Value != "#ffffff" && ColorUtility.TryParseHtmlString(TwoStoryShipConfig.colorLights.Value, out Color lightColor))
 		{
 			foreach (Transform child in GameObject.Find("Environment/HangarShip/ShipElectricLights").transform)
 			{
-				Light m = child.GetComponent<Light>();
-				if (m != null)
+				Light light = child.GetComponent<Light>();
+				if (light != null)
 				{
-					m.useColorTemperature = false;
-					m.color = p;
+					light.useColorTemperature = false;
+					light.color = lightColor;
 				}
 			}
 		}
@@ -458,20 +458,20 @@ public class Setup : MonoBehaviour
 		if (HarmonyPatches.enabledShipWindow) StartOfRound.Instance.StartCoroutine(ShipWindowSetup());
 		else
 		{
-			// k is read before any window edits, so every wall reuses Wall0's first two slots as
+			// Read before any window edits, so every wall reuses Wall0's first two slots as
 			// its base.
-			Material[] k = GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials;
+			Material[] wallMaterials = GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials;
 			if (TwoStoryShipConfig.frontWindowOn.Value)
 			{
-				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { k[0], k[1], e[3], e[3] };
+				GameObject.Find("LorrolorShip/Wall0").GetComponent<MeshRenderer>().materials = new Material[] { wallMaterials[0], wallMaterials[1], palette[3], palette[3] };
 			}
 			if (TwoStoryShipConfig.rightWindowOn.Value)
 			{
-				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { k[0], k[1], e[3], e[3] };
+				GameObject.Find("LorrolorShip/Wall1").GetComponent<MeshRenderer>().materials = new Material[] { wallMaterials[0], wallMaterials[1], palette[3], palette[3] };
 			}
 			if (TwoStoryShipConfig.leftWindowOn.Value)
 			{
-				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { k[0], k[1], e[3], e[3] };
+				GameObject.Find("LorrolorShip/Wall2").GetComponent<MeshRenderer>().materials = new Material[] { wallMaterials[0], wallMaterials[1], palette[3], palette[3] };
 			}
 			// Hides the stock interior and flattens Plane.001 to zero scale. The coroutine does
 			// the same on the other path.
@@ -629,14 +629,14 @@ public class Setup : MonoBehaviour
 	{
 		try
 		{
-			Transform a = GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh").transform;
+			Transform stockNavmesh = GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh").transform;
 			// The ship stays from moon to moon, so its navmesh is swapped only once.
-			if (a.parent.Find("ShipNav(Clone)") != null || a.parent.Find("ShipWiderNav(Clone)") != null) return;
+			if (stockNavmesh.parent.Find("ShipNav(Clone)") != null || stockNavmesh.parent.Find("ShipWiderNav(Clone)") != null) return;
 			GameObject navmesh;
 			if (HarmonyPatches.enabledWiderShip)
 			{
-				navmesh = Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/WelroTro/Prefab/ShipWiderNav.prefab"), a.parent);
-				navmesh.transform.position = a.position;
+				navmesh = Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/WelroTro/Prefab/ShipWiderNav.prefab"), stockNavmesh.parent);
+				navmesh.transform.position = stockNavmesh.position;
 				Move("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (10)", new Vector3(19.6f, -3.8f, 10.1f));
 				Move("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (11)", new Vector3(19.6f, -3.8f, -5.1f));
 				Move("ShipLadder", new Vector3(24.9f, -4.8f, 12.7f));
@@ -653,8 +653,8 @@ public class Setup : MonoBehaviour
 			}
 			else
 			{
-				navmesh = Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/WelroTro/Prefab/ShipNav.prefab"), a.parent);
-				navmesh.transform.position = a.position;
+				navmesh = Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/WelroTro/Prefab/ShipNav.prefab"), stockNavmesh.parent);
+				navmesh.transform.position = stockNavmesh.position;
 				Move("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (10)", new Vector3(19.6f, -3.8f, 7.1f));
 				Move("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (13)", new Vector3(28.1f, -3.8f, 3.2f));
 				Move("ShipLadder", new Vector3(24.9f, -4.8f, 9.7f));
@@ -671,10 +671,10 @@ public class Setup : MonoBehaviour
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (6)").transform.SetParent(navmesh.transform);
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (7)").transform.SetParent(navmesh.transform);
 				GameObject.Find("Environment/NavMeshColliders/PlayerShipNavmesh/Cube (8)").transform.SetParent(navmesh.transform);
-				for (int i = a.childCount - 1; i >= 0; i--)
+				for (int i = stockNavmesh.childCount - 1; i >= 0; i--)
 				{
-					Transform child = a.GetChild(i);
-					if ((bool)child.gameObject.GetComponent<NavMeshModifier>())
+					Transform child = stockNavmesh.GetChild(i);
+					if (child.gameObject.GetComponent<NavMeshModifier>())
 						child.gameObject.SetActive(false);
 					else
 						child.SetParent(navmesh.transform);
@@ -730,9 +730,9 @@ public class Setup : MonoBehaviour
 	{
 		try
 		{
-			GameObject a = Instantiate(GameObject.Find(obj), GameObject.Find(obj).transform.parent);
-			a.name = name;
-			a.transform.localPosition = pos;
+			GameObject clone = Instantiate(GameObject.Find(obj), GameObject.Find(obj).transform.parent);
+			clone.name = name;
+			clone.transform.localPosition = pos;
 		}
 		catch { }
 	}
