@@ -62,8 +62,8 @@ namespace ZalteRel
             harmony.PatchAll(typeof(HarmonyPatches));
             // The bundle file "zalterel" must sit next to this assembly. If it is missing,
             // LoadFromFile returns null and the next line fails.
-            string assetDir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),"zalterel");
-            bundle = AssetBundle.LoadFromFile(assetDir);
+            string bundlePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),"zalterel");
+            bundle = AssetBundle.LoadFromFile(bundlePath);
             UnlockablesList itemlist = bundle.LoadAsset<UnlockablesList>("Assets/LorrolorFurniture/Asset/Furniture.asset");
             // Cast to LethalLib's StoreType for every entry except the fire exit. It is 1 when
             // everything is always in stock and 2 when items rotate.
