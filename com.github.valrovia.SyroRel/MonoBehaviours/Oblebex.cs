@@ -175,17 +175,17 @@ public class Oblebex : RadioNoisemakerProp
             bool active = i == VariantIndex;
             Variants[i].ModelObject.SetActive(active);
 
-            Renderer[] componentsInChildren = Variants[i].ModelObject.GetComponentsInChildren<Renderer>(true);
-            foreach (Renderer componentsInChild in componentsInChildren)
+            Renderer[] renderers = Variants[i].ModelObject.GetComponentsInChildren<Renderer>(true);
+            foreach (Renderer renderer in renderers)
             {
                 // A pocketed item hides every variant's renderers, including the active one.
                 if (isPocketed)
                 {
-                    componentsInChild.enabled = false;
+                    renderer.enabled = false;
                     continue;
                 }
 
-                componentsInChild.enabled = active;
+                renderer.enabled = active;
             }
         }
     }
