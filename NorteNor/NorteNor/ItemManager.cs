@@ -220,7 +220,7 @@ namespace NorteNor
         }
 
         [ServerRpc(RequireOwnership = false)]
-        public void SpawnItemServerRpc(int itemList, int dishValue, string delete0 = "", string delete1 = "", string delete2 = "", string delete3 = "")
+        public void SpawnItemServerRpc(int itemIndex, int dishValue, string delete0 = "", string delete1 = "", string delete2 = "", string delete3 = "")
         {
             if (NetworkManager == null || !NetworkManager.IsListening)
             {
@@ -230,7 +230,7 @@ namespace NorteNor
             {
                 ServerRpcParams rpcParams = default(ServerRpcParams);
                 FastBufferWriter bufferWriter = __beginSendServerRpc(828491791u, rpcParams, RpcDelivery.Reliable);
-                BytePacker.WriteValueBitPacked(bufferWriter, itemList);
+                BytePacker.WriteValueBitPacked(bufferWriter, itemIndex);
                 BytePacker.WriteValueBitPacked(bufferWriter, dishValue);
                 bool value = delete0 != null;
                 bufferWriter.WriteValueSafe(in value);
@@ -260,22 +260,22 @@ namespace NorteNor
             }
             if (__rpc_exec_stage == __RpcExecStage.Server && (NetworkManager.IsServer || NetworkManager.IsHost))
             {
-                if (itemList < 0 || itemList >= Plugin.itemList.itemsList.Count || Plugin.itemList.itemsList[itemList] == null || Plugin.itemList.itemsList[itemList].spawnPrefab == null)
+                if (itemIndex < 0 || itemIndex >= Plugin.itemList.itemsList.Count || Plugin.itemList.itemsList[itemIndex] == null || Plugin.itemList.itemsList[itemIndex].spawnPrefab == null)
                 {
                     return;
                 }
                 string[] delete = { delete0, delete1, delete2, delete3 };
-                GameObject item = UnityEngine.Object.Instantiate(Plugin.itemList.itemsList[itemList].spawnPrefab, newParent.position, newParent.rotation, RoundManager.Instance.spawnedScrapContainer);
+                GameObject item = UnityEngine.Object.Instantiate(Plugin.itemList.itemsList[itemIndex].spawnPrefab, newParent.position, newParent.rotation, RoundManager.Instance.spawnedScrapContainer);
                 item.GetComponent<NetworkObject>().Spawn();
                 item.GetComponent<GrabbableObject>().SetScrapValue(dishValue);
                 try
                 {
-                    foreach (string eye in delete)
+                    foreach (string deleteName in delete)
                     {
                         bool deleted = false;
                         foreach (Transform child in oldParent)
                         {
-                            if (!deleted && child.name == eye)
+                            if (!deleted && child.name == deleteName)
                             {
                                 child.name = "delete";
                                 Destroy(child.gameObject);
@@ -334,12 +334,12 @@ namespace NorteNor
                 try
                 {
                     string[] delete = { delete0, delete1, delete2, delete3 };
-                    foreach (string eye in delete)
+                    foreach (string deleteName in delete)
                     {
                         bool deleted = false;
                         foreach (Transform child in oldParent)
                         {
-                            if (!deleted && child.name == eye)
+                            if (!deleted && child.name == deleteName)
                             {
                                 child.name = "delete";
                                 Destroy(child.gameObject);
@@ -384,7 +384,7 @@ namespace NorteNor
             {
                 return;
             }
-            ByteUnpacker.ReadValueBitPacked(reader, out int itemList);
+            ByteUnpacker.ReadValueBitPacked(reader, out int itemIndex);
             ByteUnpacker.ReadValueBitPacked(reader, out int dishValue);
             reader.ReadValueSafe(out bool value);
             string delete0 = null;
@@ -411,7 +411,7 @@ namespace NorteNor
                 reader.ReadValueSafe(out delete3, oneByteChars: false);
             }
             target.__rpc_exec_stage = __RpcExecStage.Server;
-            ((ItemManager)target).SpawnItemServerRpc(itemList, dishValue, delete0, delete1, delete2, delete3);
+            ((ItemManager)target).SpawnItemServerRpc(itemIndex, dishValue, delete0, delete1, delete2, delete3);
             target.__rpc_exec_stage = __RpcExecStage.None;
         }
 
