@@ -8,7 +8,7 @@ namespace pelnoren;
 public class ItemTypeSeed : MonoBehaviour{
     public string seed;
     /// <summary>
-    /// Default is read from ca.harmony.Id each time a component is created.
+    /// Default is read from Plugin.harmony.Id each time a component is created.
     /// </summary>
-    public string guid = ca.harmony.Id;
+    public string guid = Plugin.harmony.Id;
 }

@@ -14,8 +14,8 @@ namespace Tests.Pelnoren
         public void PluginLoadsThroughTheLoader()
         {
             GameFixture.Load();
-            Assert.IsType<ca>(Chainloader.PluginInfos["pelnoren.cruiser_additions"].Instance);
-            Assert.Equal("pelnoren.cruiser_additions", ca.harmony.Id);
+            Assert.IsType<Plugin>(Chainloader.PluginInfos["pelnoren.cruiser_additions"].Instance);
+            Assert.Equal("pelnoren.cruiser_additions", Plugin.harmony.Id);
             Assert.True(GameFixture.Log.Has("cruiser_additions loaded"));
         }
 
@@ -115,7 +115,7 @@ namespace Tests.Pelnoren
             var tag = go.AddComponent<ItemTypeSeed>();
             tag.seed = "1234";
             Assert.Equal("1234", tag.seed);
-            Assert.Equal(ca.harmony.Id, tag.guid);
+            Assert.Equal(Plugin.harmony.Id, tag.guid);
             UnityEngine.Object.DestroyImmediate(go);
         }
     }

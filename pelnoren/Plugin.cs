@@ -8,7 +8,7 @@ namespace pelnoren;
 /// The plug-in: fits the magnet lever and the light switch into every cruiser that starts.
 /// </summary>
 [BepInPlugin("pelnoren.cruiser_additions", "cruiser_additions", "1.0.0")]
-public class ca : BaseUnityPlugin{
+public class Plugin : BaseUnityPlugin{
     public static Harmony harmony;
     static GameObject lever;
     static GameObject light_switch;
@@ -17,7 +17,7 @@ public class ca : BaseUnityPlugin{
         harmony = new Harmony(Info.Metadata.GUID);
         lever = template("cruiser_magnet_lever");
         light_switch = template("cruiser_light_switch");
-        harmony.PatchAll(typeof(ca));
+        harmony.PatchAll(typeof(Plugin));
         Logger.LogInfo("cruiser_additions loaded");
     }
 
