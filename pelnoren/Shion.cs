@@ -28,30 +28,26 @@ public class Shion{
     public int next32mm(int min, int max){
         uint number = next32();
         double range = (max - min) / 4294967295.0;
-        int rangedRandomNumber = (int)(min + (number * range));
-        return rangedRandomNumber;
+        return (int)(min + (number * range));
     }
 
     public byte[] next8(){
         ulong number = xoshiro256ss();
-        byte[] byteArray = BitConverter.GetBytes(number);
-        return byteArray;
+        return BitConverter.GetBytes(number);
     }
 
     public uint next32(){
         // Only the low four bytes of a 64-bit output are used.
         byte[] intermediate = next8();
-        uint number = BitConverter.ToUInt32(intermediate,0);
-        return number;
+        return BitConverter.ToUInt32(intermediate,0);
     }
     public ulong next64(){
-        ulong number = xoshiro256ss();
-        return number;
+        return xoshiro256ss();
     }
     public double next01(){
         ulong number = xoshiro256ss();
         // 18446744073709551616 is 2^64, which maps the 64-bit output onto [0, 1].
-        return (double)number / 18446744073709551616.0;
+        return number / 18446744073709551616.0;
     }
 
     // prng algo
