@@ -11,7 +11,7 @@ namespace Surfaced
 {
     public class NemoAI : ExtendedEnemyAI
     {
-        private float timeSinceLastBoost = 0f;
+        private float timeUntilNextBoost = 0f;
         private Vector3 wanderTarget;
         /// <summary>
         /// True while the player has a fish effect running. The periodic roll skips players marked
@@ -19,7 +19,7 @@ namespace Surfaced
         /// </summary>
         private Dictionary<PlayerControllerB, bool> clownfishPlayerData = new Dictionary<PlayerControllerB, bool>();
         private float wanderRadius = 25f;
-        private float lastRoamingTime;
+        private float timeUntilNextRoam;
         private PlayerControllerB playerToFollow;
         /// <summary>
         /// Players whose fall value is zeroed every frame while the no-fall-damage effect lasts.
@@ -108,7 +108,7 @@ namespace Surfaced
             // Next excludes its upper bound, so the first delay is from BuffTimerMin up to
             // BuffTimerMax minus one second. Later delays use the float Range below, which can
             // reach BuffTimerMax.
-            timeSinceLastBoost = enemyRandom.Next(Plugin.BoundConfig.BuffTimerMin.Value, Plugin.BoundConfig.BuffTimerMax.Value);
+            timeUntilNextBoost = enemyRandom.Next(Plugin.BoundConfig.BuffTimerMin.Value, Plugin.BoundConfig.BuffTimerMax.Value);
             Interact_Script.onInteract.AddListener(TriggerInteract);
             Interact_Script.hoverTip = "Squeeze : [Hold E]";
         }
@@ -132,8 +132,8 @@ namespace Surfaced
             // decides when effects happen and broadcasts them.
             if (!IsHost) return;
 
-            lastRoamingTime -= Time.deltaTime;
-            timeSinceLastBoost -= Time.deltaTime;
+            timeUntilNextRoam -= Time.deltaTime;
+            timeUntilNextBoost -= Time.deltaTime;
 
             if (currentBehaviourStateIndex == (int)State.Roaming)
             {
@@ -146,9 +146,9 @@ namespace Surfaced
                 }
             }
 
-            if (timeSinceLastBoost <= 0)
+            if (timeUntilNextBoost <= 0)
             {
-                timeSinceLastBoost = UnityEngine.Random.Range(Plugin.BoundConfig.BuffTimerMin.Value, Plugin.BoundConfig.BuffTimerMax.Value);
+                timeUntilNextBoost = UnityEngine.Random.Range(Plugin.BoundConfig.BuffTimerMin.Value, Plugin.BoundConfig.BuffTimerMax.Value);
                 // Both indexes and the roll are drawn once per tick, so every player in range that
                 // tick gets the same effect pair and the same good-or-bad outcome.
                 int positiveIndex = UnityEngine.Random.Range(0, positiveEffects.Count);
@@ -465,12 +465,12 @@ namespace Surfaced
             {
                 case (int)State.Roaming:
                     agent.speed = 3;
-                    // lastRoamingTime counts down in Update on the host and is reset to 10 here
+                    // timeUntilNextRoam counts down in Update on the host and is reset to 10 here
                     // after each new wander point.
-                    if (lastRoamingTime <= 0f)
+                    if (timeUntilNextRoam <= 0f)
                     {
                         Roam();
-                        lastRoamingTime = 10f;
+                        timeUntilNextRoam = 10f;
                     }
                     break;
                 case (int)State.Follow:
@@ -541,7 +541,7 @@ namespace Surfaced
         }
 
         [ClientRpc]
-        public void SetEnemyOutsideClientRpc(bool setOutisde)
+        public void SetEnemyOutsideClientRpc(bool setOutside)
         {
             NetworkManager networkManager = this.NetworkManager;
             if (networkManager == null || !networkManager.IsListening)
@@ -551,12 +551,12 @@ namespace Surfaced
             if (__rpc_exec_stage != __RpcExecStage.Client && (networkManager.IsServer || networkManager.IsHost))
             {
                 FastBufferWriter bufferWriter = __beginSendClientRpc(1959893463u, default(ClientRpcParams), RpcDelivery.Reliable);
-                bufferWriter.WriteValueSafe(in setOutisde, default(FastBufferWriter.ForPrimitives));
+                bufferWriter.WriteValueSafe(in setOutside, default(FastBufferWriter.ForPrimitives));
                 __endSendClientRpc(ref bufferWriter, 1959893463u, default(ClientRpcParams), RpcDelivery.Reliable);
             }
             if (__rpc_exec_stage == __RpcExecStage.Client && (networkManager.IsClient || networkManager.IsHost))
             {
-                SetEnemyOutside(setOutisde);
+                SetEnemyOutside(setOutside);
             }
         }
         /// <summary>
@@ -731,8 +731,8 @@ namespace Surfaced
             // Negative damage heals: this restores 50 health at once. The 10-second wait only
             // keeps the player from rolling another effect.
             playerModified.DamagePlayer(-50);
-            float timeWhenBuffStarted2 = Time.time;
-            yield return new WaitUntil(() => StartOfRound.Instance.shipIsLeaving || Time.time >= timeWhenBuffStarted2 + 10f);
+            float timeWhenBuffStarted = Time.time;
+            yield return new WaitUntil(() => StartOfRound.Instance.shipIsLeaving || Time.time >= timeWhenBuffStarted + 10f);
             clownfishPlayerData[playerModified] = false;
         }
 
