@@ -168,7 +168,7 @@ namespace Surfaced
             {
                 // No growth while in the Death state (index 2), so the shrink animation is not
                 // fought by growth.
-                if (currentBehaviourStateIndex != 2)
+                if (currentBehaviourStateIndex != (int)State.Death)
                 {
                     float growthAdd = growthrate * Time.deltaTime;
                     // Scales each frame's growth by a random factor in [0.85, 1.15) from the
@@ -380,9 +380,7 @@ namespace Surfaced
                                 }
                                 else
                                 {
-                                    var val = SetDestinationToPosition(wanderTarget, true);
-
-                                    if (val)
+                                    if (SetDestinationToPosition(wanderTarget, true))
                                     {
                                         LogIfDebugBuild("FoundPlayer" + orderedPlayers[i].gameObject.name);
                                         return;
@@ -655,32 +653,32 @@ namespace Surfaced
         }
 
         [ClientRpc]
-        void SyncTransformScaleClientRpc(Vector3 vector)
+        void SyncTransformScaleClientRpc(Vector3 scale)
         {
-            transform.localScale = vector;
+            transform.localScale = scale;
         }
 
         public EntranceTeleport FindMainEntrance(bool getOutsideEntrance = false)
         {
-            EntranceTeleport[] array = FindObjectsOfType<EntranceTeleport>();
-            for (int i = 0; i < array.Length; i++)
+            EntranceTeleport[] entrances = FindObjectsOfType<EntranceTeleport>();
+            for (int i = 0; i < entrances.Length; i++)
             {
                 // Entrance id 0 marks the main entrance. The flag picks the inside or outside
                 // teleport.
-                if (array[i].entranceId != 0)
+                if (entrances[i].entranceId != 0)
                 {
                     continue;
                 }
                 if (!getOutsideEntrance)
                 {
-                    if (!array[i].isEntranceToBuilding)
+                    if (!entrances[i].isEntranceToBuilding)
                     {
-                        return array[i];
+                        return entrances[i];
                     }
                 }
-                else if (array[i].isEntranceToBuilding)
+                else if (entrances[i].isEntranceToBuilding)
                 {
-                    return array[i];
+                    return entrances[i];
                 }
             }
             LogIfDebugBuild("Main entrance position could not be found. Returning origin.");
