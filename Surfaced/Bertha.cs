@@ -176,7 +176,7 @@ public class Bertha : NetworkBehaviour, IHittable
     public void CreateExplosion(Vector3 explosionPosition, int damage = 20, int enemyHitForce = 6,
         CauseOfDeath causeOfDeath = CauseOfDeath.Blast, PlayerControllerB attacker = null)
     {
-        float tempDamageRange = Plugin.BoundConfig.Range1.Value;
+        float instantKillRange = Plugin.BoundConfig.Range1.Value;
         float maxRange = Plugin.BoundConfig.Range2.Value;
         float damageRange = Plugin.BoundConfig.Range3.Value;
         int enemiesMask = 0;
@@ -221,7 +221,7 @@ public class Bertha : NetworkBehaviour, IHittable
 
                     // The innermost ring kills without a line-of-sight check, so walls give no
                     // protection this close.
-                    if (distance <= tempDamageRange)
+                    if (distance <= instantKillRange)
                     {
                         localForward *= 500f;
 
@@ -249,7 +249,7 @@ public class Bertha : NetworkBehaviour, IHittable
                     if (distance <= damageRange &&
                         MineHasLineOfSight(playerControllerB.gameplayCamera.transform.position))
                     {
-                        localForward *= (float)Plugin.BoundConfig.Knockbackmultiplier.Value;
+                        localForward *= Plugin.BoundConfig.Knockbackmultiplier.Value;
                         HUDManager.Instance.ShakeCamera(ScreenShakeType.Big);
                         // Damage drops linearly to zero at damageRange. E.g. damage 33, range 10,
                         // distance 5 gives (int)16.5 = 16.
@@ -268,26 +268,26 @@ public class Bertha : NetworkBehaviour, IHittable
 
             if (hit.gameObject.layer == 19)
             {
-                EnemyAICollisionDetect componentInChildren1 =
+                EnemyAICollisionDetect enemyCollision =
                     hit.GetComponentInChildren<EnemyAICollisionDetect>();
                 // Only the client that owns the enemy applies the hit. The radius here is
                 // maxRange, not damageRange.
-                if (componentInChildren1 != null && componentInChildren1.mainScript.IsOwner &&
+                if (enemyCollision != null && enemyCollision.mainScript.IsOwner &&
                     distance <= maxRange && MineHasLineOfSight(hit.transform.position))
                 {
-                    componentInChildren1.mainScript.HitEnemyOnLocalClient(enemyHitForce, new Vector3(), attacker);
+                    enemyCollision.mainScript.HitEnemyOnLocalClient(enemyHitForce, new Vector3(), attacker);
                 }
             }
             else if (hit.gameObject.layer == 21)
             {
-                Landmine componentInChildren2 = hit.GetComponentInChildren<Landmine>();
-                if (componentInChildren2 != null && !componentInChildren2.hasExploded &&
+                Landmine landmine = hit.GetComponentInChildren<Landmine>();
+                if (landmine != null && !landmine.hasExploded &&
                     distance <= damageRange && MineHasLineOfSight(hit.transform.position))
                 {
                     // The coroutine is started on the other Landmine itself, so the chain
                     // continues even if this object despawns.
-                    componentInChildren2
-                        .StartCoroutine(componentInChildren2.TriggerOtherMineDelayed(componentInChildren2));
+                    landmine
+                        .StartCoroutine(landmine.TriggerOtherMineDelayed(landmine));
                 }
             }
         }
@@ -309,9 +309,9 @@ public class Bertha : NetworkBehaviour, IHittable
             }
         }
 
-        Collider[] colliders2 = Physics.OverlapSphere(explosionPosition, damageRange,
+        Collider[] pushedColliders = Physics.OverlapSphere(explosionPosition, damageRange,
             StartOfRound.Instance.collidersAndRoomMaskAndDefault);
-        foreach (Collider collider in colliders2)
+        foreach (Collider collider in pushedColliders)
         {
             Rigidbody rigidbody = collider.GetComponent<Rigidbody>();
             // Pushes every rigidbody within damageRange. Force 1000 falls off with distance to the

@@ -229,23 +229,23 @@ public class Seamine : NetworkBehaviour, IHittable
                 }
                 else if (collider.gameObject.layer == 21)
                 {
-                    Landmine playerControllerB2 = collider.gameObject.GetComponentInChildren<Landmine>();
-                    if (playerControllerB2 != null && !playerControllerB2.hasExploded &&
+                    Landmine landmine = collider.gameObject.GetComponentInChildren<Landmine>();
+                    if (landmine != null && !landmine.hasExploded &&
                         distance < 6f)
                     {
                         Debug.Log("Setting off other mine");
-                        playerControllerB2
-                            .StartCoroutine(playerControllerB2.TriggerOtherMineDelayed(playerControllerB2));
+                        landmine
+                            .StartCoroutine(landmine.TriggerOtherMineDelayed(landmine));
                     }
                 }
                 else if (collider.gameObject.layer == 19)
                 {
-                    EnemyAICollisionDetect componentInChildren =
+                    EnemyAICollisionDetect enemyCollision =
                         collider.gameObject.GetComponentInChildren<EnemyAICollisionDetect>();
-                    if (componentInChildren != null &&
-                        componentInChildren.mainScript.IsOwner && distance < 4.5f)
+                    if (enemyCollision != null &&
+                        enemyCollision.mainScript.IsOwner && distance < 4.5f)
                     {
-                        componentInChildren.mainScript.HitEnemyOnLocalClient(enemyHitForce, new Vector3(),
+                        enemyCollision.mainScript.HitEnemyOnLocalClient(enemyHitForce, new Vector3(),
                             attacker);
                     }
                 }
@@ -255,14 +255,14 @@ public class Seamine : NetworkBehaviour, IHittable
         // Everything except the Colliders layer is pushed, within a fixed radius of 10.
         int layerMask = ~LayerMask.GetMask("Colliders");
 
-        Collider[] colliders2 = Physics.OverlapSphere(explosionPosition, 10f, layerMask);
-        for (int j = 0; j < colliders2.Length; j++)
+        Collider[] pushedColliders = Physics.OverlapSphere(explosionPosition, 10f, layerMask);
+        for (int j = 0; j < pushedColliders.Length; j++)
         {
-            Collider collider = colliders2[j];
-            Rigidbody component = collider.GetComponent<Rigidbody>();
-            if (component != null)
+            Collider collider = pushedColliders[j];
+            Rigidbody rigidbody = collider.GetComponent<Rigidbody>();
+            if (rigidbody != null)
             {
-                component.AddExplosionForce(70, explosionPosition, 10f);
+                rigidbody.AddExplosionForce(70, explosionPosition, 10f);
             }
         }
     }
