@@ -288,7 +288,7 @@ namespace Surfaced
                     if (tempDist <= detectionRadius)
                     {
                         //prioritize higher detection level (more injured)
-                        if (((int)targetDetection > (int)detectionLevel) ||
+                        if (targetDetection > detectionLevel ||
                         //or prioritize a player has less detection & is closer.
                             (targetDetection == detectionLevel && tempDist < mostOptimalDistance))
                         {

@@ -151,7 +151,6 @@ namespace Surfaced
 
         private IEnumerator HandlePush()
         {
-            float pushDuration = 0.5f; // Duration of the push effect in seconds
             float startTime = Time.time;
 
             while (Time.time - startTime < pushDuration)

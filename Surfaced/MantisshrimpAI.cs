@@ -77,7 +77,7 @@ internal class MantisshrimpAI : ExtendedEnemyAI
         // run of a given map seed, while mantises in the same group still differ.
         enemyRandom = new System.Random(StartOfRound.Instance.randomMapSeed + thisEnemyIndex);
         isDeadAnimationDone = false;
-        currentBehaviourStateIndex = 0;
+        currentBehaviourStateIndex = (int)State.Wander;
 
         if (IsOwner && isInitialSpawn)
         {
@@ -260,7 +260,7 @@ internal class MantisshrimpAI : ExtendedEnemyAI
 
     private bool FoundClosestPlayerInRange(float range, float senseRange)
     {
-        PlayerControllerB oldTar = targetPlayer;
+        PlayerControllerB oldTarget = targetPlayer;
 
         // Tries players in view first; if none is found, it falls back to players out of view and
         // narrows the range to senseRange.
@@ -273,7 +273,7 @@ internal class MantisshrimpAI : ExtendedEnemyAI
         }
 
         // Switching to a different target restarts the backoff timer.
-        if (oldTar != null && oldTar != targetPlayer)
+        if (oldTarget != null && oldTarget != targetPlayer)
         {
             timeInWarnState = 0f;
         }

@@ -63,7 +63,7 @@ namespace Surfaced.Patches {
                         // TryFindRoot can return null when no NetworkObject exists up the
                         // hierarchy, and the member access on it then throws before the null test
                         // below.
-                        var sprayedHit = TryFindRoot(hitInfo.collider.gameObject.transform).gameObject as GameObject;
+                        var sprayedHit = TryFindRoot(hitInfo.collider.gameObject.transform).gameObject;
 
                         if (sprayedHit != null && sprayedHit.CompareTag("Enemy") && sprayedHit.layer == LayerMask.NameToLayer("Enemies") && sprayedHit.TryGetComponent(out EnemyAI enemyAI) && enemyAI is UrchinAI) {
                             // Growth is frame-rate independent: 5 scale units per second, so about

@@ -63,7 +63,7 @@ namespace Scary
             // Seeding from the map seed plus the enemy index gives each enemy its own sequence,
             // which repeats for the same seed and index.
             enemyRandom = new Random(StartOfRound.Instance.randomMapSeed + thisEnemyIndex);
-            currentBehaviourStateIndex = 0;
+            currentBehaviourStateIndex = (int)State.MovingToPlayer;
             agent = GetComponent<NavMeshAgent>();
         }
 
@@ -229,8 +229,7 @@ namespace Scary
             // This uses Unity's shared random, not enemyRandom, so the destination does not follow
             // the map seed.
             Vector3 randomNodePosition = nodePositions[UnityEngine.Random.Range(0, nodePositions.Count)];
-            Vector3 navMeshPosition = RoundManager.Instance.GetRandomNavMeshPositionInRadius(randomNodePosition, 3);
-            return navMeshPosition;
+            return RoundManager.Instance.GetRandomNavMeshPositionInRadius(randomNodePosition, 3);
         }
 
         private void CheckInactivity()
