@@ -681,9 +681,9 @@ internal class BellCrabAI : EnemyAI
         if (__rpc_exec_stage != __RpcExecStage.Client && (networkManager.IsServer || networkManager.IsHost))
         {
             var bufferWriter = __beginSendClientRpc(4015559398U, default, RpcDelivery.Reliable);
-            var value = animationName != null;
-            bufferWriter.WriteValueSafe(value, default);
-            if (value)
+            var hasName = animationName != null;
+            bufferWriter.WriteValueSafe(hasName, default);
+            if (hasName)
                 bufferWriter.WriteValueSafe(animationName);
             __endSendClientRpc(ref bufferWriter, 4015559398U, default, RpcDelivery.Reliable);
         }

@@ -42,7 +42,7 @@ namespace Surfaced
 
             InitializeNetworkBehaviours();
 
-            string catergory = "surfacedenemies";
+            string bundleName = "surfacedenemies";
 
             List<EnemyConfig> surfacedEnemies = [
                 new EnemyConfig { Name = "Bruce", AssetName = "BruceAsset", TerminalKeywordAsset = "BruceTN", TerminalNodeAsset = "BruceTK", Enabled = true, MaxSpawnCount = BoundConfig.BruceMaxSpawn.Value, PowerLevel = 3f, SpawnWeights = BoundConfig.BruceSpawnWeight.Value },
@@ -67,9 +67,9 @@ namespace Surfaced
                 new ItemConfig { Name = "Ralvavia", AssetName = "RalvaviaItem", Enabled = BoundConfig.ScaryMode.Value, SpawnWeights = BoundConfig.RalvaviaSpawnWeight.Value, IsShopItem = false, ItemCost = 0 }
             ];
 
-            MapObjectInitializer.Initialize(catergory, surfacedMapObjects);
-            EnemyInitializer.Initialize(catergory, surfacedEnemies);
-            ItemInitializer.Initialize(catergory, surfacedItems);
+            MapObjectInitializer.Initialize(bundleName, surfacedMapObjects);
+            EnemyInitializer.Initialize(bundleName, surfacedEnemies);
+            ItemInitializer.Initialize(bundleName, surfacedItems);
 
             if (Registries.ItemRegistry.TryGetValue("Bell Crab Scrap", out Item bellcrabScrap))
             {
