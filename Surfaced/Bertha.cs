@@ -169,16 +169,16 @@ public class Bertha : NetworkBehaviour, IHittable
     }
 
     /// <summary>
-    /// Ring radii come from the config: Range1 instant kill, Range2 kill with line of sight, Range3
-    /// scaled damage and overlap radius. The rings are checked in that order, so each is expected
-    /// to be no larger than the next.
+    /// Ring radii come from the config: BerthaInstakillRange instant kill, BerthaSightKillRange
+    /// kill with line of sight, BerthaKnockbackRange scaled damage and overlap radius. The rings
+    /// are checked in that order, so each is expected to be no larger than the next.
     /// </summary>
     public void CreateExplosion(Vector3 explosionPosition, int damage = 20, int enemyHitForce = 6,
         CauseOfDeath causeOfDeath = CauseOfDeath.Blast, PlayerControllerB attacker = null)
     {
-        float instantKillRange = Plugin.BoundConfig.Range1.Value;
-        float maxRange = Plugin.BoundConfig.Range2.Value;
-        float damageRange = Plugin.BoundConfig.Range3.Value;
+        float instantKillRange = Plugin.BoundConfig.BerthaInstakillRange.Value;
+        float maxRange = Plugin.BoundConfig.BerthaSightKillRange.Value;
+        float damageRange = Plugin.BoundConfig.BerthaKnockbackRange.Value;
         int enemiesMask = 0;
 
         explosionParticle.Play();

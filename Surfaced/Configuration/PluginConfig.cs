@@ -56,9 +56,9 @@ namespace Surfaced.Configuration {
         public ConfigEntry<bool> SqueezeEnable;
         public ConfigEntry<bool> KillEnemies;
         public ConfigEntry<int> BerthaAbundance;
-        public ConfigEntry<float> Range1;
-        public ConfigEntry<float> Range2;
-        public ConfigEntry<float> Range3;
+        public ConfigEntry<float> BerthaInstakillRange;
+        public ConfigEntry<float> BerthaSightKillRange;
+        public ConfigEntry<float> BerthaKnockbackRange;
         public ConfigEntry<int> Knockbackmultiplier;
 
 
@@ -114,9 +114,9 @@ namespace Surfaced.Configuration {
             
             // Three nested explosion radii: 17 kills through walls, 45 kills with line of sight,
             // 95 only knocks back with line of sight.
-            Range1 = cfg.Bind("BigBertha", "Instakill through walls radius", 17f, "The distance at which the explosion will kill you even though walls.");
-            Range2 = cfg.Bind("BigBertha", "Instakill Line of sight radius", 45f, "The distance at which the explosion will kill you if you have line of sight with the bomb.");
-            Range3 = cfg.Bind("BigBertha", "Knockback Radius", 95f, "The distance at which the explosion will knock you back if you have line of sight with the bomb.");
+            BerthaInstakillRange = cfg.Bind("BigBertha", "Instakill through walls radius", 17f, "The distance at which the explosion will kill you even though walls.");
+            BerthaSightKillRange = cfg.Bind("BigBertha", "Instakill Line of sight radius", 45f, "The distance at which the explosion will kill you if you have line of sight with the bomb.");
+            BerthaKnockbackRange = cfg.Bind("BigBertha", "Knockback Radius", 95f, "The distance at which the explosion will knock you back if you have line of sight with the bomb.");
             KillEnemies = cfg.Bind("BigBertha", "Kill Enemies", true, "Should the explosion kill enemies?");
             // Large knockback values can push players through level geometry, as the description
             // warns.
