@@ -147,8 +147,7 @@ namespace Surfaced
                 return;
             }
 
-            GameObject gameObjectLocal = PrefabsToSpawn[gameObjectIndex];
-            Instantiate(gameObjectLocal, position, Quaternion.identity, StartOfRound.Instance.propsContainer);
+            Instantiate(PrefabsToSpawn[gameObjectIndex], position, Quaternion.identity, StartOfRound.Instance.propsContainer);
         }
 
         [ServerRpc(RequireOwnership = false)]

@@ -526,10 +526,10 @@ namespace Surfaced
                     float diff = scale - minScale;
                     float range = maxScale - minScale;
 
-                    // Step 2: normalize
+                    // Normalize
                     float t = diff / range;
 
-                    // Step 3: interpolate
+                    // Interpolate
                     float dmg = Mathf.Lerp(minDamage, maxDamage, t);
                     int intDmg = Mathf.RoundToInt(dmg);
 
