@@ -64,7 +64,7 @@ namespace StatueThingy {
 				}
 			}
 
-			ApplyMeshAndMaterial(index);
+			ApplyPose(index);
 		}
 
 		IEnumerator WaitUntilInitializationAndSync() {
@@ -88,7 +88,7 @@ namespace StatueThingy {
 			SyncPoseClientRpc(index);
 		}
 
-		private void ApplyMeshAndMaterial(int index) {
+		private void ApplyPose(int index) {
 			// ElementAt walks the linked list, and index must be below its count or it throws.
 			animator?.SetTrigger(_poseTriggersHash.ElementAt(index));
 		}
