@@ -593,10 +593,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc_1);
                             // The arguments arrive in the order they were pushed: the decal index,
                             // the player list, then the list index.
-                            cursor.EmitDelegate<Action<int, List<PlayerControllerB>, int>>((int num, List<PlayerControllerB> players, int index) => {
+                            cursor.EmitDelegate<Action<int, List<PlayerControllerB>, int>>((int decalIndex, List<PlayerControllerB> players, int index) => {
                                 if (Time.frameCount - _8[1] < cd_08) return;
                                 _8[1] = Time.frameCount;
-                                Debug.Log("spray decal #" + num + " found as child of " + players[index] + " [NCS:" + cd_08 + "-" + _8[1] + "]");
+                                Debug.Log("spray decal #" + decalIndex + " found as child of " + players[index] + " [NCS:" + cd_08 + "-" + _8[1] + "]");
                             });
                         }
                     }
@@ -838,13 +838,13 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldfld, typeof(PatcherTool).GetField("gunOverheat"));
                             cursor.Emit(OpCodes.Ldloc_0);
                             cursor.Emit(OpCodes.Ldarg_2);
-                            cursor.EmitDelegate<Action<float, Vector3, Vector3>>((float num, Vector3 position, Vector3 target_position) => {
+                            cursor.EmitDelegate<Action<float, Vector3, Vector3>>((float overheat, Vector3 position, Vector3 target_position) => {
                                 if (Time.frameCount - _12[5] < cd_12) return;
                                 _12[5] = Time.frameCount;
                                 // The thresholds 2 and 0.7 and the linecast mask are copied into
                                 // this message. They have to be kept in step with the checks in
                                 // the game method if this line is to report the same results.
-                                Debug.Log("Gun not meeting conditions to zap; " + (num > 2f) + "; " + (Vector3.Distance(position, target_position) < 0.7f) + "; " + Physics.Linecast(position, target_position, StartOfRound.Instance.collidersAndRoomMask, QueryTriggerInteraction.Ignore) + " [NCS:" + cd_12 + "-" + _12[5] + "]");
+                                Debug.Log("Gun not meeting conditions to zap; " + (overheat > 2f) + "; " + (Vector3.Distance(position, target_position) < 0.7f) + "; " + Physics.Linecast(position, target_position, StartOfRound.Instance.collidersAndRoomMask, QueryTriggerInteraction.Ignore) + " [NCS:" + cd_12 + "-" + _12[5] + "]");
                             });
                         }
                     }
@@ -905,10 +905,10 @@ namespace bunny {
                     }
                     if (cd_13 != 0) {
                         cursor.Emit(OpCodes.Ldarg_1);
-                        cursor.EmitDelegate<Action<bool>>((bool bol) => {
+                        cursor.EmitDelegate<Action<bool>>((bool speaking) => {
                             if (Time.frameCount - _13[0] < cd_13) return;
                             _13[0] = Time.frameCount;
-                            Debug.Log("Set local client speaking on walkie talkie: " + bol + " [NCS:" + cd_13 + "-" + _13[0] + "]");
+                            Debug.Log("Set local client speaking on walkie talkie: " + speaking + " [NCS:" + cd_13 + "-" + _13[0] + "]");
                         });
                         break;
                     }
@@ -1034,10 +1034,10 @@ namespace bunny {
                         }
                         if (cd_13 != 0) {
                             cursor.Emit(OpCodes.Ldarg_1);
-                            cursor.EmitDelegate<Action<WalkieTalkie>>((WalkieTalkie self) => {
+                            cursor.EmitDelegate<Action<WalkieTalkie>>((WalkieTalkie walkie) => {
                                 if (Time.frameCount - _13[8] < cd_13) return;
                                 _13[8] = Time.frameCount;
-                                Debug.Log(self.isPocketed + " [NCS:" + cd_13 + "-" + _13[8] + "]");
+                                Debug.Log(walkie.isPocketed + " [NCS:" + cd_13 + "-" + _13[8] + "]");
                             });
                         }
                     }
@@ -1078,10 +1078,10 @@ namespace bunny {
                     if (cd_15 != 0) {
                         cursor.Emit(OpCodes.Ldarg_0);
                         cursor.Emit(OpCodes.Ldloc_0);
-                        cursor.EmitDelegate<Action<MouthDogAI, float>>((MouthDogAI self, float num) => {
+                        cursor.EmitDelegate<Action<MouthDogAI, float>>((MouthDogAI self, float distance) => {
                             if (Time.frameCount - _15[0] < cd_15) return;
                             _15[0] = Time.frameCount;
-                            Debug.Log("dog '" + self.gameObject.name + "': Heard noise! Distance: " + num + " meters" + " [NCS:" + cd_15 + "-" + _15[0] + "]");
+                            Debug.Log("dog '" + self.gameObject.name + "': Heard noise! Distance: " + distance + " meters" + " [NCS:" + cd_15 + "-" + _15[0] + "]");
                         });
                         break;
                     }
@@ -1389,10 +1389,10 @@ namespace bunny {
                         }
                         if (cd_21 != 0) {
                             cursor.Emit(OpCodes.Ldloc_1);
-                            cursor.EmitDelegate<Action<float>>((float num) => {
+                            cursor.EmitDelegate<Action<float>>((float loudness) => {
                                 if (Time.frameCount - _21[0] < cd_21) return;
                                 _21[0] = Time.frameCount;
-                                Debug.Log("Noise heard relative loudness: " + num + " [NCS:" + cd_21 + "-" + _21[0] + "]");
+                                Debug.Log("Noise heard relative loudness: " + loudness + " [NCS:" + cd_21 + "-" + _21[0] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Can't hear noise reason A") {
@@ -1601,10 +1601,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc, 6);
                             cursor.Emit(OpCodes.Ldloc_0);
                             cursor.Emit(OpCodes.Ldloc_3);
-                            cursor.EmitDelegate<Action<int, GameObject[], int>>((int index, GameObject[] objects, int num) => {
+                            cursor.EmitDelegate<Action<int, GameObject[], int>>((int index, GameObject[] objects, int surrounding) => {
                                 if (Time.frameCount - _22[12] < cd_22) return;
                                 _22[12] = Time.frameCount;
-                                Debug.Log(index + ": Mold spore " + objects[index].gameObject.name + " at " + objects[index].transform.position + " surrounded by " + num + " [NCS:" + cd_22 + "-" + _22[12] + "]");
+                                Debug.Log(index + ": Mold spore " + objects[index].gameObject.name + " at " + objects[index].transform.position + " surrounded by " + surrounding + " [NCS:" + cd_22 + "-" + _22[12] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Bush wolf: Most surrounding spores is {0}") {
@@ -1614,10 +1614,10 @@ namespace bunny {
                         }
                         if (cd_22 != 0) {
                             cursor.Emit(OpCodes.Ldloc_2);
-                            cursor.EmitDelegate<Action<int>>((int num) => {
+                            cursor.EmitDelegate<Action<int>>((int mostSurrounding) => {
                                 if (Time.frameCount - _22[13] < cd_22) return;
                                 _22[13] = Time.frameCount;
-                                Debug.Log("Bush wolf: Most surrounding spores is " + num + " [NCS:" + cd_22 + "-" + _22[13] + "]");
+                                Debug.Log("Bush wolf: Most surrounding spores is " + mostSurrounding + " [NCS:" + cd_22 + "-" + _22[13] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Bush wolf: All spores found were lone spores; cancelling") {
@@ -1648,10 +1648,10 @@ namespace bunny {
                         if (cd_23 != 0) {
                             cursor.Emit(OpCodes.Ldarg_1);
                             cursor.Emit(OpCodes.Ldloc_0);
-                            cursor.EmitDelegate<Action<Vector3, int>>((Vector3 position, int num) => {
+                            cursor.EmitDelegate<Action<Vector3, int>>((Vector3 position, int weeds) => {
                                 if (Time.frameCount - _23[0] < cd_23) return;
                                 _23[0] = Time.frameCount;
-                                Debug.Log("weeds found at pos " + position + ": " + num + " [NCS:" + cd_23 + "-" + _23[0] + "]");
+                                Debug.Log("weeds found at pos " + position + ": " + weeds + " [NCS:" + cd_23 + "-" + _23[0] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Index: {0}") {
@@ -1661,10 +1661,10 @@ namespace bunny {
                         }
                         if (cd_23 != 0) {
                             cursor.Emit(OpCodes.Ldloc_2);
-                            cursor.EmitDelegate<Action<int>>((int num) => {
+                            cursor.EmitDelegate<Action<int>>((int index) => {
                                 if (Time.frameCount - _23[1] < cd_23) return;
                                 _23[1] = Time.frameCount;
-                                Debug.Log("Index: " + num + " [NCS:" + cd_23 + "-" + _23[1] + "]");
+                                Debug.Log("Index: " + index + " [NCS:" + cd_23 + "-" + _23[1] + "]");
                             });
                         }
                     }
@@ -1687,10 +1687,10 @@ namespace bunny {
                         }
                         if (cd_23 != 0) {
                             cursor.Emit(OpCodes.Ldloc, 13);
-                            cursor.EmitDelegate<Action<int>>((int num) => {
+                            cursor.EmitDelegate<Action<int>>((int iteration) => {
                                 if (Time.frameCount - _23[2] < cd_23) return;
                                 _23[2] = Time.frameCount;
-                                Debug.Log("Mold iteration " + num + " [NCS:" + cd_23 + "-" + _23[2] + "]");
+                                Debug.Log("Mold iteration " + iteration + " [NCS:" + cd_23 + "-" + _23[2] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Spore duplication count: {0}") {
@@ -1700,10 +1700,10 @@ namespace bunny {
                         }
                         if (cd_23 != 0) {
                             cursor.Emit(OpCodes.Ldloc, 19);
-                            cursor.EmitDelegate<Action<int>>((int num) => {
+                            cursor.EmitDelegate<Action<int>>((int duplicationCount) => {
                                 if (Time.frameCount - _23[3] < cd_23) return;
                                 _23[3] = Time.frameCount;
-                                Debug.Log("Spore duplication count: " + num + " [NCS:" + cd_23 + "-" + _23[3] + "]");
+                                Debug.Log("Spore duplication count: " + duplicationCount + " [NCS:" + cd_23 + "-" + _23[3] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Mold #{0} of it#{1} pos: {2} ; {3}") {
@@ -1716,10 +1716,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc, 13);
                             cursor.Emit(OpCodes.Ldloc, 6);
                             cursor.Emit(OpCodes.Ldloc, 10);
-                            cursor.EmitDelegate<Action<int, int, Vector3, bool>>((int index1, int index2, Vector3 position, bool bol) => {
+                            cursor.EmitDelegate<Action<int, int, Vector3, bool>>((int sporeIndex, int iteration, Vector3 position, bool foundPosition) => {
                                 if (Time.frameCount - _23[4] < cd_23) return;
                                 _23[4] = Time.frameCount;
-                                Debug.Log("Mold #" + index1 + " of it#" + index2 + " pos: " + position + " ; " + bol + " [NCS:" + cd_23 + "-" + _23[4] + "]");
+                                Debug.Log("Mold #" + sporeIndex + " of it#" + iteration + " pos: " + position + " ; " + foundPosition + " [NCS:" + cd_23 + "-" + _23[4] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "previousSpores[{0}]: pos {1}, marked {2}") {
@@ -1745,10 +1745,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc, 18);
                             cursor.Emit(OpCodes.Ldloc, 7);
                             cursor.Emit(OpCodes.Ldloc, 23);
-                            cursor.EmitDelegate<Action<int, int, bool>>((int index, int num, bool bol) => {
+                            cursor.EmitDelegate<Action<int, int, bool>>((int index, int nearby, bool tooClose) => {
                                 if (Time.frameCount - _23[6] < cd_23) return;
                                 _23[6] = Time.frameCount;
-                                Debug.Log(index + "; " + num + "; too close?: " + bol + " [NCS:" + cd_23 + "-" + _23[6] + "]");
+                                Debug.Log(index + "; " + nearby + "; too close?: " + tooClose + " [NCS:" + cd_23 + "-" + _23[6] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Adding mold to previously destroyed mold") {
@@ -1767,8 +1767,8 @@ namespace bunny {
                         // The 41 nopped instructions include the inline evaluation of the "stemmed
                         // from destroyed spore" condition. The delegate recomputes it from the
                         // spore list, the iteration index and argument 2 as markedForDestruction
-                        // && index2 + 1 == iterations. For example, with 3 iterations, only spores
-                        // on the third iteration (index2 = 2) can report true.
+                        // && iteration + 1 == iterations. For example, with 3 iterations, only spores
+                        // on the third iteration (iteration = 2) can report true.
                         cursor.Index = i + 41;
                         for (var j = 0; j < 41; j++) {
                             il.Instrs[i + j].OpCode = OpCodes.Nop;
@@ -1780,10 +1780,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc, 4);
                             cursor.Emit(OpCodes.Ldarg_2);
                             cursor.Emit(OpCodes.Ldloc, 23);
-                            cursor.EmitDelegate<Action<int, int, bool, List<MoldSpore>, int, bool>>((int index1, int index2, bool bol1, List<MoldSpore> spores, int iterations, bool bol2) => {
+                            cursor.EmitDelegate<Action<int, int, bool, List<MoldSpore>, int, bool>>((int sporeIndex, int iteration, bool foundPosition, List<MoldSpore> spores, int iterations, bool tooClose) => {
                                 if (Time.frameCount - _23[8] < cd_23) return;
                                 _23[8] = Time.frameCount;
-                                Debug.Log("Spore #" + index1 + " of iteration #" + index2 + " marked for deletion; \n found spore position?: " + bol1 + "; \n stemmed from destroyed spore?: " + (spores[index1].markedForDestruction && index2 + 1 == iterations) + "; \n too close to other?: " + bol2 + " [NCS:" + cd_23 + "-" + _23[8] + "]");
+                                Debug.Log("Spore #" + sporeIndex + " of iteration #" + iteration + " marked for deletion; \n found spore position?: " + foundPosition + "; \n stemmed from destroyed spore?: " + (spores[sporeIndex].markedForDestruction && iteration + 1 == iterations) + "; \n too close to other?: " + tooClose + " [NCS:" + cd_23 + "-" + _23[8] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Added spore") {
@@ -1878,10 +1878,10 @@ namespace bunny {
                         }
                         if (cd_25 != 0) {
                             cursor.Emit(OpCodes.Ldloc_0);
-                            cursor.EmitDelegate<Action<Collider[]>>((Collider[] list) => {
+                            cursor.EmitDelegate<Action<Collider[]>>((Collider[] colliders) => {
                                 if (Time.frameCount - _25[1] < cd_25) return;
                                 _25[1] = Time.frameCount;
-                                Debug.Log("Collect items in truck B; " + list.Length + " [NCS:" + cd_25 + "-" + _25[1] + "]");
+                                Debug.Log("Collect items in truck B; " + colliders.Length + " [NCS:" + cd_25 + "-" + _25[1] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Collect items in truck C; {0}") {
@@ -1891,10 +1891,10 @@ namespace bunny {
                         }
                         if (cd_25 != 0) {
                             cursor.Emit(OpCodes.Ldloc_1);
-                            cursor.EmitDelegate<Action<GrabbableObject>>((GrabbableObject go) => {
+                            cursor.EmitDelegate<Action<GrabbableObject>>((GrabbableObject item) => {
                                 if (Time.frameCount - _25[2] < cd_25) return;
                                 _25[2] = Time.frameCount;
-                                Debug.Log("Collect items in truck C; " + (go != null) + " [NCS:" + cd_25 + "-" + _25[2] + "]");
+                                Debug.Log("Collect items in truck C; " + (item != null) + " [NCS:" + cd_25 + "-" + _25[2] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "{0}; {1}; {2}") {
@@ -1911,10 +1911,10 @@ namespace bunny {
                             cursor.Emit(OpCodes.Ldloc_0);
                             cursor.Emit(OpCodes.Ldloc_2);
                             cursor.Emit(OpCodes.Ldarg_0);
-                            cursor.EmitDelegate<Action<GrabbableObject, Collider[], int, VehicleController>>((GrabbableObject go, Collider[] list, int index, VehicleController self) => {
+                            cursor.EmitDelegate<Action<GrabbableObject, Collider[], int, VehicleController>>((GrabbableObject item, Collider[] colliders, int index, VehicleController self) => {
                                 if (Time.frameCount - _25[3] < cd_25) return;
                                 _25[3] = Time.frameCount;
-                                Debug.Log((!go.isHeld) + "; " + (!go.isHeldByEnemy) + "; " + (list[index].transform.parent == self.transform) + " [NCS:" + cd_25 + "-" + _25[3] + "]");
+                                Debug.Log((!item.isHeld) + "; " + (!item.isHeldByEnemy) + "; " + (colliders[index].transform.parent == self.transform) + " [NCS:" + cd_25 + "-" + _25[3] + "]");
                             });
                         }
                     } else if (il.Instrs[i].Operand.ToString() == "Magneted? : {0}") {
@@ -1944,10 +1944,10 @@ namespace bunny {
                     }
                     if (cd_25 != 0) {
                         cursor.Emit(OpCodes.Ldarg_2);
-                        cursor.EmitDelegate<Action<int>>((int num) => {
+                        cursor.EmitDelegate<Action<int>>((int audioType) => {
                             if (Time.frameCount - _25[5] < cd_25) return;
                             _25[5] = Time.frameCount;
-                            Debug.Log("Play collision audio with type " + num + " A" + " [NCS:" + cd_25 + "-" + _25[5] + "]");
+                            Debug.Log("Play collision audio with type " + audioType + " A" + " [NCS:" + cd_25 + "-" + _25[5] + "]");
                         });
                         break;
                     }
@@ -2032,10 +2032,10 @@ namespace bunny {
                     }
                     if (cd_29 != 0) {
                         cursor.Emit(OpCodes.Ldloc_1);
-                        cursor.EmitDelegate<Action<PlayerControllerB>>((PlayerControllerB component) => {
+                        cursor.EmitDelegate<Action<PlayerControllerB>>((PlayerControllerB player) => {
                             if (Time.frameCount - _29 < cd_29) return;
                             _29 = Time.frameCount;
-                            Debug.Log("Got player in physics region: " + component + " [NCS:" + cd_29 + "-" + _29 + "]");
+                            Debug.Log("Got player in physics region: " + player + " [NCS:" + cd_29 + "-" + _29 + "]");
                         });
                         break;
                     }
@@ -2170,10 +2170,10 @@ namespace bunny {
                         }
                         if (cd_33 != 0) {
                             cursor.Emit(OpCodes.Ldarg_1);
-                            cursor.EmitDelegate<Action<bool>>((bool bol) => {
+                            cursor.EmitDelegate<Action<bool>>((bool on) => {
                                 if (Time.frameCount - _33[1] < cd_33) return;
                                 _33[1] = Time.frameCount;
-                                Debug.Log("Flashlight being disabled or enabled: " + bol + " [NCS:" + cd_33 + "-" + _33[1] + "]");
+                                Debug.Log("Flashlight being disabled or enabled: " + on + " [NCS:" + cd_33 + "-" + _33[1] + "]");
                             });
                         }
                     }
@@ -2190,10 +2190,10 @@ namespace bunny {
                     }
                     if (cd_34 != 0) {
                         cursor.Emit(OpCodes.Ldarg_1);
-                        cursor.EmitDelegate<Action<bool>>((bool bol) => {
+                        cursor.EmitDelegate<Action<bool>>((bool used) => {
                             if (Time.frameCount - _34 < cd_34) return;
                             _34 = Time.frameCount;
-                            Debug.Log("Is being used set to " + bol + " by RPC" + " [NCS:" + cd_34 + "-" + _34 + "]");
+                            Debug.Log("Is being used set to " + used + " by RPC" + " [NCS:" + cd_34 + "-" + _34 + "]");
                         });
                         break;
                     }
