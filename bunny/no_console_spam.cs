@@ -28,7 +28,7 @@ namespace bunny {
         /// Master switch. When false, no IL hook is registered, and every method runs as in the
         /// unmodified game.
         /// </summary>
-        static ConfigEntry<bool> yeet;
+        static ConfigEntry<bool> modEnabled;
         /// <summary>
         /// Slot 0 is never bound. Index n holds the setting for cooldown group n, so the numbers
         /// here match the "NN_cooldown" keys and the cd_NN fields.
@@ -63,7 +63,7 @@ namespace bunny {
         /// </summary>
         void Awake() { var single = "number of frames this string should be on cooldown for after being logged. set to 0 to disable the string completely"; var multiple = "number of frames these strings should be on cooldown for after being logged. set to 0 to disable the strings completely";
 
-            yeet = Config.Bind("#",
+            modEnabled = Config.Bind("#",
             "enabled",
             true,
             "whether this mod should be enabled or not" +
@@ -252,7 +252,7 @@ namespace bunny {
 
             // Hooks are added only when the add-on is enabled. A group whose number is missing
             // from cd_list is never patched, so its strings log exactly as in the unmodified game.
-            if (yeet.Value) {
+            if (modEnabled.Value) {
                 if (cdlist.Value.Contains("01")) IL.GameNetcodeStuff.PlayerControllerB.Update += pcb_update;
                 if (cdlist.Value.Contains("02")) IL.EnemyAI.PlayerIsTargetable += enemy_target;
                 if (cdlist.Value.Contains("03")) IL.EnemyAI.Update += enemy_update;
@@ -277,7 +277,7 @@ namespace bunny {
                 if (cdlist.Value.Contains("15")) { IL.MouthDogAI.DetectNoise += dog_1; IL.MouthDogAI.EnrageDogOnLocalClient += dog_2; IL.MouthDogAI.ReactToOtherDogHowl += dog_3; IL.MouthDogAI.EndLungeClientRpc += dog_4; }
                 if (cdlist.Value.Contains("16")) IL.EnemyAI.SwitchToBehaviourStateOnLocalClient += enemy_behaviour;
                 if (cdlist.Value.Contains("17")) IL.HoarderBugAI.SetGoTowardsTargetObject += hoarder;
-                if (cdlist.Value.Contains("18")) IL.RoundManager.GetRandomNavMeshPositionInRadius += random;
+                if (cdlist.Value.Contains("18")) IL.RoundManager.GetRandomNavMeshPositionInRadius += random_nav;
                 if (cdlist.Value.Contains("19")) { IL.QuicksandTrigger.OnTriggerStay += sand_1; IL.QuicksandTrigger.OnExit += sand_2; }
                 if (cdlist.Value.Contains("20")) IL.EnemyAI.MeetsStandardPlayerCollisionConditions += enemy_not_targetable;
                 if (cdlist.Value.Contains("21")) IL.MaskedPlayerEnemy.DetectNoise += masked;
@@ -1261,7 +1261,7 @@ namespace bunny {
         /// Single-string hooks break only after emitting. When the cooldown is 0, the loop keeps
         /// scanning harmlessly to the end.
         /// </summary>
-        private static void random(ILContext il) {
+        private static void random_nav(ILContext il) {
             var cursor = new ILCursor(il);
             for (int i = 0; i < il.Instrs.Count; i++) {
                 if (il.Instrs[i].OpCode == OpCodes.Ldstr && il.Instrs[i].Operand.ToString() == "Unable to get random nav mesh position in radius! Returning old pos") {
