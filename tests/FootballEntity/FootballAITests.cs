@@ -120,6 +120,8 @@ namespace Tests.FootballEntityPart
         [Fact]
         public void StalksUnseenReactsWhenSeenAndMovesOn()
         {
+            // The lights flicker on a roll: the test rolls from its own seed, whatever ran before it.
+            UnityEngine.Random.InitState(2);
             using var h = new Haunt();
             Assert.Same(h.Player, h.AI.hauntingPlayer);
             Assert.True(h.AI.IsOwner);
